@@ -67,7 +67,6 @@ namespace TelraNo.Trip.Obsaria.Comms {
 				try { doc.Load (rsp.GetResponseStream()); }
 				catch (XmlException ex) { throw new TdbException (-4, ex); }
 				finally {
-					msg.GetRequestStream().Close();
 					rsp.GetResponseStream().Close();
 				}
 

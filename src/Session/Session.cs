@@ -262,11 +262,9 @@ namespace TelraNo.Trip.Obsaria.Session
             this.accessToken = accessToken;
             this.refreshToken = refreshToken;
 
-            // The expiry arguments are read as Windows file times in UTC, that is 100-ns ticks
-            // since 1601, not as a count of seconds. The "< 1" check above only rejects zero and
-            // negative values.
-            this.accessExpiresAt = DateTime.FromFileTimeUtc(accessExpiresIn);
-            this.refreshExpiresAt = DateTime.FromFileTimeUtc(refreshExpiresIn);
+            // The expiry arguments are the seconds the server gives each token to live.
+            this.accessExpiresAt = DateTime.UtcNow.AddSeconds(accessExpiresIn);
+            this.refreshExpiresAt = DateTime.UtcNow.AddSeconds(refreshExpiresIn);
         }
 
         //--------------------------------------------------------------------
