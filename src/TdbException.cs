@@ -30,6 +30,12 @@ namespace TelraNo.Trip.Obsaria
       m_code = code;
     }
 
+    public TdbException(int code, string message, string detail)
+      : base((message ?? TdbError.Describe(code)) + ": " + detail)
+    {
+      m_code = code;
+    }
+
     public TdbException(int code, Exception inner)
       : base(TdbError.Describe(code) + ": " + inner.Message, inner)
     {

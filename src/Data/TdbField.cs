@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
-using TelraNo.Trip.Obsaria.Mdm;
 using TelraNo.Trip.Obsaria.Session;
 
 namespace TelraNo.Trip.Obsaria.Data

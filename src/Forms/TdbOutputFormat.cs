@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using TelraNo.Trip.Obsaria.Ccl;
-using TelraNo.Trip.Obsaria.Message;
 using TelraNo.Trip.Obsaria.Session;
 using TelraNo.Trip.Obsaria.Utils;
 
