@@ -254,13 +254,13 @@ namespace TelraNo.Trip.Obsaria.Database
             // numbers. Without this, a second Get would mix the old field numbers with the new
             // ones. Clear does not change m_dirty, m_db or m_ug.
             this.Clear();
-            XmlDocument req = DOMUtils.createRequest(this.Session, TdbRPC.XR_ACCESS_REQ);
+            XmlDocument req = DOMUtils.createRequest(this.Session, XpiNames.DatabaseAccessRequest);
             XmlElement r_el = req.DocumentElement;
-            r_el.SetAttribute(TdbTag.A_NAME, db);
-            r_el.SetAttribute(TdbTag.A_USER, ug);
-            r_el.SetAttribute(TdbTag.A_OP, TdbTag.V_GET);
+            r_el.SetAttribute(XpiNames.Name, db);
+            r_el.SetAttribute(XpiNames.User, ug);
+            r_el.SetAttribute(XpiNames.Operation, XpiNames.OperationGet);
             /* execute the transaction */
-            xmlTransaction(req, TdbRPC.XR_ACCESS_RES, this, this);
+            xmlTransaction(req, XpiNames.DatabaseAccessResponse, this, this);
         }
 
         /// <summary>
@@ -296,18 +296,18 @@ namespace TelraNo.Trip.Obsaria.Database
             if (db == null || db.Length == 0 ||
                  ug == null || ug.Length == 0) throw new TdbException(-6);
 
-            XmlDocument req = DOMUtils.createRequest(this.Session, TdbRPC.XR_ACCESS_REQ);
+            XmlDocument req = DOMUtils.createRequest(this.Session, XpiNames.DatabaseAccessRequest);
             XmlElement r_el = req.DocumentElement;
-            r_el.SetAttribute(TdbTag.A_OP, TdbTag.V_PUT);
-            r_el.SetAttribute(TdbTag.A_NAME, db);
-            r_el.SetAttribute(TdbTag.A_USER, ug);
+            r_el.SetAttribute(XpiNames.Operation, XpiNames.OperationPut);
+            r_el.SetAttribute(XpiNames.Name, db);
+            r_el.SetAttribute(XpiNames.User, ug);
             // Read and write elements are always both sent, each with its full current state,
             // whichever one was changed. The transaction passes no sink, so the response does not
             // update this object.
-            r_el.AppendChild(__write_acc(req, req.CreateElement(TdbTag.E_READ), this.m_rac, this.m_rflds, this.m_rscope));
-            r_el.AppendChild(__write_acc(req, req.CreateElement(TdbTag.E_WRITE), this.m_wac, this.m_wflds, this.m_wscope));
+            r_el.AppendChild(__write_acc(req, req.CreateElement(XpiNames.DatabaseAccessReadLevel), this.m_rac, this.m_rflds, this.m_rscope));
+            r_el.AppendChild(__write_acc(req, req.CreateElement(XpiNames.DatabaseAccessWriteLevel), this.m_wac, this.m_wflds, this.m_wscope));
             /* execute the transaction */
-            xmlTransaction(req, TdbRPC.XR_ACCESS_RES, this);
+            xmlTransaction(req, XpiNames.DatabaseAccessResponse, this);
         }
 
         /// <summary>
@@ -333,12 +333,12 @@ namespace TelraNo.Trip.Obsaria.Database
 
             if (state == 0)
             { /* layer A */
-                if (name.Equals(TdbTag.E_READ))
+                if (name.Equals(XpiNames.DatabaseAccessReadLevel))
                 {
                     DOMUtils.sinkChildren(node, this, 1);
                     return;
                 }
-                else if (name.Equals(TdbTag.E_WRITE))
+                else if (name.Equals(XpiNames.DatabaseAccessWriteLevel))
                 {
                     DOMUtils.sinkChildren(node, this, 2);
                     return;
@@ -346,17 +346,17 @@ namespace TelraNo.Trip.Obsaria.Database
             }
             else if (state == 1)
             { /* read access */
-                if (name.Equals(TdbTag.E_ALL))
+                if (name.Equals(XpiNames.DatabaseAccessAll))
                 {
                     this.m_rac = TdbAccessRights.All;
                     return;
                 }
-                else if (name.Equals(TdbTag.E_NONE))
+                else if (name.Equals(XpiNames.DatabaseAccessNone))
                 {
                     this.m_rac = TdbAccessRights.None;
                     return;
                 }
-                else if (name.Equals(TdbTag.E_SEL))
+                else if (name.Equals(XpiNames.DatabaseAccessSelected))
                 {
                     this.m_rac = TdbAccessRights.Selected;
                     // The current state is passed on unchanged, so field and scope children of the
@@ -364,15 +364,15 @@ namespace TelraNo.Trip.Obsaria.Database
                     DOMUtils.sinkChildren(node, this, arg);
                     return;
                 }
-                else if (name.Equals(TdbTag.E_FIELD))
+                else if (name.Equals(XpiNames.DatabaseAccessField))
                 {
                     // A missing nr attribute gives an empty string, and int.Parse then throws
                     // FormatException, as it does for any non-numeric value. Repeated numbers are
                     // added again, not merged.
-                    this.m_rflds.Add(int.Parse(((XmlElement)node).GetAttribute(TdbTag.A_NR)));
+                    this.m_rflds.Add(int.Parse(((XmlElement)node).GetAttribute(XpiNames.DatabaseAccessFieldNumber)));
                     return;
                 }
-                else if (name.Equals(TdbTag.E_SCOPE))
+                else if (name.Equals(XpiNames.DatabaseAccessScope))
                 {
                     if (node.FirstChild != null)
                     {
@@ -385,17 +385,17 @@ namespace TelraNo.Trip.Obsaria.Database
             }
             else if (state == 2)
             { /* write access */
-                if (name.Equals(TdbTag.E_ALL))
+                if (name.Equals(XpiNames.DatabaseAccessAll))
                 {
                     this.m_wac = TdbAccessRights.All;
                     return;
                 }
-                else if (name.Equals(TdbTag.E_NONE))
+                else if (name.Equals(XpiNames.DatabaseAccessNone))
                 {
                     this.m_wac = TdbAccessRights.None;
                     return;
                 }
-                else if (name.Equals(TdbTag.E_SEL))
+                else if (name.Equals(XpiNames.DatabaseAccessSelected))
                 {
                     this.m_wac = TdbAccessRights.Selected;
                     // Same recursion as on the read side: the write state is kept, so nested
@@ -403,12 +403,12 @@ namespace TelraNo.Trip.Obsaria.Database
                     DOMUtils.sinkChildren(node, this, arg);
                     return;
                 }
-                else if (name.Equals(TdbTag.E_FIELD))
+                else if (name.Equals(XpiNames.DatabaseAccessField))
                 {
-                    this.m_wflds.Add(int.Parse(((XmlElement)node).GetAttribute(TdbTag.A_NR)));
+                    this.m_wflds.Add(int.Parse(((XmlElement)node).GetAttribute(XpiNames.DatabaseAccessFieldNumber)));
                     return;
                 }
-                else if (name.Equals(TdbTag.E_SCOPE))
+                else if (name.Equals(XpiNames.DatabaseAccessScope))
                 {
                     if (node.FirstChild != null)
                     {
@@ -426,19 +426,19 @@ namespace TelraNo.Trip.Obsaria.Database
             // None.
             if (acc == TdbAccessRights.All)
             {
-                elem.AppendChild(req.CreateElement(TdbTag.E_ALL));
+                elem.AppendChild(req.CreateElement(XpiNames.DatabaseAccessAll));
             }
             else if (acc == TdbAccessRights.None)
             {
-                elem.AppendChild(req.CreateElement(TdbTag.E_NONE));
+                elem.AppendChild(req.CreateElement(XpiNames.DatabaseAccessNone));
             }
             else
             {
-                XmlElement seli = req.CreateElement(TdbTag.E_SEL);
+                XmlElement seli = req.CreateElement(XpiNames.DatabaseAccessSelected);
                 foreach (int fno in flds)
                 {
-                    XmlElement fel = req.CreateElement(TdbTag.E_FIELD);
-                    DOMUtils.setIntegerAttr(fel, TdbTag.A_NR, fno);
+                    XmlElement fel = req.CreateElement(XpiNames.DatabaseAccessField);
+                    DOMUtils.setIntegerAttr(fel, XpiNames.DatabaseAccessFieldNumber, fno);
                     seli.AppendChild(fel);
                 }
                 elem.AppendChild(seli);
@@ -447,7 +447,7 @@ namespace TelraNo.Trip.Obsaria.Database
             // therefore sends no filter at all.
             if (scope.Length > 0)
             {
-                XmlElement sel = req.CreateElement(TdbTag.E_SCOPE);
+                XmlElement sel = req.CreateElement(XpiNames.DatabaseAccessScope);
                 sel.AppendChild(req.CreateTextNode(scope));
                 elem.AppendChild(sel);
             }

@@ -1261,7 +1261,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void AddForeignKey(string key, string linkdb, string linkfld, TdbIntegrityType on_update, TdbIntegrityType on_delete) {
             if (this.ControlObject.Name.Length == 0 ||
                 key == null || key.Length == 0 || linkdb == null || linkdb.Length == 0 ||
-                linkfld == null || linkfld.Length == 0 || on_update == TdbIntegrityType.NONE || on_delete == TdbIntegrityType.NONE) {
+                linkfld == null || linkfld.Length == 0 || on_update == TdbIntegrityType.Undefined || on_delete == TdbIntegrityType.Undefined) {
                 throw new TdbException(-6);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");

@@ -280,6 +280,11 @@ namespace TelraNo.Trip.Obsaria.Session
       get { return new Base64(TdbBase64Version.V510, textEncoding(m_charset)); }
     }
 
+    internal StringCodec SessionCodec
+    {
+      get { return new StringCodec(textEncoding(m_charset)); }
+    }
+
     //--------------------------------------------------------------------
     // Throws unless the host is of one of the given interface types
     //--------------------------------------------------------------------

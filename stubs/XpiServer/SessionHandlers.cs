@@ -1,6 +1,7 @@
 // Stand-in for the text-database server (not the real product): SESSION_REQ (login, logout,
 // capabilities, tokens), SYSTEM_REQ LICENSES and NULL_REQ.
 using System;
+using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Xml;
 
@@ -16,11 +17,17 @@ namespace XpiServer
             Register("SESSION_REQ", Session);
             Register("SYSTEM_REQ", System);
             Register("NULL_REQ", (session, req, res) => { });
-            RegisterAreas();
+            RegisterControl();
+            RegisterDesign();
+            RegisterClusters();
+            RegisterRecords();
         }
 
-        // The later areas register their requests and features here.
-        partial void RegisterAreas();
+        // Each area registers its requests and the features it serves, in a file of its own.
+        partial void RegisterControl();
+        partial void RegisterDesign();
+        partial void RegisterClusters();
+        partial void RegisterRecords();
 
         private void Session(ServerSession session, XmlElement req, XmlElement res)
         {
@@ -86,10 +93,16 @@ namespace XpiServer
             }
         }
 
-        // Other SYSTEM_REQ operations, served by later areas.
+        // Other SYSTEM_REQ operations by OP, registered by the areas that serve them.
+        private readonly Dictionary<string, Action<ServerSession, XmlElement, XmlElement>> m_systemOps =
+            new Dictionary<string, Action<ServerSession, XmlElement, XmlElement>>();
+
         private void SystemOther(ServerSession session, XmlElement req, XmlElement res)
         {
-            throw new XpiError(ErrBadOperation, "Unsupported SYSTEM_REQ operation " + Op(req));
+            Action<ServerSession, XmlElement, XmlElement> handler;
+            if (!m_systemOps.TryGetValue(Op(req), out handler))
+                throw new XpiError(ErrBadOperation, "Unsupported SYSTEM_REQ operation " + Op(req));
+            handler(session, req, res);
         }
     }
 }
