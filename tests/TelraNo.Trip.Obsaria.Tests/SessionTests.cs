@@ -32,10 +32,12 @@ namespace TelraNo.Trip.Obsaria.Tests
         public void EncryptedTripNetLogin()
         {
             TdbSession session = new TdbTripNetSession(StandIn.Host, m_server.TcpPort, null, 5, true, 30, 5);
+            // A request of several AES chunks reaches the server whole.
+            TdbException ex = Assert.Throws<TdbException>(() => session.Login(StandIn.User, new string('x', 20000)));
+            Assert.Equal(XpiServer.Dispatcher.ErrBadLogin, ex.Code);
             session.Login(StandIn.User, StandIn.UserPassword);
             Assert.Equal(StandIn.User, session.Username);
             Assert.False(session.IsFileManager);
-            // A reply that spans several AES chunks still decrypts.
             Assert.True(session.SupportsFeature(TdbTripFeature.CapabilityProbe));
             session.Logout();
         }
