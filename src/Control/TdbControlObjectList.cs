@@ -62,8 +62,7 @@ namespace TelraNo.Trip.Obsaria.Control
 		{
 			m_last = req;
 			m_type = type;
-			// Refresh only appends through sinkNode and never clears, so calling it again without
-			// Clear duplicates the entries.
+			// Refresh clears the list and fills it again through sinkNode.
 			Refresh();
 		}
 
@@ -74,6 +73,7 @@ namespace TelraNo.Trip.Obsaria.Control
 				// constructor.
 				throw new TdbException(-6);
 			} else {
+				m_data.Clear();
 				xmlTransaction(m_last, m_type, this, this);
 			}
 		}
