@@ -362,6 +362,7 @@ namespace TelraNo.Trip.Obsaria.Database
             el.SetAttribute("NAME", m_name);
             el.SetAttribute("NEWNAME", newname);
             xmlTransaction(doc, "CLUSTER_RES", this, ControlObject);
+            m_name = newname;
         }
 
         /// <summary>Copies the cluster to a new name, storing the new object

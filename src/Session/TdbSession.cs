@@ -329,6 +329,7 @@ namespace TelraNo.Trip.Obsaria.Session
 
       XmlElement root = response.DocumentElement;
       if (root == null) throw new TdbException(TdbError.MALFORMED_RESPONSE);
+      deliverCompletions(root, msg);
       int rc = DOMUtils.getIntegerAttr(root, XpiNames.StatusCode, 0);
       string error = null;
       foreach (XmlNode node in root.ChildNodes)

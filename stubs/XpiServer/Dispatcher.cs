@@ -59,7 +59,11 @@ namespace XpiServer
                     throw new XpiError(ErrUnknownRequest, "Unknown request " + name);
                 if (session.User == null && !(name == "SESSION_REQ" && req.GetAttribute("OP") == "LOGIN"))
                     throw new XpiError(ErrNotLoggedIn, "Not logged in");
-                lock (Store) handler(session, req, res);
+                lock (Store)
+                {
+                    handler(session, req, res);
+                    ReportFinishedTasks(session, res);
+                }
             }
             catch (XpiError e)
             {
