@@ -62,7 +62,7 @@ namespace XpiServer
                 ob.SetAttribute("EXTYPE", db.ExtendedType);
                 if (!Flag(req, "NO_COUNTS")) ob.SetAttribute("COUNT", db.CountForList().ToString(CultureInfo.InvariantCulture));
             }
-            foreach (ClusterEntry c in ByName(Store.Clusters(), c => c.Name))
+            foreach (Cluster c in ByName(Store.Clusters.Values, c => c.Name))
                 if (listed(c.Name, c.Owner, c.ExtendedType))
                     AddObject(res, 'C', c.Name, c.Owner, c.Comment).SetAttribute("EXTYPE", c.ExtendedType);
         }
@@ -82,7 +82,7 @@ namespace XpiServer
             }
             else
             {
-                ClusterEntry cluster = Store.Cluster(name);
+                Cluster cluster = Store.FindCluster(name);
                 if (cluster == null) throw new XpiError(ErrNotFound, "No such database: " + name);
                 foreach (string member in cluster.Members.Take(Flag(req, "HEADONLY") ? 1 : int.MaxValue))
                     from.Add(Store.Database(member));
@@ -164,7 +164,7 @@ namespace XpiServer
         private void BaseAccessList(ServerSession session, XmlElement req, XmlElement res)
         {
             string name = req.GetAttribute("NAME");
-            if (!Store.Databases.ContainsKey(name) && Store.Cluster(name) == null)
+            if (!Store.Databases.ContainsKey(name) && Store.FindCluster(name) == null)
                 throw new XpiError(ErrNotFound, "No such database: " + name);
             foreach (AccessRight right in ByName(Store.Access, a => a.Holder))
                 if (right.Any && string.Equals(right.Database, name, StringComparison.OrdinalIgnoreCase))
@@ -190,7 +190,7 @@ namespace XpiServer
             });
             foreach (Database db in ByName(Store.Databases.Values, d => d.Name))
                 if (holds(db.Name)) AddObject(res, db.Kind, db.Name, db.Owner, db.Comment);
-            foreach (ClusterEntry c in ByName(Store.Clusters(), c => c.Name))
+            foreach (Cluster c in ByName(Store.Clusters.Values, c => c.Name))
                 if (holds(c.Name)) AddObject(res, 'C', c.Name, c.Owner, c.Comment);
         }
 

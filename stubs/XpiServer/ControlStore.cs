@@ -82,13 +82,6 @@ namespace XpiServer
         public string Name, Database = "", Owner, Comment = "";
     }
 
-    // A cluster as the control lists see it; the clusters area hands these in (ListClusters).
-    public class ClusterEntry
-    {
-        public string Name, Owner, Comment = "", ExtendedType = "USER";
-        public readonly List<string> Members = new List<string>();
-    }
-
     public partial class Store
     {
         public const string Public = "public";
@@ -98,19 +91,11 @@ namespace XpiServer
         public readonly List<AccessRight> Access = new List<AccessRight>();
         public readonly List<Form> Forms = new List<Form>();
 
-        // The clusters area adds every cluster it keeps; until it does, there are none.
-        partial void ListClusters(List<ClusterEntry> clusters);
-
-        public List<ClusterEntry> Clusters()
+        // A cluster by name, or null.
+        public Cluster FindCluster(string name)
         {
-            List<ClusterEntry> clusters = new List<ClusterEntry>();
-            ListClusters(clusters);
-            return clusters;
-        }
-
-        public ClusterEntry Cluster(string name)
-        {
-            return Clusters().Find(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase));
+            Cluster cluster;
+            return Clusters.TryGetValue(name, out cluster) ? cluster : null;
         }
 
         public bool IsGroup(string name)
