@@ -623,8 +623,8 @@ namespace TelraNo.Trip.Obsaria.Database {
         internal virtual string DesignType { get { return "BASE"; } }
 
         /// <summary>
-        /// Loads the design, including file names and status. Name is set only after the
-        /// transaction returns, so a failed load leaves the old name in place.
+        /// Loads the design, including file names and status, in place of what it held. Name is set
+        /// only after the transaction returns, so a failed load leaves the old name in place.
         /// </summary>
         public void Get(string name) {
             if (name == null || name.Length == 0) {
@@ -636,6 +636,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             root.SetAttribute("NAME", name);
             DOMUtils.setBooleanAttr(root, "FILES", true);
             DOMUtils.setBooleanAttr(root, "STATUS", true);
+            this.init();
             this.xmlTransaction(req, "BASE_RES", this, this);
             // Fields are appended in response order by sinkNode stage 2. Sorting keeps positional
             // access stable, and it requires TdbFieldDesign to be comparable.
@@ -657,6 +658,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             DOMUtils.setBooleanAttr(root, "FILES", true);
             DOMUtils.setBooleanAttr(root, "STATUS", true);
             DOMUtils.setBooleanAttr(root, "UPDATE", update);
+            this.init();
             this.xmlTransaction(req, "BASE_RES", this, this);
             this.m_fields.Sort();
             this.ControlObject.Name = name;
@@ -841,8 +843,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             if (this.m_ts.Dirty) this.m_ts.serialize(root);
             XmlElement irls = req.CreateElement("INTEGRITY_RULES");
             foreach (TdbIntegrityRule rule in this.m_rules) {
-                // Only outgoing rules are written. Rules read as incoming, and those added by
-                // AddForeignKey, are never sent from here.
+                // Only outgoing rules are written. Rules read as incoming are never sent from here.
                 if (rule.IsOutgoing) {
                     XmlElement re = req.CreateElement("RULE");
                     re.SetAttribute("KEY", rule.Key);
@@ -1164,7 +1165,7 @@ namespace TelraNo.Trip.Obsaria.Database {
                 DOMUtils.setBooleanAttr(root, "REINDEX", true);
             }
             JobRequestSink jrs = new JobRequestSink();
-            this.xmlTransaction(req, "TASK_RES", this, jrs, null, true);
+            this.xmlTransaction(req, "TASK_RES", this, jrs, null, false);
             return jrs.JobId;
         }
 
@@ -1254,9 +1255,8 @@ namespace TelraNo.Trip.Obsaria.Database {
         }
 
         /// <summary>
-        /// Both actions must be set, and NONE is rejected for either. The rule is added locally
-        /// only after the server accepts it. It is stored as not outgoing, so Put and PutProperties
-        /// never send it.
+        /// Both actions must be set, and Undefined is rejected for either. The rule is added locally
+        /// only after the server accepts it, as an outgoing rule like those Get reads.
         /// </summary>
         public void AddForeignKey(string key, string linkdb, string linkfld, TdbIntegrityType on_update, TdbIntegrityType on_delete) {
             if (this.ControlObject.Name.Length == 0 ||
@@ -1278,7 +1278,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             temp.Key = key;
             temp.LinkDatabase = linkdb;
             temp.LinkField = linkfld;
-            temp.IsOutgoing = false;
+            temp.IsOutgoing = true;
             temp.OnUpdate = on_update;
             temp.OnDelete = on_delete;
             this.m_rules.Add(temp);
@@ -1301,7 +1301,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             }
             TdbIntegrityRule temp = new TdbIntegrityRule();
             temp.Key = key;
-            temp.IsOutgoing = false;
+            temp.IsOutgoing = true;
             // List.Remove drops only the first match, hence the loop. Which entries match depends
             // on TdbIntegrityRule.Equals applied to a rule that carries only Key and IsOutgoing.
             while (this.m_rules.Contains(temp)) {
