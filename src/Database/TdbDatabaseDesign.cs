@@ -843,7 +843,8 @@ namespace TelraNo.Trip.Obsaria.Database {
             if (this.m_ts.Dirty) this.m_ts.serialize(root);
             XmlElement irls = req.CreateElement("INTEGRITY_RULES");
             foreach (TdbIntegrityRule rule in this.m_rules) {
-                // Only outgoing rules are written. Rules read as incoming are never sent from here.
+                // Only outgoing rules are written. Rules read as incoming, and those added by
+                // AddForeignKey, are never sent from here.
                 if (rule.IsOutgoing) {
                     XmlElement re = req.CreateElement("RULE");
                     re.SetAttribute("KEY", rule.Key);
@@ -1256,7 +1257,8 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         /// <summary>
         /// Both actions must be set, and Undefined is rejected for either. The rule is added locally
-        /// only after the server accepts it, as an outgoing rule like those Get reads.
+        /// only after the server accepts it. It is stored as not outgoing, so Put and PutProperties
+        /// never send it.
         /// </summary>
         public void AddForeignKey(string key, string linkdb, string linkfld, TdbIntegrityType on_update, TdbIntegrityType on_delete) {
             if (this.ControlObject.Name.Length == 0 ||
@@ -1278,7 +1280,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             temp.Key = key;
             temp.LinkDatabase = linkdb;
             temp.LinkField = linkfld;
-            temp.IsOutgoing = true;
+            temp.IsOutgoing = false;
             temp.OnUpdate = on_update;
             temp.OnDelete = on_delete;
             this.m_rules.Add(temp);
@@ -1301,9 +1303,14 @@ namespace TelraNo.Trip.Obsaria.Database {
             }
             TdbIntegrityRule temp = new TdbIntegrityRule();
             temp.Key = key;
+            temp.IsOutgoing = false;
+            // List.Remove drops only the first match, hence the loop. TdbIntegrityRule.Equals
+            // compares Key and IsOutgoing: the rules AddForeignKey added go first, then those Get
+            // read as outgoing.
+            while (this.m_rules.Contains(temp)) {
+                this.m_rules.Remove(temp);
+            }
             temp.IsOutgoing = true;
-            // List.Remove drops only the first match, hence the loop. Which entries match depends
-            // on TdbIntegrityRule.Equals applied to a rule that carries only Key and IsOutgoing.
             while (this.m_rules.Contains(temp)) {
                 this.m_rules.Remove(temp);
             }

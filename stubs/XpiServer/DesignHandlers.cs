@@ -248,8 +248,9 @@ namespace XpiServer
             return work;
         }
 
-        // The parts of a PUT, IMPORT or UPDFIELDGRP: GENERAL properties are merged, INDEXING and
-        // INTEGRITY_RULES (outgoing rules) replaced, fields and field groups added or replaced by NR.
+        // The parts of a PUT, IMPORT or UPDFIELDGRP: GENERAL properties are merged, INDEXING
+        // replaced, outgoing INTEGRITY_RULES added or replaced by KEY (DELFORKEY and CLRFORKEYS
+        // remove them), fields and field groups added or replaced by NR.
         private void Apply(Database work, XmlElement req)
         {
             foreach (XmlElement part in Elements(req))
@@ -271,14 +272,16 @@ namespace XpiServer
                         work.Indexing = (XmlElement)Store.Xml.ImportNode(part, true);
                         break;
                     case "INTEGRITY_RULES":
-                        work.ForeignKeys.Clear();
                         foreach (XmlElement rule in Elements(part))
                             if (rule.GetAttribute("TYPE") != "INCOMING")
+                            {
+                                work.ForeignKeys.RemoveAll(k => Same(k.Key, rule.GetAttribute("KEY")));
                                 work.ForeignKeys.Add(new ForeignKey
                                 {
                                     Key = rule.GetAttribute("KEY"), LinkDb = rule.GetAttribute("LINKDB"), LinkField = rule.GetAttribute("LINKFLD"),
                                     OnDelete = rule.GetAttribute("DELETE"), OnUpdate = rule.GetAttribute("UPDATE"),
                                 });
+                            }
                         break;
                     case "FIELDS":
                         foreach (XmlElement field in Elements(part))
@@ -622,9 +625,15 @@ namespace XpiServer
                 default:
                     throw new XpiError(ErrBadOperation, "Unsupported TASK_REQ operation " + Op(req));
             }
-            // The stand-in runs every job at once; a batch job only gets its number.
+            // The stand-in runs every job at once; a batch job gets its number and is reported
+            // finished to its user.
             if (Flag(req, "JOB_ID"))
-                Add(res, "JOB_ID").SetAttribute("VALUE", (++Store.LastJobId).ToString(CultureInfo.InvariantCulture));
+            {
+                int job = ++Store.LastJobId;
+                Add(res, "JOB_ID").SetAttribute("VALUE", job.ToString(CultureInfo.InvariantCulture));
+                FinishTask(session.User, job, Op(req) + " of " + db.Name + " done: " + db.Indexed + " of " +
+                    db.Loaded.Count + " records indexed", req.GetAttribute("TFORM"));
+            }
         }
 
         private static void Index(Database db, bool reindex)

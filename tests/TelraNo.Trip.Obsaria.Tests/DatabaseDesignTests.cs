@@ -248,8 +248,11 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.False(incoming.IsOutgoing);
             Assert.Equal("WORKS", incoming.LinkDatabase);
 
+            // A key read by Get goes from the design too, so a later Put does not bring it back.
             back.DeleteForeignKey("AUTHOR");
             Assert.Empty(back.IntegrityRules);
+            back.Description = "no key";
+            back.Put();
             Assert.Empty(Get(s, "WORKS").IntegrityRules);
             back.AddForeignKey("AUTHOR", "AUTHORS", "NAME", TdbIntegrityType.SetNull, TdbIntegrityType.NoAction);
             back.DeleteForeignKeys();
