@@ -39,10 +39,6 @@ namespace XpiServer
             };
         }
 
-        // Clusters change hands through BASE_REQ NEWMGR too: the area that keeps them implements
-        // this and counts the objects it changed.
-        partial void ChangeOtherManagers(ServerSession session, string name, string from, string to, ref int changed);
-
         private void Base(ServerSession session, XmlElement req, XmlElement res)
         {
             string name = req.GetAttribute("NAME");
@@ -321,11 +317,9 @@ namespace XpiServer
             if (!Store.Users.TryGetValue(to, out user)) throw new XpiError(ErrNotFound, "No such user: " + to);
             if (name == "*" && !session.User.SystemManager && !Same(from, session.User.Name))
                 throw new XpiError(ErrNoRights, "Only a system manager hands over the databases of others");
-            int changed = 0;
-            ChangeOtherManagers(session, name, from, user.Name, ref changed);
             List<Database> targets = new List<Database>();
             if (name == "*") targets.AddRange(Store.Databases.Values);
-            else if (Store.Databases.ContainsKey(name) || changed == 0) targets.Add(Store.Database(name));
+            else targets.Add(Store.Database(name));
             foreach (Database db in targets)
             {
                 if (from.Length > 0 && !Same(db.Owner, from))
