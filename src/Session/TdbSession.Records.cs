@@ -1,0 +1,49 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace TelraNo.Trip.Obsaria.Session
+{
+  public partial class TdbSession
+  {
+    private TdbUploadSink m_uploadSink;
+
+    /// <summary>
+    /// The streams that a commit uploads through server callbacks instead of inline.
+    /// </summary>
+    internal TdbUploadSink UploadSink
+    {
+      get
+      {
+        if (m_uploadSink == null) m_uploadSink = new TdbUploadSink();
+        return m_uploadSink;
+      }
+    }
+  }
+
+  /// <summary>
+  /// Keeps the data streams of a commit, each under its field name, part id and part name, for
+  /// the server to ask for while the INSERT or UPDATE runs (CALLBACK="T" on the FIELD).
+  /// </summary>
+  internal class TdbUploadSink
+  {
+    private Dictionary<string, Stream> m_streams = new Dictionary<string, Stream>();
+
+    internal void AddStream(string fieldName, int partId, string partName, Stream data)
+    {
+      string key = fieldName.ToUpperInvariant() + "/" + partId + "/" + partName;
+      Stream old;
+      if (m_streams.TryGetValue(key, out old)) old.Dispose();
+      m_streams[key] = data;
+    }
+
+    /// <summary>
+    /// Drops the streams once the commit that named them is over.
+    /// </summary>
+    internal void Clear()
+    {
+      foreach (Stream s in m_streams.Values) s.Dispose();
+      m_streams.Clear();
+    }
+  }
+}
