@@ -585,7 +585,12 @@ namespace TelraNo.Trip.Obsaria.Data {
             root.SetAttribute(XpiNames.Operation, "GET_FIELD_INPUT_STREAM");
             root.SetAttribute(XpiNames.Id, f.StreamId);
             DOMUtils.setIntegerAttr(root, XpiNames.StreamBlockSize, f.BlockSize);
-            xmlTransaction(req, XpiNames.StreamResponse, this, new StreamSink(f, Session));
+            StreamSink sink = new StreamSink(f, Session);
+            xmlTransaction(req, XpiNames.StreamResponse, this, sink);
+            // A reply without a block ends the stream.
+            if (!sink.m_block) {
+                f.AppendFromStream(null, true);
+            }
         }
 
         /// <summary>
@@ -819,6 +824,7 @@ namespace TelraNo.Trip.Obsaria.Data {
         class StreamSink : DOMSink {
             private TdbStringField m_field;
             private Base64 m_codec;
+            internal bool m_block;
 
             internal StreamSink(TdbStringField field, TdbSession session) {
                 m_field = field;
@@ -830,6 +836,7 @@ namespace TelraNo.Trip.Obsaria.Data {
                     m_field.StreamId = DOMUtils.getStringAttr(node, XpiNames.Id) ?? "";
                     m_field.StreamSize = DOMUtils.getIntegerAttr(node, XpiNames.StreamSize, -1);
                 } else if (node.Name.Equals(XpiNames.StreamBlock)) {
+                    m_block = true;
                     bool more = DOMUtils.getBooleanAttr(node, XpiNames.StreamMoreBlocks, false);
                     String text = DOMUtils.getField(node);
                     byte[] data = (text.Trim().Length > 0) ? m_codec.decode(text) : null;

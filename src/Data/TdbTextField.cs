@@ -491,6 +491,8 @@ namespace TelraNo.Trip.Obsaria.Data {
         
 
         internal void SetChanged(bool changed) {
+            // As for structured fields, a commit makes the current text the original.
+            if (m_changed && !changed) m_orig = new List<string>(Values);
             m_changed = changed;
         }
 

@@ -118,6 +118,9 @@ namespace TelraNo.Trip.Obsaria.Tests
             rec.Head["BODY"].InsertValue(0, "Zero.");
             rec.Head["BODY"].RemoveValue(2);
             rec.Commit();
+            // What was committed is the field's original value now.
+            Assert.Equal(new[] { "Zero.", "One." }, rec.Head["BODY"].OriginalValues);
+            Assert.Equal(new[] { "Final", "Subtitle" }, rec.Head["TITLE"].OriginalValues);
 
             TdbRecord back = Fetch(s, rec.RecordId);
             Assert.Equal(new[] { "Final", "Subtitle" }, back.Head["TITLE"].Values);
