@@ -178,7 +178,7 @@ namespace XpiServer
 
         private static void WriteStatus(Database db, XmlElement res)
         {
-            Add(res, "COUNT", db.Loaded.Count.ToString(CultureInfo.InvariantCulture));
+            Add(res, "COUNT", db.LiveRecords().Count.ToString(CultureInfo.InvariantCulture));
             Add(res, "LAST_UPDATE", db.LastUpdate);
             Add(res, "LAST_INDEX", db.LastIndex);
             XmlElement defrag = Add(res, "DEFRAG");
@@ -515,7 +515,7 @@ namespace XpiServer
             {
                 if (only != 0 && only != p) continue;
                 List<string> found = p == 1 ? DesignProblems(db) : p == 2 ? RecordProblems(db) : new List<string>();
-                if (p == 3 && db.Indexed < db.Loaded.Count) found.Add((db.Loaded.Count - db.Indexed) + " records are not indexed");
+                if (p == 3 && db.IndexedCount < db.LiveRecords().Count) found.Add((db.LiveRecords().Count - db.IndexedCount) + " records are not indexed");
                 XmlElement ph = Add(res, "PHASE");
                 ph.SetAttribute("ID", p.ToString(CultureInfo.InvariantCulture));
                 foreach (string error in found) Add(ph, "ERROR", error);
@@ -527,14 +527,15 @@ namespace XpiServer
         private static List<string> RecordProblems(Database db)
         {
             List<string> problems = new List<string>();
-            for (int i = 0; i < db.Loaded.Count; i++)
-                foreach (KeyValuePair<string, List<string>> values in db.Loaded[i])
-                {
-                    FieldDef f = db.Field(values.Key);
-                    if (f == null) problems.Add("Record " + (i + 1) + ": " + values.Key + " is no field of " + db.Name);
-                    else if (f.Type >= 9 && f.Type <= 12 && values.Value.Exists(v => Value(f.Type, v.Trim()) == null))
-                        problems.Add("Record " + (i + 1) + ": " + f.Name + " holds a value that is not of its type");
-                }
+            foreach (StoredRecord r in db.LiveRecords())
+                foreach (StoredPart part in r.Parts)
+                    foreach (StoredField values in part.Fields)
+                    {
+                        FieldDef f = db.Field(values.Name);
+                        if (f == null) problems.Add("Record " + r.Id + ": " + values.Name + " is no field of " + db.Name);
+                        else if (f.Type >= 9 && f.Type <= 12 && values.Values.Exists(v => Value(f.Type, v.Trim()) == null))
+                            problems.Add("Record " + r.Id + ": " + f.Name + " holds a value that is not of its type");
+                    }
             return problems;
         }
 
@@ -554,14 +555,14 @@ namespace XpiServer
                 c = new Compression
                 {
                     Handle = "C" + (++Store.LastCompression), Database = db.Name, NewName = target,
-                    Keep = Flag(req, "KEEP"), Max = db.Loaded.Count,
+                    Keep = Flag(req, "KEEP"), Max = db.LiveRecords().Count,
                 };
                 c.Done = type == "ALL" ? c.Max : Math.Min(c.Max, CompressStep);
                 XmlElement handle = Add(res, "HANDLE");
                 handle.SetAttribute("ID", c.Handle);
                 handle.SetAttribute("MAX", c.Max.ToString(CultureInfo.InvariantCulture));
                 // Renumbered records lose their index entries.
-                handle.SetAttribute("VALUE", TF(db.Indexed < db.Loaded.Count || (!c.Keep && db.Indexed > 0)));
+                handle.SetAttribute("VALUE", TF(db.IndexedCount < db.LiveRecords().Count || (!c.Keep && db.IndexedCount > 0)));
                 Store.Compressions[c.Handle] = c;
             }
             else
@@ -595,7 +596,7 @@ namespace XpiServer
                 Store.Databases[target.Name] = target;
             }
             target.BafFragmented = target.BifFragmented = target.VifFragmented = false;
-            if (!c.Keep) target.Indexed = 0;
+            if (!c.Keep) target.Records.ForEach(r => r.Indexed = false);
         }
 
         // ---- index and load ----
@@ -610,10 +611,10 @@ namespace XpiServer
                     Index(db, reindex);
                     break;
                 case "LOAD":
-                    Load(db, req.GetAttribute("TFORM"));
+                    Load(db, req.GetAttribute("TFORM"), Store);
                     break;
                 case "LOADIX":
-                    Load(db, req.GetAttribute("TFORM"));
+                    Load(db, req.GetAttribute("TFORM"), Store);
                     Index(db, reindex);
                     break;
                 default:
@@ -625,21 +626,21 @@ namespace XpiServer
             {
                 int job = ++Store.LastJobId;
                 Add(res, "JOB_ID").SetAttribute("VALUE", job.ToString(CultureInfo.InvariantCulture));
-                FinishTask(session.User, job, Op(req) + " of " + db.Name + " done: " + db.Indexed + " of " +
-                    db.Loaded.Count + " records indexed", req.GetAttribute("TFORM"));
+                FinishTask(session.User, job, Op(req) + " of " + db.Name + " done: " + db.IndexedCount + " of " +
+                    db.LiveRecords().Count + " records indexed", req.GetAttribute("TFORM"));
             }
         }
 
         private static void Index(Database db, bool reindex)
         {
             if (reindex) db.BifFragmented = db.VifFragmented = false;
-            else if (db.Indexed == db.Loaded.Count) return;
-            else if (db.Indexed > 0) db.BifFragmented = db.VifFragmented = true;
-            db.Indexed = db.Loaded.Count;
+            else if (db.IndexedCount == db.LiveRecords().Count) return;
+            else if (db.IndexedCount > 0) db.BifFragmented = db.VifFragmented = true;
+            db.Records.ForEach(r => r.Indexed = true);
             db.LastIndex = Now();
         }
 
-        private static void Load(Database db, string path)
+        private static void Load(Database db, string path, Store store)
         {
             string[] lines;
             try { lines = File.ReadAllLines(path); }
@@ -647,8 +648,8 @@ namespace XpiServer
             {
                 throw new XpiError(ErrNotFound, "Cannot read the load file '" + path + "'");
             }
-            List<Dictionary<string, List<string>>> records = new List<Dictionary<string, List<string>>>();
-            Dictionary<string, List<string>> record = null;
+            List<StoredRecord> records = new List<StoredRecord>();
+            StoredRecord record = null;
             for (int i = 0; i < lines.Length; i++)
             {
                 if (lines[i].Trim().Length == 0)
@@ -662,12 +663,12 @@ namespace XpiServer
                 string value = lines[i].Substring(eq + 1);
                 if (f.Type >= 9 && f.Type <= 12 && Value(f.Type, value.Trim()) == null)
                     throw new XpiError(ErrBadLoad, "Line " + (i + 1) + ": '" + value + "' is no value of " + f.Name);
-                if (record == null) records.Add(record = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase));
-                List<string> values;
-                if (!record.TryGetValue(f.Name, out values)) record[f.Name] = values = new List<string>();
-                values.Add(value);
+                if (record == null) records.Add(record = new StoredRecord { Indexed = false });
+                StoredField values = record.Head.Field(f.Name);
+                if (values == null) record.Head.Fields.Add(values = new StoredField { Name = f.Name, Type = f.Type });
+                values.Values.Add(value);
             }
-            db.Loaded.AddRange(records);
+            foreach (StoredRecord r in records) db.AddRecord(r, store);
             if (records.Count > 0) db.LastUpdate = Now();
         }
 

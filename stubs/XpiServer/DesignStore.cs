@@ -44,11 +44,11 @@ namespace XpiServer
         public readonly List<FieldGroupDef> FieldGroups = new List<FieldGroupDef>();
         public readonly List<ForeignKey> ForeignKeys = new List<ForeignKey>();
 
-        // Records loaded by TASK_REQ LOAD/LOADIX, in load order; each maps a field name to its
-        // values (one per paragraph or subfield). The first Indexed of them are indexed, so
-        // searchable; the rest wait for an INDEX.
-        public readonly List<Dictionary<string, List<string>>> Loaded = new List<Dictionary<string, List<string>>>();
-        public int Indexed;
+        // How many of the live records are indexed.
+        public int IndexedCount
+        {
+            get { return LiveRecords().FindAll(r => r.Indexed).Count; }
+        }
         public string LastUpdate = "", LastIndex = "";
         // Files that need compressing: the BAF once records were removed from it, BIF and VIF
         // once records were indexed onto an existing index (a reindex rebuilds them compact).
@@ -127,14 +127,25 @@ namespace XpiServer
         // Takes over the records of src with their index and fragmentation state.
         public void CopyRecordsFrom(Database src)
         {
-            Loaded.Clear();
-            foreach (Dictionary<string, List<string>> record in src.Loaded)
+            Records.Clear();
+            foreach (StoredRecord record in src.Records)
             {
-                Dictionary<string, List<string>> copy = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
-                foreach (KeyValuePair<string, List<string>> values in record) copy[values.Key] = new List<string>(values.Value);
-                Loaded.Add(copy);
+                StoredRecord copy = new StoredRecord { Id = record.Id, Stamp = record.Stamp, Deleted = record.Deleted, Indexed = record.Indexed };
+                copy.Parts.Clear();
+                foreach (StoredPart part in record.Parts)
+                {
+                    StoredPart p = new StoredPart { Number = part.Number };
+                    foreach (StoredField f in part.Fields)
+                    {
+                        StoredField field = new StoredField { Name = f.Name, Type = f.Type };
+                        field.Values.AddRange(f.Values);
+                        p.Fields.Add(field);
+                    }
+                    copy.Parts.Add(p);
+                }
+                Records.Add(copy);
             }
-            Indexed = src.Indexed;
+            LastRecordId = src.LastRecordId;
             LastUpdate = src.LastUpdate;
             LastIndex = src.LastIndex;
             BafFragmented = src.BafFragmented;

@@ -48,7 +48,7 @@ namespace TelraNo.Trip.Obsaria.Tests
         {
             TdbSession s = Login(StandIn.Manager, StandIn.ManagerPassword);
             TdbDatabaseList all = new TdbDatabaseList(s);
-            Assert.Equal("AUDIT,BOOKFORMS,BOOKS,SAMPLES,SUBJECTS,TOPICS", Names(all));
+            Assert.Equal("AUDIT,BOOKFORMS,BOOKS,JOURNAL,SAMPLES,SUBJECTS,TOPICS", Names(all));
             Assert.True(all.Contains("books"));
             TdbControlObject thes = all.Get("Subjects", TdbControlObjectType.Thesaurus);
             Assert.True(thes.IsThesaurus && !thes.IsDatabase);

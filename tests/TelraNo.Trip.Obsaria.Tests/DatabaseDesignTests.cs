@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 
+using TelraNo.Trip.Obsaria.Data;
 using TelraNo.Trip.Obsaria.Database;
 using TelraNo.Trip.Obsaria.Session;
 using Xunit;
@@ -270,7 +271,15 @@ namespace TelraNo.Trip.Obsaria.Tests
             d.Status();
             Assert.Equal(2, d.RecordCount);
             Assert.Equal("", d.LastIndex);
+            // Loaded records are searchable once indexed.
+            TdbRecordSet found = new TdbRecordSet(s);
+            found.Database = "LOADS";
+            found.Query = "b2";
+            found.Get();
+            Assert.Equal(0, found.QueryRecords);
             d.Index(false, false);
+            found.Get();
+            Assert.Equal(1, found.QueryRecords);
             d.LoadAndIndex(file);
             d.Status();
             Assert.Equal(4, d.RecordCount);
