@@ -158,14 +158,6 @@ namespace TelraNo.Trip.Obsaria.Data {
         }
 
         /// <summary>
-        /// The server's time stamp of the record as last read or committed; an update or delete
-        /// fails if the record has changed on the server since.
-        /// </summary>
-        public String TimeStamp {
-            get { return m_tstamp; }
-        }
-
-        /// <summary>
         /// The position of the record in the set it was fetched from, or 0.
         /// </summary>
         public int Ordinal {
