@@ -19,16 +19,9 @@ namespace TelraNo.Trip.Obsaria.Tests
             m_server = server;
         }
 
-        private TdbSession Login(string user, string password)
-        {
-            TdbSession session = new TdbTripNetSession(StandIn.Host, m_server.TcpPort);
-            session.Login(user, password);
-            return session;
-        }
-
         private TdbSession Manager()
         {
-            return Login(StandIn.Manager, StandIn.ManagerPassword);
+            return m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
         }
 
         // Puts a new cluster of the given databases and fetches it back.
@@ -40,11 +33,6 @@ namespace TelraNo.Trip.Obsaria.Tests
             cluster.Put(name);
             cluster.Get(name);
             return cluster;
-        }
-
-        private static int Code(Action action)
-        {
-            return Assert.Throws<TdbException>(action).Code;
         }
 
         [Fact]
@@ -83,7 +71,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             cluster.Delete();
             cluster.Delete("SHELF_COPY");
             cluster.Delete("SHELF_CLONE");
-            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, Code(() => cluster.Get("SHELF")));
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => cluster.Get("SHELF")));
             session.Logout();
         }
 
@@ -100,7 +88,7 @@ namespace TelraNo.Trip.Obsaria.Tests
                 imported.Import(file, "IMPORTED");
                 Assert.Equal("IMPORTED", imported.ControlObject.Name);
                 // A plain import does not overwrite, an update does.
-                Assert.Equal(XpiServer.Dispatcher.ErrExists, Code(() => imported.Import(file, "IMPORTED")));
+                Assert.Equal(XpiServer.Dispatcher.ErrExists, StandIn.Code(() => imported.Import(file, "IMPORTED")));
                 cluster.Add("SUBJECTS");
                 cluster.Put();
                 cluster.Export(file, Encoding.UTF8);
@@ -162,7 +150,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             group.Put();
 
             // The user reads her own rights.
-            TdbSession user = Login(StandIn.User, StandIn.UserPassword);
+            TdbSession user = m_server.Login(StandIn.User, StandIn.UserPassword);
             TdbDatabaseAccess own = new TdbDatabaseAccess(user);
             own.Get("BOOKS", StandIn.User);
             Assert.Equal(TdbAccessRights.Selected, own.ReadAccess);
@@ -184,12 +172,12 @@ namespace TelraNo.Trip.Obsaria.Tests
         [Fact]
         public void OnlyManagersSetRightsAndOnlyOnExistingFields()
         {
-            TdbSession user = Login(StandIn.User, StandIn.UserPassword);
+            TdbSession user = m_server.Login(StandIn.User, StandIn.UserPassword);
             TdbDatabaseAccess access = new TdbDatabaseAccess(user);
             access.Get("BOOKS", StandIn.User);
             access.WriteAccess = TdbAccessRights.All;
-            Assert.Equal(XpiServer.Dispatcher.ErrNoRights, Code(() => access.Put()));
-            Assert.Equal(XpiServer.Dispatcher.ErrNoRights, Code(() => access.Get("BOOKS", StandIn.Manager)));
+            Assert.Equal(XpiServer.Dispatcher.ErrNoRights, StandIn.Code(() => access.Put()));
+            Assert.Equal(XpiServer.Dispatcher.ErrNoRights, StandIn.Code(() => access.Get("BOOKS", StandIn.Manager)));
             user.Logout();
 
             TdbSession session = Manager();
@@ -197,7 +185,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             bob.Get("BOOKS", "BOB");
             bob.WriteAccess = TdbAccessRights.Selected;
             bob.WriteFields = new[] { 99 };
-            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, Code(() => bob.Put()));
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => bob.Put()));
             bob.Get("BOOKS", "BOB");
             Assert.Equal(TdbAccessRights.None, bob.WriteAccess);
             session.Logout();
@@ -206,14 +194,14 @@ namespace TelraNo.Trip.Obsaria.Tests
         [Fact]
         public void LocationsForFileManagersOnly()
         {
-            TdbSession bob = Login("BOB", "builder");
+            TdbSession bob = m_server.Login("BOB", "builder");
             TdbLocations locations = new TdbLocations(bob);
             Assert.Equal(new[] { "SYSDATA", "TEAMDATA", "USERDATA" }, locations.LocationNames);
             Assert.Equal("/srv/tdb/team", locations.GetLocationPath("TEAMDATA"));
             bob.Logout();
 
-            TdbSession user = Login(StandIn.User, StandIn.UserPassword);
-            Assert.Equal(-999, Code(() => new TdbLocations(user)));
+            TdbSession user = m_server.Login(StandIn.User, StandIn.UserPassword);
+            Assert.Equal(-999, StandIn.Code(() => new TdbLocations(user)));
             user.Logout();
         }
 
@@ -320,7 +308,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbDatabaseClusterDesign cluster = NewCluster(session, "RESOLVED", "", "BOOKS");
             cluster.Get(true);
             cluster.Add("SUBJECTS");
-            Assert.Equal(-8, Code(() => cluster.Put()));
+            Assert.Equal(-8, StandIn.Code(() => cluster.Put()));
             cluster.Delete();
             session.Logout();
         }
@@ -332,16 +320,16 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbDatabaseClusterDesign cluster = new TdbDatabaseClusterDesign(session);
             cluster.Add("BOOKS");
             cluster.Description = "";
-            Assert.Equal(XpiServer.Dispatcher.ErrExists, Code(() => cluster.Put("SUBJECTS")));
+            Assert.Equal(XpiServer.Dispatcher.ErrExists, StandIn.Code(() => cluster.Put("SUBJECTS")));
             cluster.Add("NOSUCHBASE");
-            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, Code(() => cluster.Put("CHECKED")));
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => cluster.Put("CHECKED")));
             cluster = NewCluster(session, "CHECKED", "", "BOOKS");
 
-            TdbSession user = Login(StandIn.User, StandIn.UserPassword);
+            TdbSession user = m_server.Login(StandIn.User, StandIn.UserPassword);
             TdbDatabaseClusterDesign theirs = new TdbDatabaseClusterDesign(user);
             theirs.Get("CHECKED");
             Assert.False(theirs.IsOwner);
-            Assert.Equal(XpiServer.Dispatcher.ErrNoRights, Code(() => theirs.Delete()));
+            Assert.Equal(XpiServer.Dispatcher.ErrNoRights, StandIn.Code(() => theirs.Delete()));
             user.Logout();
             cluster.Delete();
             session.Logout();

@@ -17,21 +17,9 @@ namespace TelraNo.Trip.Obsaria.Tests
             m_server = server;
         }
 
-        private TdbSession Login(string user, string password)
-        {
-            TdbSession session = new TdbTripNetSession(StandIn.Host, m_server.TcpPort);
-            session.Login(user, password);
-            return session;
-        }
-
         private static string Names(IEnumerable<TdbControlObject> list)
         {
             return string.Join(",", list.Select(ob => ob.Name));
-        }
-
-        private static int Code(Action action)
-        {
-            return Assert.Throws<TdbException>(action).Code;
         }
 
         private class NameAndType : TdbTransformer
@@ -46,7 +34,7 @@ namespace TelraNo.Trip.Obsaria.Tests
         [Fact]
         public void DatabaseListFiltersAndFindsByName()
         {
-            TdbSession s = Login(StandIn.Manager, StandIn.ManagerPassword);
+            TdbSession s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
             TdbDatabaseList all = new TdbDatabaseList(s);
             Assert.Equal("AUDIT,BOOKFORMS,BOOKS,JOURNAL,SAMPLES,SUBJECTS,TOPICS", Names(all));
             Assert.True(all.Contains("books"));
@@ -67,11 +55,11 @@ namespace TelraNo.Trip.Obsaria.Tests
         public void DatabaseListShowsOnlyWhatTheUserMayAccess()
         {
             // ALICE holds rights only through her group and public; CAROL's rights on AUDIT are NONE.
-            TdbSession s = Login(StandIn.User, StandIn.UserPassword);
+            TdbSession s = m_server.Login(StandIn.User, StandIn.UserPassword);
             Assert.Equal("BOOKS,SUBJECTS,TOPICS", Names(new TdbDatabaseList(s)));
-            Assert.Equal(XpiServer.Dispatcher.ErrNoRights, Code(() => new TdbDatabaseFieldList(s, "SAMPLES")));
+            Assert.Equal(XpiServer.Dispatcher.ErrNoRights, StandIn.Code(() => new TdbDatabaseFieldList(s, "SAMPLES")));
             s.Logout();
-            s = Login("CAROL", "keeper");
+            s = m_server.Login("CAROL", "keeper");
             Assert.Equal(0, new TdbDatabaseList(s, "AUDIT").Count);
             s.Logout();
         }
@@ -79,7 +67,7 @@ namespace TelraNo.Trip.Obsaria.Tests
         [Fact]
         public void FieldListByType()
         {
-            TdbSession s = Login(StandIn.Manager, StandIn.ManagerPassword);
+            TdbSession s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
             TdbDatabaseFieldList fields = new TdbDatabaseFieldList(s, "BOOKS");
             Assert.Equal("ID,TITLE,AUTHOR,ABSTRACT,PAGES,PRICE,PUBLISHED", Names(fields));
             Assert.Equal(TdbControlObjectType.Field, fields[0].ObjectType);
@@ -87,21 +75,21 @@ namespace TelraNo.Trip.Obsaria.Tests
             List<int> types = new List<int> { (int)TdbFieldType.TextField, 0, (int)TdbFieldType.DateField };
             Assert.Equal("ABSTRACT,PUBLISHED", Names(new TdbDatabaseFieldList(s, "BOOKS", types, true)));
             Assert.Equal("PAGES", Names(new TdbDatabaseFieldList(s, "BOOKS", (int)TdbFieldType.IntegerField, false)));
-            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, Code(() => new TdbDatabaseFieldList(s, "NOSUCH")));
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => new TdbDatabaseFieldList(s, "NOSUCH")));
             s.Logout();
         }
 
         [Fact]
         public void UserListsManagedUsersAndManagers()
         {
-            TdbSession s = Login(StandIn.Manager, StandIn.ManagerPassword);
+            TdbSession s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
             Assert.Equal("ALICE,BOB,DAVE", Names(new TdbUserList(s)));
             Assert.Equal("CAROL,SYSTEM", Names(new TdbUserList(s, 1, false, true)));
             Assert.Equal("BOB,SYSTEM", Names(new TdbUserList(s, 2, false, true)));
-            Assert.Equal(-6, Code(() => new TdbUserList(s, 4, false, false)));
+            Assert.Equal(-6, StandIn.Code(() => new TdbUserList(s, 4, false, false)));
             s.Logout();
             // A user without rights manages nobody; SELF adds the caller.
-            s = Login(StandIn.User, StandIn.UserPassword);
+            s = m_server.Login(StandIn.User, StandIn.UserPassword);
             Assert.Equal(0, new TdbUserList(s).Count);
             Assert.Equal("ALICE", Names(new TdbUserList(s, true, false)));
             s.Logout();
@@ -110,7 +98,7 @@ namespace TelraNo.Trip.Obsaria.Tests
         [Fact]
         public void GroupsAndTheirMembers()
         {
-            TdbSession s = Login(StandIn.User, StandIn.UserPassword);
+            TdbSession s = m_server.Login(StandIn.User, StandIn.UserPassword);
             TdbControlObjectList mine = new TdbGroupList(s);
             Assert.Equal("READERS,public", Names(mine));
             Assert.Equal(TdbControlObjectType.Group, mine[0].ObjectType);
@@ -118,27 +106,27 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal("READERS,STAFF", Names(new TdbGroupList(s, "BOB", false, true)));
             Assert.Equal("BOB,CAROL", Names(new TdbGroupMemberList(s, "staff")));
             Assert.Equal("ALICE,BOB,CAROL,DAVE,SYSTEM", Names(new TdbPublicMemberList(s)));
-            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, Code(() => new TdbGroupMemberList(s, "NOSUCH")));
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => new TdbGroupMemberList(s, "NOSUCH")));
             s.Logout();
         }
 
         [Fact]
         public void ProceduresOfAUserOrGroup()
         {
-            TdbSession s = Login(StandIn.User, StandIn.UserPassword);
+            TdbSession s = m_server.Login(StandIn.User, StandIn.UserPassword);
             TdbProcedureList procs = new TdbProcedureList(s, StandIn.User);
             Assert.Equal("DAILY", Names(procs));
             Assert.Equal(TdbControlObjectType.Procedure, procs[0].ObjectType);
             Assert.Equal("Daily search", procs[0].Comment);
             Assert.Equal("NEWTITLES", Names(new TdbProcedureList(s, new TdbControlObject("READERS", TdbControlObjectType.Group))));
-            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, Code(() => new TdbProcedureList(s, "NOSUCH")));
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => new TdbProcedureList(s, "NOSUCH")));
             s.Logout();
         }
 
         [Fact]
         public void WhoMayAccessAndWhatTheyMayAccess()
         {
-            TdbSession s = Login(StandIn.Manager, StandIn.ManagerPassword);
+            TdbSession s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
             TdbDatabaseAccessList holders = new TdbDatabaseAccessList(s, "BOOKS");
             Assert.Equal("DAVE:U,READERS:G,STAFF:G", string.Join(",", holders.Transform(new NameAndType()).Cast<string>()));
             Assert.Equal(0, new TdbDatabaseAccessList(s, "AUDIT").Count);
@@ -149,14 +137,14 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal("BOOKS", Names(new TdbUserAccessList(s, "DAVE", false)));
             Assert.Equal("BOOKS", Names(new TdbGroupAccessList(s, "STAFF")));
             Assert.Equal("SUBJECTS,TOPICS", Names(new TdbPublicAccessList(s)));
-            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, Code(() => new TdbGroupAccessList(s, "NOSUCH")));
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => new TdbGroupAccessList(s, "NOSUCH")));
             s.Logout();
         }
 
         [Fact]
         public void ClassificationSchemes()
         {
-            TdbSession s = Login(StandIn.User, StandIn.UserPassword);
+            TdbSession s = m_server.Login(StandIn.User, StandIn.UserPassword);
             TdbClassificationSchemesList schemes = new TdbClassificationSchemesList(s);
             Assert.Equal("TOPICS", Names(schemes));
             Assert.Equal("Topic classification scheme", schemes[0].Comment);
@@ -166,7 +154,7 @@ namespace TelraNo.Trip.Obsaria.Tests
         [Fact]
         public void RefreshRereadsAndTransformMapsEachObject()
         {
-            TdbSession s = Login(StandIn.Manager, StandIn.ManagerPassword);
+            TdbSession s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
             TdbGroupMemberList members = new TdbGroupMemberList(s, "READERS");
             members.Refresh();
             Assert.Equal("ALICE,DAVE", Names(members));
@@ -174,14 +162,14 @@ namespace TelraNo.Trip.Obsaria.Tests
             // A copy has no request to resend.
             TdbControlObjectList copy = new TdbControlObjectList(members);
             Assert.Equal(2, copy.Count);
-            Assert.Equal(-6, Code(() => copy.Refresh()));
+            Assert.Equal(-6, StandIn.Code(() => copy.Refresh()));
             s.Logout();
         }
 
         [Fact]
         public void FormListsPerDatabaseAndSearchForms()
         {
-            TdbSession s = Login(StandIn.Manager, StandIn.ManagerPassword);
+            TdbSession s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
             TdbOutputFormatList formats = new TdbOutputFormatList(s, "BOOKS");
             Assert.Equal("FULL,SHORT", Names(formats));
             Assert.Equal("BOOKS", formats[1].Database);

@@ -22,9 +22,7 @@ namespace TelraNo.Trip.Obsaria.Tests
         // BOB is a file manager: he may create databases.
         private TdbSession Login(string user = "BOB", string password = "builder")
         {
-            TdbSession session = new TdbTripNetSession(StandIn.Host, m_server.TcpPort);
-            session.Login(user, password);
-            return session;
+            return m_server.Login(user, password);
         }
 
         private static TdbFieldDesign Field(string name, string type)
@@ -58,11 +56,6 @@ namespace TelraNo.Trip.Obsaria.Tests
             string path = Path.GetTempFileName();
             File.WriteAllText(path, string.Join("\n\n", records));
             return path;
-        }
-
-        private static int Code(Action action)
-        {
-            return Assert.Throws<TdbException>(action).Code;
         }
 
         [Fact]
@@ -126,7 +119,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             g.Fields = new[] { "TITLE", "YEAR" };
             d.PutFieldGroup(g);
             // A field in a group stays.
-            Assert.Equal(Dispatcher.ErrBadDesign, Code(() => d.RemoveField(d["TITLE"])));
+            Assert.Equal(Dispatcher.ErrBadDesign, StandIn.Code(() => d.RemoveField(d["TITLE"])));
 
             TdbDatabaseDesign check = Get(s, "CHANGES");
             Assert.Equal("changed", check.Description);
@@ -137,8 +130,8 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal(0, Get(s, "CHANGES").FieldGroupCount);
 
             d.ValidateField(Field("SUMMARY", "TEXT"));
-            Assert.Equal(Dispatcher.ErrExists, Code(() => d.ValidateField(Field("TITLE", "TEXT"))));
-            Assert.Equal(Dispatcher.ErrBadDesign, Code(() => d.ValidateField(Field("BAD NAME", "TEXT"))));
+            Assert.Equal(Dispatcher.ErrExists, StandIn.Code(() => d.ValidateField(Field("TITLE", "TEXT"))));
+            Assert.Equal(Dispatcher.ErrBadDesign, StandIn.Code(() => d.ValidateField(Field("BAD NAME", "TEXT"))));
             d.ValidateRestriction((int)TdbFieldType.IntegerField, "1..10,20", false, false);
             d.ValidateRestriction((int)TdbFieldType.PhraseField, "pdf,txt", false, true);
             Assert.Null(Get(s, "CHANGES")["SUMMARY"]);
@@ -153,7 +146,7 @@ namespace TelraNo.Trip.Obsaria.Tests
         public void BadRestrictionsAreRefused(TdbFieldType type, string restriction, bool pattern, bool fileref)
         {
             TdbDatabaseDesign d = new TdbDatabaseDesign(Login());
-            Assert.Equal(Dispatcher.ErrBadDesign, Code(() => d.ValidateRestriction((int)type, restriction, pattern, fileref)));
+            Assert.Equal(Dispatcher.ErrBadDesign, StandIn.Code(() => d.ValidateRestriction((int)type, restriction, pattern, fileref)));
         }
 
         [Fact]
@@ -192,18 +185,18 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal(1, c.FieldCount);
             Assert.Equal(0, c.RecordCount);
             Assert.Equal(1, Get(s, "ORIGCLONE").RecordCount);
-            Assert.Equal(Dispatcher.ErrExists, Code(() => d.Copy("ORIGCLONE", copy)));
+            Assert.Equal(Dispatcher.ErrExists, StandIn.Code(() => d.Copy("ORIGCLONE", copy)));
 
             d.Rename("RENAMED");
             Assert.Equal("RENAMED", d.Name);
-            Assert.Equal(Dispatcher.ErrNotFound, Code(() => Get(s, "ORIG")));
+            Assert.Equal(Dispatcher.ErrNotFound, StandIn.Code(() => Get(s, "ORIG")));
             d.ChangeMgr(StandIn.Manager);
             TdbDatabaseDesign view = Get(s, "RENAMED");
             Assert.False(view.IsOwner);
             Assert.Equal(StandIn.Manager, view.OwnerName);
-            Assert.Equal(Dispatcher.ErrNoRights, Code(() => d.Delete()));
+            Assert.Equal(Dispatcher.ErrNoRights, StandIn.Code(() => d.Delete()));
             new TdbDatabaseDesign(Login(StandIn.Manager, StandIn.ManagerPassword)).Delete("RENAMED");
-            Assert.Equal(Dispatcher.ErrNotFound, Code(() => Get(s, "RENAMED")));
+            Assert.Equal(Dispatcher.ErrNotFound, StandIn.Code(() => Get(s, "RENAMED")));
         }
 
         [Fact]
@@ -217,7 +210,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             imp.Import(file, "IMPO");
             Assert.Equal("IMPO", imp.ControlObject.Name);
             Assert.Equal(new[] { "TITLE", "YEAR" }, Get(s, "IMPO").Fields.Select(f => f.Name));
-            Assert.Equal(Dispatcher.ErrExists, Code(() => imp.Import(file, "IMPO")));
+            Assert.Equal(Dispatcher.ErrExists, StandIn.Code(() => imp.Import(file, "IMPO")));
 
             d.AddField(Field("NOTE", "TEXT"));
             d.Put();
@@ -234,7 +227,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbDatabaseDesign works = Create(s, "WORKS", "TITLE:PHRASE", "AUTHOR:PHRASE", "YEAR:INTEGER");
             works.AddForeignKey("AUTHOR", "AUTHORS", "NAME", TdbIntegrityType.Cascade, TdbIntegrityType.Restrict);
             Assert.Equal(Dispatcher.ErrBadDesign,
-                Code(() => works.AddForeignKey("YEAR", "AUTHORS", "NAME", TdbIntegrityType.Cascade, TdbIntegrityType.Restrict)));
+                StandIn.Code(() => works.AddForeignKey("YEAR", "AUTHORS", "NAME", TdbIntegrityType.Cascade, TdbIntegrityType.Restrict)));
             Assert.Single(works.IntegrityRules);
             // A later Put of the design keeps the key.
             works.Description = "with a key";
@@ -305,7 +298,7 @@ namespace TelraNo.Trip.Obsaria.Tests
         {
             TdbSession s = Login();
             TdbDatabaseDesign d = Create(s, name, "TITLE:PHRASE", "YEAR:INTEGER");
-            Assert.Equal(Dispatcher.ErrBadLoad, Code(() => d.LoadAndIndex(Records(content))));
+            Assert.Equal(Dispatcher.ErrBadLoad, StandIn.Code(() => d.LoadAndIndex(Records(content))));
             d.Status();
             Assert.Equal(0, d.RecordCount);
         }
@@ -363,7 +356,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             d.Compress(all, true);
             Assert.True(all.IsComplete && all.HasUnindexedRecords);
             Assert.Equal(5, Get(s, "PACKED2").RecordCount);
-            Assert.Equal(Dispatcher.ErrExists, Code(() => d.Compress(new TdbCompressionContext { NewName = "PACKED2" }, true)));
+            Assert.Equal(Dispatcher.ErrExists, StandIn.Code(() => d.Compress(new TdbCompressionContext { NewName = "PACKED2" }, true)));
         }
 
         [Fact]
@@ -395,11 +388,11 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbDatabaseDesign theirs = Get(alice, "BOBS");
             Assert.False(theirs.IsOwner);
             theirs.Description = "mine now";
-            Assert.Equal(Dispatcher.ErrNoRights, Code(() => theirs.PutProperties()));
+            Assert.Equal(Dispatcher.ErrNoRights, StandIn.Code(() => theirs.PutProperties()));
             TdbDatabaseDesign mine = new TdbDatabaseDesign(alice);
             mine.Name = "ALICES";
             mine.AddField(Field("TITLE", "PHRASE"));
-            Assert.Equal(Dispatcher.ErrNoRights, Code(() => mine.Put()));
+            Assert.Equal(Dispatcher.ErrNoRights, StandIn.Code(() => mine.Put()));
         }
 
         [Fact]
@@ -412,10 +405,10 @@ namespace TelraNo.Trip.Obsaria.Tests
             group.GroupName = "G";
             group.Fields = new[] { "MISSING" };
             d.FieldGroups = new[] { group };
-            Assert.Equal(Dispatcher.ErrBadDesign, Code(() => d.Put()));
+            Assert.Equal(Dispatcher.ErrBadDesign, StandIn.Code(() => d.Put()));
             d.RecordNumberField = "TITLE";
             d.FieldGroups = new TdbFieldGroupDesign[0];
-            Assert.Equal(Dispatcher.ErrBadDesign, Code(() => d.Put()));
+            Assert.Equal(Dispatcher.ErrBadDesign, StandIn.Code(() => d.Put()));
             TdbDatabaseDesign back = Get(s, "WHOLE");
             Assert.Equal(1, back.FieldCount);
             Assert.Equal(0, back.FieldGroupCount);

@@ -24,12 +24,10 @@ namespace TelraNo.Trip.Obsaria.Tests
 
         private TdbSession Login()
         {
-            TdbSession s = new TdbTripNetSession(StandIn.Host, m_server.TcpPort);
-            s.Login(StandIn.Manager, StandIn.ManagerPassword);
-            return s;
+            return m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
         }
 
-        // The seeded JOURNAL design, built here: ID names a record, SECTION names a part.
+        // The seeded JOURNAL design: ID names a record, SECTION names a part.
         private static TdbDatabaseDesign Journal(TdbSession s)
         {
             TdbDatabaseDesign db = new TdbDatabaseDesign(s);
@@ -62,11 +60,6 @@ namespace TelraNo.Trip.Obsaria.Tests
             rec.Head.CreateField("AUTHOR", TdbFieldType.PhraseField).AppendValue(author);
             rec.Head.CreateField("ABSTRACT", TdbFieldType.TextField).AppendValue(summary);
             return rec;
-        }
-
-        private static int Code(Action action)
-        {
-            return Assert.Throws<TdbException>(action).Code;
         }
 
         [Fact]
@@ -327,8 +320,8 @@ namespace TelraNo.Trip.Obsaria.Tests
             rec.Head["TITLE"].SetValue(0, "Mine again");
             rec.Commit();
             other.Head["TITLE"].SetValue(0, "Theirs");
-            Assert.Equal(XpiServer.Dispatcher.ErrStaleRecord, Code(() => other.Commit()));
-            Assert.Equal(XpiServer.Dispatcher.ErrStaleRecord, Code(() => other.Delete()));
+            Assert.Equal(XpiServer.Dispatcher.ErrStaleRecord, StandIn.Code(() => other.Commit()));
+            Assert.Equal(XpiServer.Dispatcher.ErrStaleRecord, StandIn.Code(() => other.Delete()));
             Assert.Equal("Mine again", Fetch(s, rec.RecordId).Head["TITLE"][0]);
             s.Logout();
         }
@@ -339,13 +332,13 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbSession s = Login();
             TdbRecord rec = new TdbRecord(s, Journal(s), true);
             rec.CreatePart("Intro");
-            Assert.Equal(TdbError.INVALID_ARGUMENT, Code(() => rec.CreatePart("intro")));
+            Assert.Equal(TdbError.INVALID_ARGUMENT, StandIn.Code(() => rec.CreatePart("intro")));
             // Without a design there is no part name field, and no database to commit to.
-            Assert.Equal(TdbError.INVALID_ARGUMENT, Code(() => new TdbRecord(s).CreatePart("Intro")));
-            Assert.Equal(TdbError.INVALID_ARGUMENT, Code(() => new TdbRecord(s).Commit()));
+            Assert.Equal(TdbError.INVALID_ARGUMENT, StandIn.Code(() => new TdbRecord(s).CreatePart("Intro")));
+            Assert.Equal(TdbError.INVALID_ARGUMENT, StandIn.Code(() => new TdbRecord(s).Commit()));
             TdbRecord missing = new TdbRecord(s, Journal(s), false);
             missing.RecordId = 999999;
-            Assert.Equal(TdbError.INVALID_ARGUMENT, Code(() => missing.Get()));
+            Assert.Equal(TdbError.INVALID_ARGUMENT, StandIn.Code(() => missing.Get()));
             s.Logout();
         }
     }

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 
+using TelraNo.Trip.Obsaria.Session;
+using Xunit;
 using XpiServer;
 
 namespace TelraNo.Trip.Obsaria.Tests
@@ -24,6 +26,19 @@ namespace TelraNo.Trip.Obsaria.Tests
 
         public int TcpPort { get { return Server.TcpPort; } }
         public int HttpPort { get { return Server.HttpPort; } }
+
+        public TdbSession Login(string user, string password)
+        {
+            TdbSession session = new TdbTripNetSession(Host, TcpPort);
+            session.Login(user, password);
+            return session;
+        }
+
+        // The code of the TdbException the action throws.
+        public static int Code(Action action)
+        {
+            return Assert.Throws<TdbException>(action).Code;
+        }
 
         public void Dispose()
         {
