@@ -12,7 +12,7 @@ namespace TelraNo.Trip.Obsaria.Session
   // Session with a TRIP server through a host interface
   //--------------------------------------------------------------------
   [CLSCompliant(true)]
-  public partial class TdbSession : TdbMessageProvider
+  public class TdbSession : TdbMessageProvider
   {
     private TdbHostInterface m_host;
     private readonly object m_hostLock = new object();
@@ -21,6 +21,9 @@ namespace TelraNo.Trip.Obsaria.Session
     private TdbSessionObjectNotificationSink m_sessionObjectNotificationSink;
     private TdbNotificationSink m_notificationSink;
     private DateTime m_lastUsed;
+    private TdbControlCacheManager m_controlCache;
+    private TdbJobResultSink m_jobResultSink;
+    private TdbUploadSink m_uploadSink;
 
     // Filled by the login reply
     private bool m_loggedIn;
@@ -244,6 +247,28 @@ namespace TelraNo.Trip.Obsaria.Session
       get { return m_lastUsed; }
     }
 
+    /// <summary>
+    /// The session's cache of control objects, created empty the first time it is asked for.
+    /// </summary>
+    public TdbControlCacheManager ControlCacheManager
+    {
+      get
+      {
+        if (m_controlCache == null) m_controlCache = new TdbControlCacheManager(this);
+        return m_controlCache;
+      }
+    }
+
+    /// <summary>
+    /// Receives the result of every background task the server reports as finished, whatever
+    /// transaction the report came with. Null for none.
+    /// </summary>
+    public TdbJobResultSink JobResultSink
+    {
+      get { return m_jobResultSink; }
+      set { m_jobResultSink = value; }
+    }
+
     #endregion
 
     #region Internal interface
@@ -283,6 +308,62 @@ namespace TelraNo.Trip.Obsaria.Session
     internal StringCodec SessionCodec
     {
       get { return new StringCodec(textEncoding(m_charset)); }
+    }
+
+    /// <summary>
+    /// The streams that a commit uploads through server callbacks instead of inline.
+    /// </summary>
+    internal TdbUploadSink UploadSink
+    {
+      get
+      {
+        if (m_uploadSink == null) m_uploadSink = new TdbUploadSink();
+        return m_uploadSink;
+      }
+    }
+
+    //--------------------------------------------------------------------
+    // Hands the background-task completions of a reply on and takes them out of it
+    //--------------------------------------------------------------------
+    //
+    //	PARAMS:		root -
+    //						Reply root
+    //						msg -
+    //						Message provider of the transaction; a background task sink
+    //						gets the completions
+    //
+    //--------------------------------------------------------------------
+    internal void deliverCompletions(XmlElement root, TdbMessageProvider msg)
+    {
+      List<XmlElement> completions = new List<XmlElement>();
+      foreach (XmlNode node in root.ChildNodes)
+        if (node.NodeType == XmlNodeType.Element && node.Name == XpiNames.QueuedMessage)
+          completions.Add((XmlElement)node);
+
+      TdbBackgroundTaskSink tasks = msg as TdbBackgroundTaskSink;
+      foreach (XmlElement completion in completions)
+      {
+        root.RemoveChild(completion);
+        XmlElement text = completion[XpiNames.QueuedMessageDescription];
+        XmlElement file = completion[XpiNames.QueuedMessageFile];
+        string message = text != null ? DOMUtils.getField(text) : "";
+        string filename = file != null ? DOMUtils.getField(file) : "";
+        if (tasks != null)
+        {
+          tasks.AddCompletion(message, filename);
+          tasks.TaskCompleted();
+        }
+        if (m_jobResultSink == null) continue;
+        // A completion without a job id has no status of its own.
+        if (completion.HasAttribute(XpiNames.QueuedMessageJobId))
+          m_jobResultSink.CompletedJob(new TdbJobResult(
+            DOMUtils.getIntegerAttr(completion, XpiNames.QueuedMessageJobId, 0),
+            DOMUtils.getIntegerAttr(completion, XpiNames.QueuedMessageStatus, 0),
+            DOMUtils.getBooleanAttr(completion, XpiNames.QueuedMessageSuccess, false),
+            message, filename));
+        else
+          m_jobResultSink.CompletedJob(new TdbJobResult(message, filename));
+      }
     }
 
     //--------------------------------------------------------------------

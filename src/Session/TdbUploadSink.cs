@@ -4,23 +4,6 @@ using System.IO;
 
 namespace TelraNo.Trip.Obsaria.Session
 {
-  public partial class TdbSession
-  {
-    private TdbUploadSink m_uploadSink;
-
-    /// <summary>
-    /// The streams that a commit uploads through server callbacks instead of inline.
-    /// </summary>
-    internal TdbUploadSink UploadSink
-    {
-      get
-      {
-        if (m_uploadSink == null) m_uploadSink = new TdbUploadSink();
-        return m_uploadSink;
-      }
-    }
-  }
-
   /// <summary>
   /// Keeps the data streams of a commit, each under its field name, part id and part name, for
   /// the server to ask for while the INSERT or UPDATE runs (CALLBACK="T" on the FIELD).
