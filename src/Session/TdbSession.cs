@@ -31,7 +31,7 @@ namespace TelraNo.Trip.Obsaria.Session
     private string m_version = "";
     private TdbCharacterSet m_charset = TdbCharacterSet.UTF8;
     private string m_defaultQueue = "";
-    private bool m_userManager, m_fileManager, m_systemManager;
+    private bool m_fileManager, m_systemManager;
 
     // Fetched from the server the first time they are asked for
     private HashSet<int> m_features;
@@ -193,11 +193,6 @@ namespace TelraNo.Trip.Obsaria.Session
     public string Username
     {
       get { return m_username; }
-    }
-
-    public bool IsUserManager
-    {
-      get { return m_userManager; }
     }
 
     public bool IsFileManager
@@ -482,7 +477,6 @@ namespace TelraNo.Trip.Obsaria.Session
       {
         if (node.Name == XpiNames.SessionRights)
         {
-          m_session.m_userManager = DOMUtils.getBooleanAttr(node, XpiNames.SessionUserManagerRights, false);
           m_session.m_fileManager = DOMUtils.getBooleanAttr(node, XpiNames.SessionFileManagerRights, false);
           m_session.m_systemManager = DOMUtils.getBooleanAttr(node, XpiNames.SessionSysManagerRights, false);
           return;
