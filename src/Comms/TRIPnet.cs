@@ -181,8 +181,15 @@ namespace TelraNo.Trip.Obsaria.Comms
       {
         byte[] data = Encoding.UTF8.GetBytes(request.OuterXml);
         writeFrame(m_crypt != null ? m_crypt.Encrypt(data, 0, data.Length) : data);
-        byte[] reply = readFrame();
-        return parse(m_crypt != null ? decrypt(reply) : reply);
+        XmlDocument reply = readMessage();
+        // The server's notifications come before the reply, each answered over the same connection.
+        while (reply.DocumentElement != null && reply.DocumentElement.Name == XpiNames.Notification)
+        {
+          data = Encoding.UTF8.GetBytes(notify(reply.DocumentElement).OuterXml);
+          writeFrame(m_crypt != null ? m_crypt.Encrypt(data, 0, data.Length) : data);
+          reply = readMessage();
+        }
+        return reply;
       }
       catch (IOException ex)
       {
@@ -202,6 +209,37 @@ namespace TelraNo.Trip.Obsaria.Comms
     {
       int value;
       return int.TryParse(text, out value) ? value : 0;
+    }
+
+    private XmlDocument readMessage()
+    {
+      byte[] data = readFrame();
+      return parse(m_crypt != null ? decrypt(data) : data);
+    }
+
+    /// <summary>
+    /// Answers one NOTIFY through the notification sink: CONTINUE, or BREAK where the sink breaks
+    /// off. Without a sink the call goes on.
+    /// </summary>
+    private XmlDocument notify(XmlElement notification)
+    {
+      bool goOn = true;
+      if (m_sink != null)
+        switch (DOMUtils.getStringAttr(notification, XpiNames.Type))
+        {
+          case XpiNames.NotificationTypeSearchComforter:
+            goOn = m_sink.OnSearchComforter(notification.InnerText);
+            break;
+          case XpiNames.NotificationTypeSortComforter:
+            goOn = m_sink.OnSortComforter(notification.InnerText);
+            break;
+          case XpiNames.NotificationTypeGraphComforter:
+            goOn = m_sink.OnGraphComforter(notification.ChildNodes);
+            break;
+        }
+      XmlDocument answer = DOMUtils.createRequest(null, XpiNames.NotificationResponse);
+      answer.DocumentElement.InnerText = goOn ? XpiNames.NotificationResponseContinue : XpiNames.NotificationResponseBreak;
+      return answer;
     }
 
     private static XmlDocument parse(byte[] data)

@@ -94,6 +94,14 @@ namespace XpiServer
                     WriteFrame(stream, Encoding.UTF8.GetBytes(info.OuterXml));
                     ChunkCrypt crypt = null;
                     if (encrypt) crypt = new ChunkCrypt(m_rsa.Decrypt(ReadFrame(stream), RSAEncryptionPadding.OaepSHA256));
+                    session.Notifier = notify =>
+                    {
+                        byte[] message = Encoding.UTF8.GetBytes(notify.OuterXml);
+                        WriteFrame(stream, crypt != null ? crypt.Encrypt(message) : message);
+                        byte[] answer = ReadFrame(stream);
+                        if (answer == null) throw new IOException("The client closed the connection.");
+                        return Parse(crypt != null ? crypt.Decrypt(answer) : answer);
+                    };
                     while (!m_stopped)
                     {
                         byte[] data = ReadFrame(stream);
