@@ -12,13 +12,13 @@ namespace TelraNo.Trip.Obsaria.Data {
 
 	public class TdbTuple
 	{
-		private int m_nFieldIndex;
+		internal int m_nFieldIndex;
 		private TdbTupleList m_list;
 		private bool m_bDeleted;
 
 		/// <summary>
-		/// A tuple is a row index into its list's columns. The index is fixed, so the list must
-		/// mark the tuple deleted when the row is removed.
+		/// A tuple is a row index into its list's columns. The list renumbers it when rows before
+		/// it are inserted or removed, and marks it deleted when its row is removed.
 		/// </summary>
 		internal TdbTuple(TdbSession session, TdbTupleList tupleList, int index)
 		{
@@ -64,8 +64,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		/// </summary>
 		public void Remove()
 		{
-			// This does not check IsDeleted; after an earlier removal, m_nFieldIndex may now point
-			// at a different row.
+			// This does not check IsDeleted.
 			m_list.Remove(m_nFieldIndex);
 		}
 
@@ -460,12 +459,12 @@ namespace TelraNo.Trip.Obsaria.Data {
 			else
 			{
 				// Each column gets the empty cell before the cache slot is inserted, keeping field
-				// value counts equal to RowCount. Cached tuples after the index keep their old row
-				// numbers and now point one row too low.
+				// value counts equal to RowCount.
 				for(int i=0; i<m_fields.Count; i++)
 					m_fields[i].InsertValue(tupleIndex, "");
 
 				m_tupleCache.Insert(tupleIndex, null);
+				renumber(tupleIndex + 1);
 			}
 			return this[tupleIndex];
 		}
@@ -496,12 +495,19 @@ namespace TelraNo.Trip.Obsaria.Data {
 			for(int i=0; i<m_fields.Count; i++)
 				m_fields[i].RemoveValue(tupleIndex);
 
-			// Only the tuple at the removed index is invalidated; tuples after it keep stale
-			// indexes.
 			if(m_tupleCache[tupleIndex] != null)
 				m_tupleCache[tupleIndex].IsDeleted = true;
 
 			m_tupleCache.RemoveAt(tupleIndex);
+			renumber(tupleIndex);
+		}
+
+		// The cached tuples from the index on follow their rows to their new positions.
+		private void renumber(int from)
+		{
+			for(int i=from; i<m_tupleCache.Count; i++)
+				if(m_tupleCache[i] != null)
+					m_tupleCache[i].m_nFieldIndex = i;
 		}
 	}
 }

@@ -248,6 +248,7 @@ namespace TelraNo.Trip.Obsaria.Database
             // the server returns.
             m_members.Clear();
             xmlTransaction(doc, "CLUSTER_RES", this, this);
+            m_name = name;
             m_dirty = false;
         }
 

@@ -84,7 +84,7 @@ namespace XpiServer
                 using (client)
                 {
                     NetworkStream stream = client.GetStream();
-                    XmlDocument hello = Parse(ReadFrame(stream));
+                    XmlDocument hello = Parse(ReadFrame(stream) ?? throw new IOException("The client closed the connection."));
                     bool encrypt = hello.DocumentElement.GetAttribute("ENCRYPT_VER").Length > 0;
                     XmlDocument info = new XmlDocument();
                     XmlElement host = info.CreateElement("HOST");
@@ -93,13 +93,12 @@ namespace XpiServer
                     if (encrypt) host.SetAttribute("ENCRYPTED", Convert.ToBase64String(m_rsa.ExportSubjectPublicKeyInfo()));
                     WriteFrame(stream, Encoding.UTF8.GetBytes(info.OuterXml));
                     ChunkCrypt crypt = null;
-                    if (encrypt) crypt = new ChunkCrypt(m_rsa.Decrypt(ReadFrame(stream), RSAEncryptionPadding.OaepSHA256));
+                    if (encrypt) crypt = new ChunkCrypt(m_rsa.Decrypt(ReadFrame(stream) ?? throw new IOException("The client closed the connection."), RSAEncryptionPadding.OaepSHA256));
                     session.Notifier = notify =>
                     {
                         byte[] message = Encoding.UTF8.GetBytes(notify.OuterXml);
                         WriteFrame(stream, crypt != null ? crypt.Encrypt(message) : message);
-                        byte[] answer = ReadFrame(stream);
-                        if (answer == null) throw new IOException("The client closed the connection.");
+                        byte[] answer = ReadFrame(stream) ?? throw new IOException("The client closed the connection.");
                         return Parse(crypt != null ? crypt.Decrypt(answer) : answer);
                     };
                     while (!m_stopped)

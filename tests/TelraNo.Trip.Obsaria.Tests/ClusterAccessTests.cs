@@ -72,6 +72,16 @@ namespace TelraNo.Trip.Obsaria.Tests
             cluster.Delete("SHELF_COPY");
             cluster.Delete("SHELF_CLONE");
             Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => cluster.Get("SHELF")));
+
+            // A new cluster put under a name goes on under it.
+            TdbDatabaseClusterDesign fresh = new TdbDatabaseClusterDesign(session);
+            fresh.Add("BOOKS");
+            fresh.Put("FRESH");
+            fresh.Add("SUBJECTS");
+            fresh.Put();
+            fresh.Get();
+            Assert.Equal(2, fresh.Members.Count);
+            fresh.Delete();
             session.Logout();
         }
 

@@ -261,17 +261,26 @@ namespace TelraNo.Trip.Obsaria.Tests
 
             TdbRecord back = Fetch(s, rec.RecordId);
             props = new TdbTupleList(s, back.Head, "PROP_NAME;PROP_VALUE");
-            Assert.Equal(2, props.RowCount);
-            Assert.Equal("large", props[1]["PROP_VALUE"]);
+            Assert.Equal(new[] { "colour:red", "size:large" }, Rows(props));
             t = props.Insert(0);
             t[0] = "weight";
             t[1] = "light";
+            t = props.Append();
+            t[0] = "smell";
+            t[1] = "sweet";
             props.Remove(1);
+            // The tuples read before the insert and removal follow their rows.
+            Assert.Equal(new[] { "weight:light", "size:large", "smell:sweet" }, Rows(props));
             back.Commit();
 
             props = new TdbTupleList(s, Fetch(s, rec.RecordId).Head, "PROP_NAME;PROP_VALUE");
-            Assert.Equal(new[] { "weight:light", "size:large" }, Enumerable.Range(0, props.RowCount).Select(i => props[i][0] + ":" + props[i][1]));
+            Assert.Equal(new[] { "weight:light", "size:large", "smell:sweet" }, Rows(props));
             s.Logout();
+        }
+
+        private static IEnumerable<string> Rows(TdbTupleList list)
+        {
+            return Enumerable.Range(0, list.RowCount).Select(i => list[i][0] + ":" + list[i][1]).ToList();
         }
 
         [Fact]

@@ -1,4 +1,6 @@
 using System;
+using System.Net.Sockets;
+using System.Threading;
 
 using TelraNo.Trip.Obsaria.Session;
 using Xunit;
@@ -62,6 +64,14 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbException ex = Assert.Throws<TdbException>(() => session.Login(StandIn.User, "wrong"));
             Assert.Equal(XpiServer.Dispatcher.ErrBadLogin, ex.Code);
             Assert.False(session.IsConnected);
+        }
+
+        [Fact]
+        public void DroppedConnectionEndsOnlyThatConnection()
+        {
+            using (TcpClient silent = new TcpClient(StandIn.Host, m_server.TcpPort)) { }
+            Thread.Sleep(200);
+            m_server.Login(StandIn.User, StandIn.UserPassword).Logout();
         }
 
         [Fact]
