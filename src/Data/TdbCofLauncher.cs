@@ -6,13 +6,15 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using TelraNo.Trip.Obsaria.Session;
+using TelraNo.Trip.Obsaria.Utils;
 
 namespace TelraNo.Trip.Obsaria.Data
 {
 	/// <summary>
-	/// Runs the document converter (TRIPcof) as a child process for one job. The converter gets
-	/// the document as a file, connects back to a loopback port given on its command line and
-	/// sends its results as TripCofPacket packets until it closes the connection.
+	/// Runs the document converter (TRIPcof) as a child process for one job. The converter reads
+	/// the document by HTTP from a TdbHttpServer, connects back to a loopback port given on its
+	/// command line and sends its results as TripCofPacket packets (or posts its output to a
+	/// second TdbHttpServer) until it closes the connection.
 	/// </summary>
 	/// <remarks>
 	/// The converter program is named by the TRIPCOF environment variable, or found as "tripcof"
@@ -109,12 +111,14 @@ namespace TelraNo.Trip.Obsaria.Data
 		}
 
 		/// <summary>
-		/// One converter run: text packets go to text, binary packets to output.
+		/// One converter run: text packets go to text, binary packets and posted output to output.
 		/// </summary>
 		private void run(string originalFilename, byte[] data, string mode, StringBuilder text, Stream output)
 		{
-			string input = Path.GetTempFileName();
-			File.WriteAllBytes(input, data);
+			TdbHttpServer input = new TdbHttpServer(new MemoryStream(data), Path.GetDirectoryName(Path.GetFullPath(originalFilename)), 0);
+			TdbHttpServer posted = (output != null) ? new TdbHttpServer(output, 0) : null;
+			input.Start();
+			if (posted != null) posted.Start();
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			Process proc = null;
@@ -122,9 +126,10 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
 				string program = Environment.GetEnvironmentVariable("TRIPCOF");
 				ProcessStartInfo info = new ProcessStartInfo(String.IsNullOrEmpty(program) ? "tripcof" : program);
-				info.Arguments = String.Format("-port {0} -input \"{1}\" -name \"{2}\" -mode {3}{4}",
-					((IPEndPoint)listener.LocalEndpoint).Port, input, Path.GetFileName(originalFilename), mode,
-					m_adapter.Length > 0 ? " -adapter \"" + m_adapter + "\"" : "");
+				info.Arguments = String.Format("-port {0} -input \"{1}/\" -name \"{2}\" -mode {3}{4}{5}",
+					((IPEndPoint)listener.LocalEndpoint).Port, input.Url, Path.GetFileName(originalFilename), mode,
+					m_adapter.Length > 0 ? " -adapter \"" + m_adapter + "\"" : "",
+					posted != null ? " -output " + posted.Url + "/" : "");
 				info.UseShellExecute = false;
 				info.CreateNoWindow = true;
 				try
@@ -172,12 +177,13 @@ namespace TelraNo.Trip.Obsaria.Data
 			finally
 			{
 				listener.Stop();
+				input.Stop();
+				if (posted != null) posted.Stop();
 				if (proc != null)
 				{
 					if (!proc.HasExited) proc.Kill();
 					proc.Dispose();
 				}
-				File.Delete(input);
 			}
 		}
 	}

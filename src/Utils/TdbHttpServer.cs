@@ -188,7 +188,6 @@ namespace TelraNo.Trip.Obsaria.Utils
 
                         try
                         {
-                            StreamReader sr = new StreamReader(ns);
 
                             bool bHeaderFinished = false;
                             string line = "";
@@ -199,7 +198,7 @@ namespace TelraNo.Trip.Obsaria.Utils
 
                             while (!bHeaderFinished)
                             {
-                                line = sr.ReadLine();
+                                line = ReadLine(ns);
 
                                 switch (state)
                                 {
@@ -234,11 +233,12 @@ namespace TelraNo.Trip.Obsaria.Utils
                                         {
                                             state = 200;
                                             nContentLength = 0;
+                                            bHeaderFinished = true;
                                         }
                                         break;
 
                                     default:
-                                        if ((line.Length == 0) && (bGetReceived))
+                                        if (line.Length == 0)
                                         {
                                             bHeaderFinished = true;
                                         }
@@ -270,59 +270,25 @@ namespace TelraNo.Trip.Obsaria.Utils
                                     }
                                     else if (bPostReceived)
                                     {
-                                        int b;
-                                        int bstate = 0;
+                                        // The header has been read; from here bHeaderFinished marks the trailer.
+                                        bHeaderFinished = false;
+                                        byte[] buf = new byte[8192];
+                                        int nRead;
+                                        int nTotal = 0;
 
-                                        while (bstate != 4)
+                                        while (!bHeaderFinished && ((nContentLength == 0) || (nTotal < nContentLength)) && (nRead = ns.Read(buf, 0, 8192)) > 0)
                                         {
-                                            if ((b = ns.ReadByte()) < 0)
+                                            if ((nRead >= 6) && (nContentLength == 0) && (Encoding.ASCII.GetString(buf, nRead - 6, 6).Equals("HoXXoH")))
                                             {
-                                                break;
+                                                nRead -= 6;
+                                                bHeaderFinished = true;
                                             }
-                                            switch (bstate)
-                                            {
-                                                case 0:
-                                                    if (b == 13)
-                                                    {
-                                                        bstate = 1;
-                                                    }
-                                                    break;
-                                                case 1:
-                                                    bstate = (b == 10) ? 2 : 0;
-                                                    break;
-                                                case 2:
-                                                    bstate = (b == 13) ? 3 : 0;
-                                                    break;
-                                                case 3:
-                                                    bstate = (b == 13) ? 4 : 0;
-                                                    break;
-                                            }
-                                        }
-                                        if (bstate == 4)
-                                        {
-                                            byte[] buf = new byte[8192];
-                                            int nRead;
-                                            int nTotal = 0;
+                                            this.m_outputStream.Write(buf, 0, nRead);
 
-                                            while (!bHeaderFinished && ((nContentLength == 0) || (nTotal < nContentLength)) && (nRead = ns.Read(buf, 0, 8192)) > 0)
-                                            {
-                                                if ((nRead >= 6) && (nContentLength == 0) && (Encoding.ASCII.GetString(buf, nRead - 6, 6).Equals("HoXXoH")))
-                                                {
-                                                    nRead -= 6;
-                                                    bHeaderFinished = true;
-                                                }
-                                                this.m_outputStream.Write(buf, 0, nRead);
-
-                                                nTotal += nRead;
-                                            }
-
-                                            ns.Write(okHeader, 0, okHeader.Length);
-                                        }
-                                        else
-                                        {
-                                            ns.Write(errHeader400, 0, errHeader400.Length);
+                                            nTotal += nRead;
                                         }
 
+                                        ns.Write(okHeader, 0, okHeader.Length);
                                     }
                                     else
                                     {
@@ -379,6 +345,18 @@ namespace TelraNo.Trip.Obsaria.Utils
                 {
                 }
             }
+        }
+
+        // Reads one header line byte by byte, so a posted body stays unread in the stream.
+        private static String ReadLine(Stream ns)
+        {
+            StringBuilder line = new StringBuilder();
+            int b;
+            while ((b = ns.ReadByte()) >= 0 && b != 10)
+            {
+                if (b != 13) line.Append((char)b);
+            }
+            return (b < 0 && line.Length == 0) ? null : line.ToString();
         }
 
         private String ParseGet(String line, out Int32 state)
@@ -493,7 +471,15 @@ namespace TelraNo.Trip.Obsaria.Utils
         public static void DoAcceptTcpClientCallback(IAsyncResult ar)
         {
             TdbHttpServer srv = (TdbHttpServer)ar.AsyncState;
-            srv.m_client = srv.m_listener.EndAcceptTcpClient(ar);
+            try
+            {
+                srv.m_client = srv.m_listener.EndAcceptTcpClient(ar);
+            }
+            catch (ObjectDisposedException)
+            {
+                // Stop() stopped the listener while an accept was pending.
+                return;
+            }
             srv.m_clientConnected.Set();
         }
 
