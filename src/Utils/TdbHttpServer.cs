@@ -188,7 +188,6 @@ namespace TelraNo.Trip.Obsaria.Utils
 
                         try
                         {
-
                             bool bHeaderFinished = false;
                             string line = "";
                             bool bGetReceived = false;
