@@ -22,6 +22,7 @@ namespace XpiServer
             RegisterClusters();
             RegisterRecords();
             RegisterGrid();
+            RegisterForms();
         }
 
         // Each area registers its requests and the features it serves, in a file of its own.
@@ -30,6 +31,7 @@ namespace XpiServer
         partial void RegisterClusters();
         partial void RegisterRecords();
         partial void RegisterGrid();
+        partial void RegisterForms();
 
         private void Session(ServerSession session, XmlElement req, XmlElement res)
         {
