@@ -74,7 +74,7 @@ namespace TelraNo.Trip.Obsaria.Pool
             m_password = password;
             m_language = lang;
 
-            if (m_stepping < 1)
+            if (stepping < 1)
                 throw new TdbException(TdbError.INVALID_ARGUMENT);
             m_stepping = stepping;
         }
@@ -309,6 +309,7 @@ namespace TelraNo.Trip.Obsaria.Pool
                         throw ex;
                     }
                 }
+                m_inuse.Add(session);
                 return session;
             }
         }

@@ -94,7 +94,6 @@ namespace TelraNo.Trip.Obsaria.Pool
 			
 			//throws exception in failure and
 			//resources are freed via finally...
-			InitializeSession(refSession);
 			ReturnToPool(refSession);
 			bSuccess = true;
 			}

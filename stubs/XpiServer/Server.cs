@@ -18,6 +18,7 @@ namespace XpiServer
         private readonly Dispatcher m_dispatcher;
         private readonly RSA m_rsa = RSA.Create(2048);
         private readonly Dictionary<string, ServerSession> m_webSessions = new Dictionary<string, ServerSession>();
+        private readonly List<TcpClient> m_clients = new List<TcpClient>();
         private TcpListener m_tcp;
         private HttpListener m_http;
         private volatile bool m_stopped;
@@ -54,6 +55,13 @@ namespace XpiServer
             if (m_http != null) m_http.Close();
         }
 
+        // For tests: ends every open TCP connection as a broken network would.
+        public void DropConnections()
+        {
+            lock (m_clients)
+                foreach (TcpClient client in m_clients) client.Client.Shutdown(SocketShutdown.Both);
+        }
+
         private static int FreePort()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -79,6 +87,7 @@ namespace XpiServer
         private void Serve(TcpClient client)
         {
             ServerSession session = new ServerSession();
+            lock (m_clients) m_clients.Add(client);
             try
             {
                 using (client)
@@ -114,7 +123,11 @@ namespace XpiServer
             }
             catch (IOException) { }
             catch (SocketException) { }
-            finally { m_dispatcher.Disconnect(session); }
+            finally
+            {
+                lock (m_clients) m_clients.Remove(client);
+                m_dispatcher.Disconnect(session);
+            }
         }
 
         private static XmlDocument Parse(byte[] data)

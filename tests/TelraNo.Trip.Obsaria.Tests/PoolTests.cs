@@ -1,0 +1,165 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+
+using TelraNo.Trip.Obsaria.Logging;
+using TelraNo.Trip.Obsaria.Pool;
+using Xunit;
+using XpiServer;
+
+namespace TelraNo.Trip.Obsaria.Tests
+{
+    public class PoolTests : IClassFixture<StandIn>
+    {
+        private readonly StandIn m_server;
+
+        public PoolTests(StandIn server)
+        {
+            m_server = server;
+        }
+
+        private TdbConnectionPool Pool(bool web, int stepping)
+        {
+            TdbConnectionPool pool = web
+                ? new TdbWebConnectionPool(StandIn.Host, m_server.HttpPort, StandIn.User, StandIn.UserPassword, TdbLanguage.English, stepping)
+                : new TdbTripNetConnectionPool(StandIn.Host, m_server.TcpPort, StandIn.User, StandIn.UserPassword, TdbLanguage.English, stepping);
+            // Isolation needs the stand-in's QUERY_REQ CHECKPOINT/ROLLBACK (search issue).
+            pool.IsolateSessions = false;
+            return pool;
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void PoolLendsLoggedInSessionsUpToItsLimit(bool web)
+        {
+            Assert.Equal(TdbError.INVALID_ARGUMENT, StandIn.Code(() => Pool(web, 0)));
+            TdbConnectionPool pool = Pool(web, 5);
+            pool.Limit = 2;
+            pool.Reserve(1);
+            TdbPooledSession first = pool.Acquire();
+            Assert.Equal(1, pool.Size);
+            Assert.Equal(StandIn.User, first.Username);
+            first.Logout();
+            // Back in the pool still logged in, and lent again.
+            Assert.Same(first, pool.Acquire());
+            first.CreateTokenPair();
+            // The stepping of 5 is trimmed to the one session the limit leaves.
+            TdbPooledSession second = pool.Acquire();
+            Assert.Equal(2, pool.Size);
+            Assert.Equal(TdbError.UNSUPPORTED, StandIn.Code(() => pool.Acquire()));
+            Assert.Equal(TdbError.UNSUPPORTED, StandIn.Code(() => pool.Reserve(1)));
+            Assert.Null(pool.Acquire(50));
+            new Thread(() => { Thread.Sleep(100); second.Logout(); }).Start();
+            Assert.Same(second, pool.Acquire(TdbConnectionPool.INFINITE_TIMEOUT));
+
+            second.Logout();
+            pool.Close();
+            Assert.Equal(Dispatcher.ErrNotLoggedIn, StandIn.Code(() => second.CreateTokenPair()));
+            // A session given back after Close is logged out.
+            first.Logout();
+            Assert.Equal(Dispatcher.ErrNotLoggedIn, StandIn.Code(() => first.CreateTokenPair()));
+            Assert.Equal(0, pool.Size);
+            Assert.Equal(TdbError.UNSUPPORTED, StandIn.Code(() => pool.Acquire()));
+        }
+
+        [Theory, InlineData(false), InlineData(true)]
+        public void InitializerRunsOnceAfterEachNewLogin(bool web)
+        {
+            TdbConnectionPool pool = Pool(web, 2);
+            List<string> seen = new List<string>();
+            pool.PoolInitializer = s => seen.Add(s.Username);
+            for (int round = 0; round < 2; round++)
+            {
+                TdbPooledSession a = pool.Acquire(), b = pool.Acquire();
+                a.Logout();
+                b.Logout();
+            }
+            pool.Close();
+            Assert.Equal(new[] { StandIn.User, StandIn.User }, seen);
+        }
+
+        [Fact]
+        public void PurgeLogsOutIdleSessionsDownToMinIdle()
+        {
+            TdbConnectionPool pool = Pool(false, 3);
+            TdbPooledSession[] sessions = { pool.Acquire(), pool.Acquire(), pool.Acquire() };
+            foreach (TdbPooledSession s in sessions) s.Logout();
+            pool.MinIdle = 1;
+            pool.IdleTimeout = 2;
+            pool.PurgeInterval = 1;
+            // The first purge runs at once and finds no session idle long enough.
+            Assert.Equal(3, pool.Size);
+            for (int i = 0; i < 100 && pool.Size > 1; i++) Thread.Sleep(100);
+            Assert.Equal(1, pool.Size);
+            Assert.Single(sessions.Where(s => s.IsConnected));
+            pool.Close();
+        }
+
+        [Fact(Skip = "Needs the stand-in's QUERY_REQ CHECKPOINT from the search issue")]
+        public void BrokenConnectionIsReplacedOnAcquire()
+        {
+            TdbConnectionPool pool = Pool(false, 1);
+            pool.IsolateSessions = true;
+            TdbPooledSession first = pool.Acquire();
+            first.Logout();
+            m_server.Server.DropConnections();
+            TdbPooledSession next = pool.Acquire();
+            Assert.NotSame(first, next);
+            Assert.Equal(1, pool.Size);
+            next.CreateTokenPair();
+            pool.Close();
+        }
+
+        [Fact]
+        public void PoolLogLinesReachFileStreamAndConsole()
+        {
+            string path = Path.GetTempFileName();
+            MemoryStream memory = new MemoryStream();
+            TdbConnectionPool pool = Pool(false, 2);
+            pool.ActivityLog = new TdbFileLogger(path, false);
+            TdbPooledSession first = pool.Acquire();
+            pool.Acquire();
+            pool.ActivityLog = new TdbStreamLogger(memory, Encoding.UTF8, false, false);
+            first.Logout();
+            string console = StandardOutput(() =>
+            {
+                pool.ActivityLog = new TdbConsoleLogger(false);
+                pool.Reserve(1);
+            });
+            pool.Close();
+            Assert.Contains("CONNECTION POOL: Reserve - requested 2 sessions to be added, reserving 2\n", Read(path));
+            Assert.Contains("CONNECTION POOL: ReturnToPool; Available=1, InUse=1, Size=2\n", Encoding.UTF8.GetString(memory.ToArray()));
+            Assert.Contains("CONNECTION POOL: Reserve; Available=2, InUse=1, Size=3\n", console);
+        }
+
+        private static string Read(string path)
+        {
+            using (StreamReader reader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            {
+                string text = reader.ReadToEnd();
+                File.Delete(path);
+                return text;
+            }
+        }
+
+        [DllImport("libc")] private static extern int dup(int fd);
+        [DllImport("libc")] private static extern int dup2(int fd, int target);
+
+        // What the action writes to the process's standard output (file descriptor 1).
+        private static string StandardOutput(Action action)
+        {
+            string path = Path.GetTempFileName();
+            using (FileStream file = new FileStream(path, FileMode.Open, FileAccess.Write, FileShare.ReadWrite))
+            {
+                int saved = dup(1);
+                dup2((int)file.SafeFileHandle.DangerousGetHandle(), 1);
+                try { action(); }
+                finally { dup2(saved, 1); }
+            }
+            return Read(path);
+        }
+    }
+}
