@@ -236,9 +236,36 @@ namespace TelraNo.Trip.Obsaria.Comms
           case XpiNames.NotificationTypeGraphComforter:
             goOn = m_sink.OnGraphComforter(notification.ChildNodes);
             break;
+          case XpiNames.NotificationTypeGetFieldData:
+            return fieldData(notification);
         }
       XmlDocument answer = DOMUtils.createRequest(null, XpiNames.NotificationResponse);
       answer.DocumentElement.InnerText = goOn ? XpiNames.NotificationResponseContinue : XpiNames.NotificationResponseBreak;
+      return answer;
+    }
+
+    /// <summary>
+    /// Answers GET_FIELD_DATA with the next block (BLOCK_SIZE bytes at most) of the stream the
+    /// session's upload sink keeps for the field and part; MORE="F" with the last. BREAK when the
+    /// sink keeps none.
+    /// </summary>
+    private XmlDocument fieldData(XmlElement notification)
+    {
+      XmlDocument answer = DOMUtils.createRequest(null, XpiNames.NotificationResponse);
+      Stream data = m_sink.Session.UploadSink.GetStream(DOMUtils.getStringAttr(notification, XpiNames.Name) ?? "",
+        DOMUtils.getIntegerAttr(notification, XpiNames.NotificationPartId, 0),
+        DOMUtils.getStringAttr(notification, XpiNames.NotificationPartName) ?? "");
+      if (data == null)
+      {
+        answer.DocumentElement.InnerText = XpiNames.NotificationResponseBreak;
+        return answer;
+      }
+      int size = DOMUtils.getIntegerAttr(notification, XpiNames.StreamBlockSize, 2048000), done = 0, n;
+      byte[] block = new byte[size];
+      while (done < size && (n = data.Read(block, done, size - done)) > 0) done += n;
+      Array.Resize(ref block, done);
+      XmlElement el = DOMUtils.appendField(answer.DocumentElement, XpiNames.StreamBlock, m_sink.Session.Base64.encode(block));
+      DOMUtils.setBooleanAttr(el, XpiNames.StreamMoreBlocks, done == size);
       return answer;
     }
 

@@ -329,12 +329,16 @@ namespace TelraNo.Trip.Obsaria.Data {
             }
             OnBeforeCommit();
             if (m_id < 1) {
-                XmlDocument req = DOMUtils.createRequest(Session, XpiNames.InsertRequest);
-                XmlElement tgt = req.CreateElement(XpiNames.InsertTarget);
-                tgt.SetAttribute(XpiNames.Database, m_database);
-                req.DocumentElement.AppendChild(tgt);
-                req.DocumentElement.AppendChild(makeInsertRecord(req));
-                xmlTransaction(req, XpiNames.InsertResponse, this, this);
+                try {
+                    XmlDocument req = DOMUtils.createRequest(Session, XpiNames.InsertRequest);
+                    XmlElement tgt = req.CreateElement(XpiNames.InsertTarget);
+                    tgt.SetAttribute(XpiNames.Database, m_database);
+                    req.DocumentElement.AppendChild(tgt);
+                    req.DocumentElement.AppendChild(makeInsertRecord(req));
+                    xmlTransaction(req, XpiNames.InsertResponse, this, this);
+                } finally {
+                    Session.UploadSink.Clear();
+                }
                 committed();
             } else {
                 update(null);
@@ -429,6 +433,10 @@ namespace TelraNo.Trip.Obsaria.Data {
                 TdbRendition r = t as TdbRendition;
                 if (r != null && r.TdbRenditionType != TdbRenditionType.DefaultRendition) {
                     DOMUtils.setBooleanAttr(f, r.RenditionType, true);
+                    TdbHighlightRendition h = r as TdbHighlightRendition;
+                    if (h != null && h.TextFieldName.Length > 0) {
+                        f.SetAttribute(XpiNames.HighlightSourceField, h.TextFieldName);
+                    }
                     if (r.FilenameFieldName.Length > 0) {
                         f.SetAttribute(XpiNames.FetchFilenameField, r.FilenameFieldName);
                     }
@@ -646,17 +654,22 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// Writes the changes of a committed record; op is null for a plain update.
         /// </summary>
         private void update(String op) {
-            XmlDocument req = DOMUtils.createRequest(Session, XpiNames.UpdateRequest);
-            XmlElement root = req.DocumentElement;
-            if (op != null) {
-                root.SetAttribute(XpiNames.Operation, op);
-                if (m_fromSearchSet > 0) {
-                    DOMUtils.setIntegerAttr(root, XpiNames.UpdateSynchSet, m_fromSearchSet);
+            try {
+                XmlDocument req = DOMUtils.createRequest(Session, XpiNames.UpdateRequest);
+                XmlElement root = req.DocumentElement;
+                if (op != null) {
+                    root.SetAttribute(XpiNames.Operation, op);
+                    if (m_fromSearchSet > 0) {
+                        DOMUtils.setIntegerAttr(root, XpiNames.UpdateSynchSet, m_fromSearchSet);
+                    }
                 }
+                root.AppendChild(createDomain(req, true));
+                root.AppendChild(makeUpdateValues(req));
+                xmlTransaction(req, XpiNames.UpdateResponse, this, this);
+            } finally {
+                // The streams of a commit go with it, whether it succeeds or fails.
+                Session.UploadSink.Clear();
             }
-            root.AppendChild(createDomain(req, true));
-            root.AppendChild(makeUpdateValues(req));
-            xmlTransaction(req, XpiNames.UpdateResponse, this, this);
             committed();
         }
 
@@ -673,7 +686,6 @@ namespace TelraNo.Trip.Obsaria.Data {
                 c.ClearChanges();
             }
             m_components.Changed = false;
-            Session.UploadSink.Clear();
         }
 
         /// <summary>

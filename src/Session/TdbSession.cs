@@ -397,8 +397,9 @@ namespace TelraNo.Trip.Obsaria.Session
       {
         TdbHostInterface host = m_host;
         if ((host.InterfaceType & (TdbInterfaceType.NET | TdbInterfaceType.LOCAL)) != 0)
+          // Some sink always: through its Session the host answers GET_FIELD_DATA from the upload sink.
           host.NotificationSink = m_sessionObjectNotificationSink != null
-            ? m_sessionObjectNotificationSink : m_notificationSink;
+            ? m_sessionObjectNotificationSink : m_notificationSink ?? new TdbNotificationSink(this);
         response = host.XmlApi(request);
         SetLastUsed();
       }

@@ -14,10 +14,24 @@ namespace TelraNo.Trip.Obsaria.Session
 
     internal void AddStream(string fieldName, int partId, string partName, Stream data)
     {
-      string key = fieldName.ToUpperInvariant() + "/" + partId + "/" + partName;
+      string key = Key(fieldName, partId, partName);
       Stream old;
       if (m_streams.TryGetValue(key, out old)) old.Dispose();
       m_streams[key] = data;
+    }
+
+    /// <summary>
+    /// The stream kept for the field and part, or null.
+    /// </summary>
+    internal Stream GetStream(string fieldName, int partId, string partName)
+    {
+      Stream data;
+      return m_streams.TryGetValue(Key(fieldName, partId, partName), out data) ? data : null;
+    }
+
+    private static string Key(string fieldName, int partId, string partName)
+    {
+      return fieldName.ToUpperInvariant() + "/" + partId + "/" + partName;
     }
 
     /// <summary>

@@ -48,6 +48,7 @@ namespace XpiServer
             public FieldDef Def;
             public int FetchType, Size;
             public bool HitOnly;
+            public XmlElement Model;
         }
 
         private void RecordFetch(ServerSession session, XmlElement req, XmlElement res)
@@ -74,6 +75,7 @@ namespace XpiServer
                         FetchType = RecordInt(f, "TYPE", 0),
                         Size = RecordInt(f, "SIZE", 0),
                         HitOnly = RecordInt(f, "FETCH", 0) == 1,
+                        Model = f,
                     });
                 }
             }
@@ -108,7 +110,8 @@ namespace XpiServer
                         // head has every field asked for that is not a part field.
                         if (f == null && (fields == null || part != r.Head || s.Db.IsPartField(m.Def))) continue;
                         if (m.HitOnly && (hitFields == null || !hitFields.Contains(m.Def.Name))) continue;
-                        WriteRecordField(parent, m, f == null ? new List<string>() : f.Values, types, type == "ELEMENT");
+                        if (m.Def.Type == 14 && type != "ELEMENT") WriteStringField(parent, s.Db, r, part, m, f, types, req);
+                        else WriteRecordField(parent, m, f == null ? new List<string>() : f.Values, types, type == "ELEMENT");
                     }
                 }
                 if (type == "TFORM") WriteTform(res, rec);
@@ -124,6 +127,7 @@ namespace XpiServer
             foreach (XmlElement e in req.SelectNodes("RECORD"))
             {
                 StoredRecord r = new StoredRecord();
+                PullFieldData(session, e);
                 ApplyRecordValues(db, r, e);
                 string name = db.RecordName(r);
                 if (name.Length > 0 && db.LiveRecords().Concat(added).Any(o => string.Equals(db.RecordName(o), name, StringComparison.OrdinalIgnoreCase)))
@@ -145,6 +149,7 @@ namespace XpiServer
             if (values == null) throw new XpiError(ErrBadOperation, "UPDATE_REQ needs VALUES");
             RecordSelection s = SelectRecords(session, req);
             CheckRecordsWritable(req, s);
+            PullFieldData(session, values);
             // Tried on an empty record first, so that bad values change no record.
             ApplyRecordValues(s.Db, new StoredRecord(), values);
             foreach (StoredRecord r in s.Records)
@@ -309,6 +314,7 @@ namespace XpiServer
                 }
                 foreach (XmlElement f in e.SelectNodes("FIELD")) db.PutValues(part, f);
             }
+            ExtractFields(db, r, values);
         }
 
         // RECORD attributes, and with parts the number and name of each part (replies to a

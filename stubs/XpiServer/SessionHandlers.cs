@@ -21,6 +21,7 @@ namespace XpiServer
             RegisterDesign();
             RegisterClusters();
             RegisterRecords();
+            RegisterFields();
         }
 
         // Each area registers its requests and the features it serves, in a file of its own.
@@ -28,6 +29,7 @@ namespace XpiServer
         partial void RegisterDesign();
         partial void RegisterClusters();
         partial void RegisterRecords();
+        partial void RegisterFields();
 
         private void Session(ServerSession session, XmlElement req, XmlElement res)
         {
