@@ -755,7 +755,11 @@ namespace TelraNo.Trip.Obsaria.Data {
             // values must not be null; it is dereferenced here with no check.
             ele.AppendChild(values.makeUpdateValues(req));
 
-            xmlTransaction(req,"UPDATE_RES",this,this);
+            try {
+                xmlTransaction(req,"UPDATE_RES",this,this);
+            } finally {
+                Session.UploadSink.Clear();
+            }
         }
 
         /// <summary>
@@ -802,7 +806,11 @@ namespace TelraNo.Trip.Obsaria.Data {
                 rt.AppendChild(rec.makeInsertRecord(req));
             }
 
-            xmlTransaction(req,"INSERT_RES",this,this);
+            try {
+                xmlTransaction(req,"INSERT_RES",this,this);
+            } finally {
+                Session.UploadSink.Clear();
+            }
         }
 
         /// <summary>

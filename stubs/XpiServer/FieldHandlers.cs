@@ -165,7 +165,8 @@ namespace XpiServer
                         n.SetAttribute("PART_NAME", fp.Item2 == null ? "" : fp.Item2.GetAttribute("NAME"));
                         n.SetAttribute("BLOCK_SIZE", StreamThreshold.ToString());
                     });
-                    XmlElement block = answer == null ? null : answer["BLOCK"];
+                    if (answer == null) throw new XpiError(ErrBadOperation, "CALLBACK needs a TCP connection");
+                    XmlElement block = answer["BLOCK"];
                     if (block == null) throw new XpiError(ErrBadValue, "No data for field " + fp.Item1.GetAttribute("NAME"));
                     byte[] bytes = Convert.FromBase64String(block.InnerText.Trim());
                     data.Write(bytes, 0, bytes.Length);

@@ -42,7 +42,8 @@ namespace XpiServer
         }
 
         // A field of a fetch MODEL: fetch type 1 is "no value", SIZE limits the characters
-        // delivered, FETCH 1 delivers the field only where the query hit.
+        // delivered (a string field past SIZE bytes streams), FETCH 1 delivers the field only
+        // where the query hit.
         private class FetchField
         {
             public FieldDef Def;
@@ -279,7 +280,8 @@ namespace XpiServer
 
         // Writes the head FIELDs and the PARTs of a request RECORD or VALUES element into a record.
         // A PART is found by its NR, else by its name; one not found is added with the next
-        // number and its name in the part name field. DELETE="T" removes the part.
+        // number and its name in the part name field. DELETE="T" removes the part. Then come the
+        // extraction targets and NLP_INFO (FieldHandlers.cs).
         private static void ApplyRecordValues(Database db, StoredRecord r, XmlElement values)
         {
             foreach (XmlNode node in values.ChildNodes)
