@@ -219,7 +219,7 @@ namespace TelraNo.Trip.Obsaria.Comms
 
     /// <summary>
     /// Answers one NOTIFY through the notification sink: CONTINUE, or BREAK where the sink breaks
-    /// off. Without a sink the call goes on.
+    /// off; GET_FIELD_DATA with a block of the upload (<see cref="fieldData"/>). Without a sink the call goes on.
     /// </summary>
     private XmlDocument notify(XmlElement notification)
     {
