@@ -42,12 +42,14 @@ namespace XpiServer
         }
 
         // A field of a fetch MODEL: fetch type 1 is "no value", SIZE limits the characters
-        // delivered, FETCH 1 delivers the field only where the query hit.
+        // delivered (a string field past SIZE bytes streams), FETCH 1 delivers the field only
+        // where the query hit.
         private class FetchField
         {
             public FieldDef Def;
             public int FetchType, Size;
             public bool HitOnly;
+            public XmlElement Model;
         }
 
         private void RecordFetch(ServerSession session, XmlElement req, XmlElement res)
@@ -74,6 +76,7 @@ namespace XpiServer
                         FetchType = RecordInt(f, "TYPE", 0),
                         Size = RecordInt(f, "SIZE", 0),
                         HitOnly = RecordInt(f, "FETCH", 0) == 1,
+                        Model = f,
                     });
                 }
             }
@@ -108,7 +111,8 @@ namespace XpiServer
                         // head has every field asked for that is not a part field.
                         if (f == null && (fields == null || part != r.Head || s.Db.IsPartField(m.Def))) continue;
                         if (m.HitOnly && (hitFields == null || !hitFields.Contains(m.Def.Name))) continue;
-                        WriteRecordField(parent, m, f == null ? new List<string>() : f.Values, types, type == "ELEMENT");
+                        if (m.Def.Type == 14 && type != "ELEMENT") WriteStringField(parent, s.Db, r, part, m, f, types, req);
+                        else WriteRecordField(parent, m, f == null ? new List<string>() : f.Values, types, type == "ELEMENT");
                     }
                 }
                 if (type == "TFORM") WriteTform(res, rec);
@@ -124,6 +128,7 @@ namespace XpiServer
             foreach (XmlElement e in req.SelectNodes("RECORD"))
             {
                 StoredRecord r = new StoredRecord();
+                PullFieldData(session, e);
                 ApplyRecordValues(db, r, e);
                 string name = db.RecordName(r);
                 if (name.Length > 0 && db.LiveRecords().Concat(added).Any(o => string.Equals(db.RecordName(o), name, StringComparison.OrdinalIgnoreCase)))
@@ -145,6 +150,7 @@ namespace XpiServer
             if (values == null) throw new XpiError(ErrBadOperation, "UPDATE_REQ needs VALUES");
             RecordSelection s = SelectRecords(session, req);
             CheckRecordsWritable(req, s);
+            PullFieldData(session, values);
             // Tried on an empty record first, so that bad values change no record.
             ApplyRecordValues(s.Db, new StoredRecord(), values);
             foreach (StoredRecord r in s.Records)
@@ -274,7 +280,8 @@ namespace XpiServer
 
         // Writes the head FIELDs and the PARTs of a request RECORD or VALUES element into a record.
         // A PART is found by its NR, else by its name; one not found is added with the next
-        // number and its name in the part name field. DELETE="T" removes the part.
+        // number and its name in the part name field. DELETE="T" removes the part. Then come the
+        // extraction targets and NLP_INFO (FieldHandlers.cs).
         private static void ApplyRecordValues(Database db, StoredRecord r, XmlElement values)
         {
             foreach (XmlNode node in values.ChildNodes)
@@ -309,6 +316,7 @@ namespace XpiServer
                 }
                 foreach (XmlElement f in e.SelectNodes("FIELD")) db.PutValues(part, f);
             }
+            ExtractFields(db, r, values);
         }
 
         // RECORD attributes, and with parts the number and name of each part (replies to a

@@ -23,6 +23,7 @@ namespace XpiServer
             RegisterRecords();
             RegisterGrid();
             RegisterForms();
+            RegisterFields();
         }
 
         // Each area registers its requests and the features it serves, in a file of its own.
@@ -32,6 +33,7 @@ namespace XpiServer
         partial void RegisterRecords();
         partial void RegisterGrid();
         partial void RegisterForms();
+        partial void RegisterFields();
 
         private void Session(ServerSession session, XmlElement req, XmlElement res)
         {
