@@ -268,6 +268,7 @@ namespace TelraNo.Trip.Obsaria.Ccl
 			m_dym = "";
 			m_history.Clear();
 			m_type = TdbCclCommandType.Misc;
+			m_affected = null;
 
 			xmlTransaction(xmlReq, "QUERY_RES", this, this);
 		}
@@ -291,6 +292,7 @@ namespace TelraNo.Trip.Obsaria.Ccl
 			m_dym = "";
 			m_history.Clear();
 			m_type = TdbCclCommandType.Misc;
+			m_affected = null;
 
 			xmlTransaction(xmlReq, "QUERY_RES", this, this);
 		}
@@ -361,9 +363,9 @@ namespace TelraNo.Trip.Obsaria.Ccl
 				// The dictionary indexer throws KeyNotFoundException for a window type that was
 				// neither created in the constructor nor mapped, before the null check runs.
 				TdbKernelWindow affected = m_windows[type];
-				// Throwing here aborts the reply mid-parse; windows of type Original skip the ID
+				// Throwing here aborts the reply mid-parse; windows of type Undefined skip the ID
 				// match, mapped windows must carry the ID they were mapped with.
-				if (affected == null || (affected.Type != TdbKernelWindowType.Original && affected.Id != window)) {
+				if (affected == null || (affected.Type != TdbKernelWindowType.Undefined && affected.Id != window)) {
 					// ID checks only performed when kernel window type is MAPPED!
 					throw new TdbException(-6);
 				}

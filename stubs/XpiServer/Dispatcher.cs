@@ -29,6 +29,9 @@ namespace XpiServer
         private readonly Dictionary<string, Action<ServerSession, XmlElement, XmlElement>> m_handlers =
             new Dictionary<string, Action<ServerSession, XmlElement, XmlElement>>();
 
+        // Replies not named after their request: request root -> reply root.
+        private readonly Dictionary<string, string> m_replyNames = new Dictionary<string, string>();
+
         // The TdbTripFeature numbers the stand-in serves, reported by SESSION_REQ CAPABILITIES.
         private readonly SortedSet<int> m_features = new SortedSet<int>();
 
@@ -50,7 +53,9 @@ namespace XpiServer
             XmlElement req = request.DocumentElement;
             string name = req.Name;
             XmlDocument reply = new XmlDocument();
-            XmlElement res = reply.CreateElement(name.EndsWith("_REQ") ? name.Substring(0, name.Length - 4) + "_RES" : name);
+            string resName;
+            if (!m_replyNames.TryGetValue(name, out resName)) resName = name.EndsWith("_REQ") ? name.Substring(0, name.Length - 4) + "_RES" : name;
+            XmlElement res = reply.CreateElement(resName);
             reply.AppendChild(res);
             try
             {

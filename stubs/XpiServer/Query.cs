@@ -4,6 +4,7 @@
 //   w1 w2           the words one after the other in one field value
 //   FIELD=value     text field: the words in that field; phrase field: the whole value;
 //                   integer, number, date and time fields: the value (value* = values that begin so)
+//   {_SXX}=n        the records of search set n, with their hits
 //   a AND b, a OR b, a NOT b, ( ... )   with AND binding tighter than OR, NOT tighter than AND
 // Words compare without regard to case. Every word or value that matches is a hit.
 using System;
@@ -36,9 +37,9 @@ namespace XpiServer
     {
         // Evaluates the expression over the live, indexed records of the database. A malformed expression
         // or an unknown field is an error reply.
-        public static QueryResult Evaluate(Database db, string ccl)
+        public static QueryResult Evaluate(Database db, string ccl, Func<int, QueryResult> sets = null)
         {
-            Parser p = new Parser(db, Tokens(ccl));
+            Parser p = new Parser(db, Tokens(ccl)) { Sets = sets };
             Dictionary<StoredRecord, Match> matches = p.Or();
             if (p.Pos < p.Tokens.Count)
                 throw new XpiError(Dispatcher.ErrBadQuery, "Unexpected '" + p.Tokens[p.Pos] + "' in the query");
@@ -121,6 +122,7 @@ namespace XpiServer
         {
             public readonly List<string> Tokens;
             public int Pos;
+            public Func<int, QueryResult> Sets;
             private readonly Database m_db;
 
             public Parser(Database db, List<string> tokens)
@@ -188,6 +190,21 @@ namespace XpiServer
                     Dictionary<StoredRecord, Match> inner = Or();
                     if (!Next(")")) throw new XpiError(Dispatcher.ErrBadQuery, "Missing ')' in the query");
                     return inner;
+                }
+                if (Sets != null && Pos + 2 < Tokens.Count && Tokens[Pos] == "{_SXX}" && Tokens[Pos + 1] == "=")
+                {
+                    int n;
+                    QueryResult set = int.TryParse(Tokens[Pos + 2], out n) ? Sets(n) : null;
+                    if (set == null) throw new XpiError(Dispatcher.ErrBadQuery, "No search set " + Tokens[Pos + 2]);
+                    Pos += 3;
+                    Dictionary<StoredRecord, Match> found = new Dictionary<StoredRecord, Match>();
+                    foreach (StoredRecord r in set.Records)
+                    {
+                        Match m = new Match { Hits = set.Hits[r] };
+                        m.Fields.UnionWith(set.HitFields[r]);
+                        found[r] = m;
+                    }
+                    return found;
                 }
                 FieldDef field = null;
                 if (Pos + 1 < Tokens.Count && Tokens[Pos + 1] == "=")

@@ -21,6 +21,7 @@ namespace XpiServer
             RegisterDesign();
             RegisterClusters();
             RegisterRecords();
+            RegisterSearch();
         }
 
         // Each area registers its requests and the features it serves, in a file of its own.
@@ -28,6 +29,9 @@ namespace XpiServer
         partial void RegisterDesign();
         partial void RegisterClusters();
         partial void RegisterRecords();
+        partial void RegisterSearch();
+        // Keeps the search history of a logout with SAVE for the user's next login with RESTART.
+        partial void KeepSearch(ServerSession session, XmlElement req);
 
         private void Session(ServerSession session, XmlElement req, XmlElement res)
         {
@@ -38,6 +42,7 @@ namespace XpiServer
                     if (!Store.Users.TryGetValue(req.GetAttribute("USER"), out user) || user.Password != req.GetAttribute("PASS"))
                         throw new XpiError(ErrBadLogin, "Invalid user name or password");
                     session.User = user;
+                    KeepSearch(session, req);
                     res.SetAttribute("VERSION", KernelVersion);
                     res.SetAttribute("CHARSET", "UTF8");
                     res.SetAttribute("QUEUE", user.Queue);
@@ -48,6 +53,7 @@ namespace XpiServer
                     rights.SetAttribute("SM", TF(user.SystemManager));
                     break;
                 case "LOGOUT":
+                    KeepSearch(session, req);
                     session.User = null;
                     session.Closed = true;
                     break;

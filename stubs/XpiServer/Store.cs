@@ -144,6 +144,7 @@ namespace XpiServer
             }
             LoadControlSeed(seed.DocumentElement);
             LoadClusterSeed(seed.DocumentElement);
+            LoadSearchSeed(seed.DocumentElement);
         }
 
         public Database Database(string name)
@@ -157,5 +158,6 @@ namespace XpiServer
         // The areas read their own parts of the seed.
         partial void LoadControlSeed(XmlElement seed);
         partial void LoadClusterSeed(XmlElement seed);
+        partial void LoadSearchSeed(XmlElement seed);
     }
 }
