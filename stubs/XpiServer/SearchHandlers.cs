@@ -231,6 +231,12 @@ namespace XpiServer
             return Regex.Matches(q, @"[\p{L}\p{N}*]+").Select(m => m.Value.ToUpperInvariant()).ToList();
         }
 
+        private static bool IsQueryWord(List<string> words, string word)
+        {
+            string w = word.ToUpperInvariant();
+            return words.Any(q => q.EndsWith("*") ? w.StartsWith(q.TrimEnd('*'), StringComparison.Ordinal) : w == q);
+        }
+
         // Each unknown word of a query that found nothing, replaced by the nearest word of the
         // database (at most two edits away); null when no word changes.
         private static string DidYouMean(Database db, string query)
@@ -353,14 +359,15 @@ namespace XpiServer
             for (int i = 0; i < records.Count; i++)
             {
                 w.Starts.Add(w.Lines.Count);
-                w.Lines.Add("Record " + (i + 1) + " of " + records.Count + " in " + set.Db.Name + ": " + set.Db.RecordName(records[i]));
+                string name = set.Db.RecordName(records[i]);
+                w.Lines.Add("Record " + (i + 1) + " of " + records.Count + " in " + set.Db.Name + (name.Length > 0 ? ": " + name : ""));
                 foreach (StoredPart p in records[i].Parts)
                     foreach (StoredField f in p.Fields.Where(f => f.Type != 14))
                         foreach (string v in f.Values)
                         {
                             string prefix = f.Name + ": ";
                             foreach (Match m in Regex.Matches(v, @"[\p{L}\p{N}]+"))
-                                if (words.Any(q => q.EndsWith("*") ? m.Value.ToUpperInvariant().StartsWith(q.TrimEnd('*')) : m.Value.ToUpperInvariant() == q))
+                                if (IsQueryWord(words, m.Value))
                                     w.Hits.Add(new[] { w.Lines.Count, prefix.Length + m.Index, m.Length });
                             w.Lines.Add(prefix + v);
                         }

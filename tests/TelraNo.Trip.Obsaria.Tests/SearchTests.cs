@@ -60,5 +60,47 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal(0, search.LastSearchSet.RecordCount);
             Assert.Equal("FIND SEARCH", search.LastSearchSet.DidYouMean);
         }
+
+        private static string Title(TdbRecord r)
+        {
+            return r.Head["TITLE"].Values[0];
+        }
+
+        [Fact]
+        public void XPathSearchesAField()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            search.ExecuteXPath("/BOOKS//AUTHOR[.='Ada Lovelace']");
+            Assert.Equal(2, search.LastSearchSet.RecordCount);
+        }
+
+        [Fact]
+        public void SearchSetRecordsAreFetchedInOrder()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            search.Execute("FIND search");
+            TdbSearchSet set = search.LastSearchSet;
+            Assert.Equal(new[] { "Learning to search", "Gardening for beginners", "Search engines" },
+                set.Cast<TdbRecord>().Select(Title));
+            Assert.Equal("Search engines", Title(set[2]));
+
+            TdbRecord template = new TdbRecord(s);
+            template.AddToTemplate("TITLE");
+            set.RetrievalTemplate = template;
+            set.SortKeys = "TITLE";
+            set.ClearCache();
+            Assert.Equal("Gardening for beginners", Title(set[0]));
+            Assert.Null(set[0].Head["AUTHOR"]);
+            set.RetrieveReversed = true;
+            set.ClearCache();
+            Assert.Equal("Search engines", Title(set[0]));
+            set.SortKeys = "";
+            set.RetrieveReversed = false;
+            set.SortRanked = true;
+            set.ClearCache();
+            Assert.Equal("Learning to search", Title(set[0]));
+        }
     }
 }
