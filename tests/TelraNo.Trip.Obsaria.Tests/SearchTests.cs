@@ -17,16 +17,24 @@ namespace TelraNo.Trip.Obsaria.Tests
             m_server = server;
         }
 
-        // A search on BOOKS, which holds three books from the first call on.
-        private TdbSearch Books(out TdbSession s)
+        // A new session; BOOKS holds three books from the first call on.
+        private TdbSession Books()
         {
-            s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
-            TdbSearch search = new TdbSearch(s);
-            search.Execute("BASE BOOKS");
-            if (search.LastSearchSet.RecordCount > 0) return search;
+            TdbSession s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
+            TdbCclCommand cmd = new TdbCclCommand(s);
+            cmd.ExecDirect("BASE BOOKS");
+            if (cmd.HistoryUpdates[0].RecordCount > 0) return s;
             Book(s, "Learning to search", "Ada Lovelace", "How to search text databases quickly.");
             Book(s, "Gardening for beginners", "Tom Green", "Plants and soil, with search tips.");
             Book(s, "Search engines", "Ada Lovelace", "Indexes and ranking.");
+            return s;
+        }
+
+        private TdbSearch Books(out TdbSession s)
+        {
+            s = Books();
+            TdbSearch search = new TdbSearch(s);
+            search.Execute("BASE BOOKS");
             return search;
         }
 
@@ -64,6 +72,79 @@ namespace TelraNo.Trip.Obsaria.Tests
         private static string Title(TdbRecord r)
         {
             return r.Head["TITLE"].Values[0];
+        }
+
+        [Fact]
+        public void SetsCombineAndAreDeleted()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            search.Execute("FIND gardening");
+            int garden = search.LastSearchSet.SearchId;
+            search.Execute("FIND ranking");
+            Assert.Equal(TdbKernelWindowType.History, search.AffectedWindow.Type);
+            Assert.EndsWith("hits: FIND ranking", search.AffectedWindow.Lines.Last());
+            search.HistoryDelta = true;
+            search.Execute("FIND {_SXX}=" + garden + " {_ORX} {_SXX}=" + search.LastSearchSet.SearchId);
+            Assert.Null(search.AffectedWindow);
+            Assert.Equal(2, search.LastSearchSet.RecordCount);
+            Assert.Equal(4, search.SearchSetCount);
+
+            search.GetSearchSetById(garden).Delete();
+            Assert.True(search.HistoryReplaced);
+            Assert.Null(search.GetSearchSetById(garden));
+            Assert.Equal(3, search.SearchSetCount);
+            search.Execute("{_DEL} ALL");
+            Assert.Equal(TdbCclCommandType.HistoryReplace, search.CommandType);
+            Assert.Equal(0, search.SearchSetCount);
+
+            search.Execute("FIND ada");
+            search.Clear();
+            Assert.Equal(0, search.SearchSetCount);
+            search.Execute("FIND ada");
+            search.Close();
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => search.Execute("DISPLAY 1")));
+        }
+
+        [Fact]
+        public void RollbackUndoesSearchesSinceTheCheckpoint()
+        {
+            TdbSession s = Books();
+            TdbCclCommand cmd = new TdbCclCommand(s);
+            cmd.ExecDirect("BASE BOOKS");
+            cmd.CheckPoint();
+            cmd.ExecDirect("FIND search");
+            int number = cmd.HistoryUpdates[0].SearchId;
+            cmd.RollbackToCheckPoint();
+            cmd.ExecDirect("FIND ada");
+            Assert.Equal(number, cmd.HistoryUpdates[0].SearchId);
+            Assert.Equal(2, cmd.HistoryUpdates[0].RecordCount);
+        }
+
+        [Fact]
+        public void DisplayFillsAMappedWindow()
+        {
+            TdbSession s = Books();
+            TdbCclCommand cmd = new TdbCclCommand(s);
+            TdbKernelWindow w = new TdbKernelWindow(s, TdbKernelWindowType.Display, 3, 80);
+            cmd.MapKernelWindow(w);
+            cmd.ExecDirect("BASE BOOKS");
+            cmd.ExecDirect("FIND ada");
+            cmd.ExecDirect("DISPLAY");
+            Assert.Same(w, cmd.AffectedWindow);
+            Assert.True(w.IsAtTop && w.IsScrolling);
+            Assert.Equal("Record 1 of 2 in BOOKS|TITLE: Learning to search|AUTHOR: [Ada] Lovelace", w.ToFormattedString("[", "]", "|"));
+            Assert.Equal(new[] { 2, 8, 3 }, new[] { w.Hits[0].Line, w.Hits[0].Start, w.Hits[0].Length });
+            Assert.Contains("{\\f1\\fs20\\cf1 Ada}", w.ToRtfString(new TdbKernelWindowFont(), new TdbKernelWindowFont()));
+            w.ScrollDown();
+            Assert.StartsWith("ABSTRACT:", w.Lines[0]);
+            w.ScrollNext();
+            Assert.Equal("Record 2 of 2 in BOOKS", w.Lines[0]);
+            w.ScrollUp();
+            w.ScrollPrevious();
+            Assert.True(w.IsAtTop);
+            w.Close();
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => w.ScrollDown()));
         }
 
         [Fact]
