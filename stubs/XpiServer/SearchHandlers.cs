@@ -49,7 +49,10 @@ namespace XpiServer
             if (Op(req) == "LOGOUT" && Flag(req, "SAVE"))
                 Store.SavedSearches[session.User.Name] = session.Search;
             else if (Op(req) == "LOGIN" && Flag(req, "RESTART") && Store.SavedSearches.TryGetValue(session.User.Name, out saved))
+            {
                 session.Search = saved;
+                Store.SavedSearches.Remove(session.User.Name);
+            }
         }
 
         private void QueryRequest(ServerSession session, XmlElement req, XmlElement res)

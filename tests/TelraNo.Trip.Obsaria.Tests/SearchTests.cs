@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml;
 
 using TelraNo.Trip.Obsaria.Ccl;
 using TelraNo.Trip.Obsaria.Data;
@@ -145,6 +149,144 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.True(w.IsAtTop);
             w.Close();
             Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => w.ScrollDown()));
+        }
+
+        [Fact]
+        public void ExpandListsTheTermsOfAField()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            search.Execute("EXPAND AUTHOR");
+            Assert.Equal(TdbCclCommandType.TermList, search.CommandType);
+            Assert.Equal(new[] { "ADA LOVELACE:2", "TOM GREEN:1" }, search.TermList.ToArray().Select(t => t.Term + ":" + t.RecordCount));
+
+            search.UseOnDemandTermLists = true;
+            search.Execute("EXPAND ABSTRACT=S*");
+            TdbTermList terms = search.TermList;
+            Assert.True(terms.IsOnDemand);
+            Assert.Equal("EXPAND ABSTRACT=S*", terms.Command);
+            Assert.Equal(new[] { "SEARCH:2", "SOIL:1" }, terms.ToArray().Select(t => t.Term + ":" + t.RecordCount));
+        }
+
+        [Fact]
+        public void RelateFillsTheTermTree()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            search.Execute("USE THESAURUS SUBJECTS");
+            Assert.Equal("SUBJECTS", search.CurrentThesaurusName);
+            search.Execute("RELATE databases");
+            Assert.Equal(TdbCclCommandType.TermTree, search.CommandType);
+            TdbTermTree tree = search.TermTree;
+            Assert.Equal(new[] { "Computing", "Databases", "Text databases", "Information retrieval" }, tree.Select(e => e.Term));
+            TdbTreeEntry db = tree[1];
+            Assert.Equal(new[] { 0, 1, 2 }, tree.Take(3).Select(e => e.Level));
+            Assert.Same(tree[0], db.Parents.Single());
+            Assert.Same(tree[2], db.Children.Single());
+            Assert.Same(db, tree[2].Parents.Single());
+            Assert.Same(tree[3], db.Relations.Single());
+            Assert.Equal(new[] { "Data banks", "Databanks" }, db.Synonyms);
+            Assert.Equal("Organised collections of data.", db.Comment);
+            Assert.Equal(2, tree[0].Children.Count);
+        }
+
+        [Fact]
+        public void FragmentsOfASearchSetMarkHits()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            search.Execute("FIND search");
+            XmlDocument doc = search.LastSearchSet.AsFragmentSet("TITLE", 1, 2, true);
+            Assert.Equal("FRAGMENTSET", doc.DocumentElement.Name);
+            Assert.Equal(new[] { "Learning to search", "Gardening for beginners" }, doc.SelectNodes("//TITLE").Cast<XmlNode>().Select(n => n.InnerText));
+            Assert.Equal("search", doc.SelectSingleNode("//HIT").InnerText);
+            Assert.Null(search.LastSearchSet.AsFragmentSet("TITLE", 1, 2, false).SelectSingleNode("//HIT"));
+        }
+
+        private class Comforters : TdbNotificationSink
+        {
+            public readonly List<string> Seen = new List<string>();
+            public bool GoOn = true;
+
+            public Comforters(TdbSession s) : base(s) { }
+
+            public override bool OnSearchComforter(string msg)
+            {
+                Seen.Add(msg);
+                return GoOn;
+            }
+        }
+
+        [Fact]
+        public void ASinkSeesSearchComfortersAndBreaksOff()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            Comforters sink = new Comforters(s);
+            s.NotificationSink = sink;
+            search.Execute("FIND ada");
+            Assert.Equal(new[] { "Searching BOOKS: FIND ada", "2 records found in BOOKS" }, sink.Seen);
+            sink.GoOn = false;
+            search.Execute("FIND ada");
+            Assert.Equal(TdbCclCommandType.Abort, search.CommandType);
+            Assert.Equal(3, sink.Seen.Count);
+            Assert.Equal(2, search.SearchSetCount);
+        }
+
+        [Fact]
+        public void CancelBreaksOffASearch()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            search.Cancelable = true;
+            Task run;
+            // The stand-in answers nothing while its store is held, so the cancel comes first.
+            lock (m_server.Server.Store)
+            {
+                run = Task.Run(() => search.Execute("FIND ada"));
+                while (!s.CancelableTransactionIsRunning) Thread.Sleep(1);
+                search.Cancel();
+            }
+            run.Wait();
+            Assert.Equal(TdbCclCommandType.Abort, search.CommandType);
+            Assert.Equal(1, search.SearchSetCount);
+
+            search.Cancel();
+            Assert.Equal(-13, StandIn.Code(() => search.Execute("FIND ada")));
+            search.Execute("FIND ada");
+            Assert.Equal(2, search.SearchSetCount);
+        }
+
+        [Fact]
+        public void ARestartingLoginKeepsTheSavedHistory()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            search.Execute("FIND ada");
+            TdbSearchSet kept = search.LastSearchSet;
+            s.Logout(true);
+            s.Login(StandIn.Manager, StandIn.ManagerPassword, TdbLanguage.DefaultLanguage, true);
+            Assert.Equal("Search engines", Title(kept[1]));
+
+            search = new TdbSearch(s);
+            search.Execute("FIND gardening");
+            TdbSearchSet lost = search.LastSearchSet;
+            s.Logout(false);
+            s.Login(StandIn.Manager, StandIn.ManagerPassword, TdbLanguage.DefaultLanguage, true);
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => Title(lost[0])));
+        }
+
+        [Fact]
+        public void MistakesAreReported()
+        {
+            TdbSession s;
+            TdbSearch search = Books(out s);
+            Assert.Equal(XpiServer.Dispatcher.ErrBadQuery, StandIn.Code(() => search.Execute("FIND (ada")));
+            Assert.Equal(XpiServer.Dispatcher.ErrBadQuery, StandIn.Code(() => search.Execute("FROB ada")));
+            Assert.Equal(XpiServer.Dispatcher.ErrBadQuery, StandIn.Code(() => new TdbCclCommand(m_server.Login(StandIn.User, StandIn.UserPassword)).ExecDirect("FIND ada")));
+            Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => search.Execute("{_DEL} {_SXX}=99")));
+            Assert.Equal(XpiServer.Dispatcher.ErrBadOperation, StandIn.Code(() => new TdbCclCommand(s).RollbackToCheckPoint()));
+            Assert.Equal(1, search.SearchSetCount);
         }
 
         [Fact]
