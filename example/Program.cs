@@ -1,5 +1,6 @@
 // Example: logs in to a server (the stand-in in stubs/XpiServer will do), prints its version,
-// lists the databases, adds a book to BOOKS and searches for it.
+// lists the databases, adds a book to BOOKS and searches for it, with a record set and with
+// TdbSearch.
 // Usage: dotnet run --project example -- HOST PORT [USER PASSWORD]
 using System;
 
@@ -40,6 +41,15 @@ public static class Program
         found.Query = "TITLE=example*";
         found.Get();
         Console.WriteLine("Records with a title starting with 'example': " + found.QueryRecords);
+
+        TdbSearch search = new TdbSearch(session);
+        search.Execute("BASE BOOKS");
+        search.Execute("FIND TITLE=example*");
+        TdbSearchSet set = search.LastSearchSet;
+        Console.WriteLine("Search set " + set.SearchId + " (" + set.ParsedCommand + "): " + set.RecordCount + " records, " + set.HitCount + " hits");
+        if (set.RecordCount > 0)
+            Console.WriteLine("First record: " + set[0].Head["TITLE"].Values[0]);
+        search.Close();
 
         session.Logout();
         return 0;
