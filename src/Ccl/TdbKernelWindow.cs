@@ -226,7 +226,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 			
 			// The ANSI code page is taken from the local machine's default encoding, not from the
 			// session.
-			sb.Append("{"+"\\rtf1"+"\\ansi"+"\\ansicp")
+			sb.Append("{"+"\\rtf1"+"\\ansi"+"\\ansicpg")
 				.Append(System.Text.Encoding.Default.CodePage).Append("\\uc0\\deff0");
 			
 			// Both fonts share the GDI charset that matches the session encoding. Unlisted

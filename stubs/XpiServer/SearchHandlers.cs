@@ -84,10 +84,12 @@ namespace XpiServer
             }
         }
 
+        private static readonly Dictionary<string, string> CclTokens = new Dictionary<string, string>
+            { { "{_FIN}", "FIND" }, { "{_OPN}", "BASE" }, { "{_DEL}", "DELETE" }, { "{_ORX}", "OR" } };
+
         private void Ccl(ServerSession session, string statement, bool delta, bool paged, XmlElement res)
         {
-            string text = Regex.Replace(statement, @"\{_(FIN|OPN|DEL|ORX)\}", m =>
-                m.Groups[1].Value == "FIN" ? "FIND" : m.Groups[1].Value == "OPN" ? "BASE" : m.Groups[1].Value == "DEL" ? "DELETE" : "OR");
+            string text = Regex.Replace(statement, @"\{_(FIN|OPN|DEL|ORX)\}", m => CclTokens[m.Value]);
             text = Regex.Replace(text, @"\s+", " ");
             int space = text.IndexOf(' ');
             string verb = (space < 0 ? text : text.Substring(0, space)).ToUpperInvariant();
@@ -106,7 +108,7 @@ namespace XpiServer
                         all.Hits[r] = 0;
                         all.HitFields[r] = new HashSet<string>();
                     }
-                    NewSet(session, db, "BASE " + db.Name, all, delta, res);
+                    NewSet(session, db, "BASE " + db.Name, "", all, delta, res);
                     break;
                 case "FIND":
                     if (s.Base == null) throw new XpiError(ErrBadQuery, "No database is open: use BASE first");
@@ -146,7 +148,7 @@ namespace XpiServer
             if (!m.Success) throw new XpiError(ErrBadQuery, "XPath not served: " + xpath);
             Database db = m.Groups[1].Success ? Store.Database(m.Groups[1].Value) : session.Search.Base;
             if (db == null) throw new XpiError(ErrBadQuery, "No database is open");
-            Search(session, db, m.Groups[2].Value + "=\"" + m.Groups[4].Value + "\"", xpath, true, res);
+            Search(session, db, m.Groups[2].Value + "=\"" + m.Groups[4].Value + "\"", xpath, false, res);
         }
 
         // Runs a search with a comforter before and after; a client that breaks off gets ABORT.
@@ -164,7 +166,7 @@ namespace XpiServer
                 Add(res, "ABORT");
                 return;
             }
-            NewSet(session, db, command, result, delta, res);
+            NewSet(session, db, command, query, result, delta, res);
             if (result.Records.Count == 0)
             {
                 string dym = DidYouMean(db, query);
@@ -174,10 +176,10 @@ namespace XpiServer
 
         // Adds a set to the history. Without HISTORY_DELTA a mapped history window shows the
         // whole history first; the HISTORY update carries the new set.
-        private void NewSet(ServerSession session, Database db, string command, QueryResult result, bool delta, XmlElement res)
+        private void NewSet(ServerSession session, Database db, string command, string query, QueryResult result, bool delta, XmlElement res)
         {
             SearchState s = session.Search;
-            SearchSet set = new SearchSet { Number = ++s.LastNumber, Db = db, Command = command, Result = result };
+            SearchSet set = new SearchSet { Number = ++s.LastNumber, Db = db, Command = command, Query = query, Result = result };
             s.Sets.Add(set);
             int id;
             if (!delta && session.Mapped.TryGetValue("HISTORY", out id))
@@ -209,14 +211,16 @@ namespace XpiServer
         private void DeleteSets(ServerSession session, string rest, XmlElement res)
         {
             SearchState s = session.Search;
-            if (rest.ToUpperInvariant() == "ALL")
-                s.Sets.Clear();
+            bool all = rest.ToUpperInvariant() == "ALL";
+            List<SearchSet> gone = all ? new List<SearchSet>(s.Sets) : new List<SearchSet>();
             foreach (Match m in Regex.Matches(rest, @"\{_SXX\}\s*=\s*(\d+)"))
             {
                 SearchSet set = s.Set(int.Parse(m.Groups[1].Value));
                 if (set == null) throw new XpiError(ErrNotFound, "No search set " + m.Groups[1].Value);
-                s.Sets.Remove(set);
+                gone.Add(set);
             }
+            if (gone.Count == 0 && !all) throw new XpiError(ErrBadQuery, "DELETE needs ALL or {_SXX}=n");
+            s.Sets.RemoveAll(gone.Contains);
             if (s.Sets.Count > 0)
             {
                 XmlElement history = Add(res, "HISTORY");
@@ -228,9 +232,9 @@ namespace XpiServer
         }
 
         // The words of the query (not fields, operators or set references), for hit positions.
-        private static List<string> QueryWords(string command)
+        private static List<string> QueryWords(string query)
         {
-            string q = Regex.Replace(command, @"\{_SXX\}\s*=\s*\d+|\w+\s*=|\b(AND|OR|NOT|FIND|BASE)\b", " ");
+            string q = Regex.Replace(query, @"\{_SXX\}\s*=\s*\d+|\w+\s*=|\b(AND|OR|NOT)\b", " ", RegexOptions.IgnoreCase);
             return Regex.Matches(q, @"[\p{L}\p{N}*]+").Select(m => m.Value.ToUpperInvariant()).ToList();
         }
 
@@ -357,7 +361,7 @@ namespace XpiServer
             w.Hits.Clear();
             w.Starts.Clear();
             w.Top = 0;
-            List<string> words = QueryWords(set.Command);
+            List<string> words = QueryWords(set.Query);
             List<StoredRecord> records = set.Result.Records.FindAll(r => !r.Deleted);
             for (int i = 0; i < records.Count; i++)
             {

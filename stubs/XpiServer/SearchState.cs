@@ -3,17 +3,17 @@
 // kernel windows and term lists; and the seed's thesaurus records.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Xml;
 
 namespace XpiServer
 {
-    // A search set: its number, the database searched, the parsed command and what it found.
+    // A search set: its number, the database searched, the parsed command, the query evaluated
+    // and what it found.
     public class SearchSet
     {
         public int Number;
         public Database Db;
-        public string Command;
+        public string Command, Query = "";
         public QueryResult Result;
 
         public long Recs { get { return Result.Records.Count; } }

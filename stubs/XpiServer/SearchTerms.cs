@@ -147,7 +147,7 @@ namespace XpiServer
             if (spec == null) throw new XpiError(ErrBadOperation, "XML_FRAGMENT_SET_REQ needs a FRAGMENT_SPEC");
             SearchSet set = session.Search.Set(RecordInt(spec, "SEARCH_SET", 0));
             if (set == null) throw new XpiError(ErrNotFound, "No search set " + spec.GetAttribute("SEARCH_SET"));
-            List<string> words = QueryWords(set.Command);
+            List<string> words = QueryWords(set.Query);
             List<StoredRecord> records = set.Result.Records.FindAll(r => !r.Deleted);
             int from = Math.Max(1, RecordInt(spec, "FROM", 1));
             for (int i = from; i <= Math.Min(records.Count, RecordInt(spec, "TO", records.Count)); i++)
