@@ -161,7 +161,7 @@ namespace XpiServer
                 foreach (XmlNode n in nodes.Cast<XmlNode>().ToList())
                 {
                     XmlElement fragment = Add(res, "FRAGMENT");
-                    fragment.SetAttribute("RECORD", i.ToString());
+                    fragment.SetAttribute("RIS", i.ToString());
                     fragment.SetAttribute("BASE", set.Db.Name);
                     fragment.SetAttribute("ID", records[i - 1].Id.ToString());
                     fragment.AppendChild(n.CloneNode(true));
