@@ -148,8 +148,12 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbKernelWindow window = new TdbKernelWindow(s);
             form.Test(window);
             Assert.Equal(new[] { "Dune", "by", "Herbert", "", "Emma", "by", "Austen", "" }, window.Lines);
+            // With a search set current, only its records are formatted; the lines are replaced.
+            TdbSearch search = new TdbSearch(s);
+            search.Execute("BASE BOOKS");
+            search.Execute("FIND TITLE=Emma");
             form.Test(window);
-            Assert.Equal(8, window.Lines.Count);
+            Assert.Equal(new[] { "Emma", "by", "Austen", "" }, window.Lines);
             s.Logout();
         }
 
