@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 
+using TelraNo.Trip.Obsaria.Data;
 using TelraNo.Trip.Obsaria.Logging;
 using TelraNo.Trip.Obsaria.Pool;
 using Xunit;
@@ -27,8 +28,6 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbConnectionPool pool = web
                 ? new TdbWebConnectionPool(StandIn.Host, m_server.HttpPort, StandIn.User, StandIn.UserPassword, TdbLanguage.English, stepping)
                 : new TdbTripNetConnectionPool(StandIn.Host, m_server.TcpPort, StandIn.User, StandIn.UserPassword, TdbLanguage.English, stepping);
-            // Isolation needs the stand-in's QUERY_REQ CHECKPOINT/ROLLBACK (search issue).
-            pool.IsolateSessions = false;
             return pool;
         }
 
@@ -98,11 +97,26 @@ namespace TelraNo.Trip.Obsaria.Tests
             pool.Close();
         }
 
-        [Fact(Skip = "Needs the stand-in's QUERY_REQ CHECKPOINT from the search issue")]
+        [Fact]
+        public void IsolatedSessionLosesItsSearchSetsOnReturn()
+        {
+            TdbConnectionPool pool = Pool(false, 1);
+            TdbPooledSession session = pool.Acquire();
+            TdbSearch search = new TdbSearch(session);
+            search.Execute("BASE BOOKS");
+            search.Execute("FIND search");
+            int id = search.LastSearchSet.SearchId;
+            session.Logout();
+            Assert.Same(session, pool.Acquire());
+            // The rollback on release dropped the set made after the checkpoint on acquire.
+            Assert.Equal(Dispatcher.ErrNotFound, StandIn.Code(() => new TdbSearch(session).Execute("{_DEL} {_SXX}=" + id)));
+            pool.Close();
+        }
+
+        [Fact]
         public void BrokenConnectionIsReplacedOnAcquire()
         {
             TdbConnectionPool pool = Pool(false, 1);
-            pool.IsolateSessions = true;
             TdbPooledSession first = pool.Acquire();
             first.Logout();
             m_server.Server.DropConnections();
