@@ -121,12 +121,12 @@ namespace TelraNo.Trip.Obsaria.Facet
          } 
          else 
          {
-            // Frequency and alphabetic order both add the same frequency sort clause; any other
-            // order adds nothing.
+            // Both frequency orders add the frequency sort clause (REVERSED gives its direction);
+            // any other order adds nothing.
             switch (SortOrder) 
             {
-               case TdbFacetSortOrder.Frequency:
-               case TdbFacetSortOrder.Alphabetic:
+               case TdbFacetSortOrder.FrequencyAscending:
+               case TdbFacetSortOrder.FrequencyDescending:
                   expr += " {_SOR}={_FRQ}";
                   break;
             }

@@ -142,10 +142,10 @@ namespace TelraNo.Trip.Obsaria.Facet {
                 // for the server version that does not directly support baselines we have to use the command filterset fields order by frequency instead
                 // however, that technique does not support baselines
                 switch (SortOrder) {
-                    // Only an ascending or descending order adds frequency sorting; any other sort
-                    // order adds nothing to the plain command.
-                    case TdbFacetSortOrder.Ascending:
-                    case TdbFacetSortOrder.Descending:
+                    // Only a frequency order adds frequency sorting (REVERSED gives its direction);
+                    // any other sort order adds nothing to the plain command.
+                    case TdbFacetSortOrder.FrequencyAscending:
+                    case TdbFacetSortOrder.FrequencyDescending:
                         facetpart += " {_SOR}={_FRQ}";
                         break;
                 }

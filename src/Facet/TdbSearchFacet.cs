@@ -37,15 +37,15 @@ namespace TelraNo.Trip.Obsaria.Facet
 
         /// <summary>
         /// @see TdbFacet#setSortOrder(XQQuery.facet.TdbFacetSortOrder)
-        /// @throws TdbException if the value specified for the sort order is anything other than None.
+        /// @throws TdbException if the value specified for the sort order is anything other than Default.
         /// </summary>
         public override TdbFacetSortOrder SortOrder
         {
             set
             {
-                if (value != TdbFacetSortOrder.None)
+                if (value != TdbFacetSortOrder.Default)
                 {
-                    // Any order other than None is rejected, because values have to stay in the
+                    // Any order other than Default is rejected, because values have to stay in the
                     // order the statements were added.
                     throw new TdbException(-10, "Cannot assign a sort order to an instance of the TdbSearchFacet class.");
                 }
