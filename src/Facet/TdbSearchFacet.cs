@@ -78,9 +78,10 @@ namespace TelraNo.Trip.Obsaria.Facet
         public override void Clear()
         {
             base.Clear();
-            // Only the ids are cleared here; queries remain, so a later definition change rebuilds
-            // commands for queries whose ids are gone.
+            // Ids, queries and values go together, so a cleared facet can be filled again.
             statementIds.Clear();
+            queries.Clear();
+            values.Clear();
         }
 
         /// <summary>

@@ -165,13 +165,19 @@ namespace TelraNo.Trip.Obsaria.Tests
             f.Database = "GOODS";
             f.RegisterBaseline = true;
             f.BaselineKey = "kept";
+            TdbSearchFacet q = new TdbSearchFacet("queries");
+            q.Add("soft", "soft");
+            q.Database = "GOODS";
             set.Add(f);
+            set.Add(q);
             set.Get();
             set.Clear(false);
-            Assert.Equal(0, set.FacetCount);
-            Assert.Equal(0, f.ValueCount);
+            Assert.Equal(new[] { 0, 0, 0 }, new[] { set.FacetCount, f.ValueCount, q.ValueCount });
             Assert.Equal(-999, StandIn.Code(() => set.Get()));
 
+            // A cleared search facet takes new queries.
+            q.Add("red", "COLOUR=red");
+            Assert.Equal("red:3", Get(s, q));
             set.Add(f);
             set.Get();
             set.Close();
