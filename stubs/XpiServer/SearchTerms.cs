@@ -12,7 +12,6 @@ namespace XpiServer
     {
         partial void RegisterSearchTerms()
         {
-            Register("TERM_REQ", TermRequest);
             Register("XML_FRAGMENT_SET_REQ", FragmentSet);
             m_replyNames["XML_FRAGMENT_SET_REQ"] = "FRAGMENTSET";
         }
@@ -64,8 +63,9 @@ namespace XpiServer
             e.SetAttribute("RECS", t.Recs.ToString());
         }
 
-        // CREATE keeps the last paged term list as a term set; GET sends terms FROM..TO of it.
-        private void TermRequest(ServerSession session, XmlElement req, XmlElement res)
+        // TERM_REQ (registered with the facet term lists): CREATE keeps the last paged term list
+        // as a term set; GET sends terms FROM..TO of it.
+        partial void SearchTermRequest(ServerSession session, XmlElement req, XmlElement res)
         {
             int id = RecordInt(req, "TERMSET_ID", 0);
             List<ListedTerm> terms;
