@@ -669,13 +669,14 @@ namespace TelraNo.Trip.Obsaria.Data
         {
             // Only DETAIL nodes are applied; other nodes are ignored. Missing numeric attributes
             // become 0, and the command text is taken only when the first child is a text node.
-            // The GRAPH flag set here decides whether RetrievalTemplate switches to a graph
-            // template.
+            // The GRAPH flag and BASE set here decide whether RetrievalTemplate switches to a
+            // graph template.
             if (node.Name.Equals("DETAIL"))
             {
                 m_nSearchSet = DOMUtils.getIntegerAttr(node, "SEARCH", 0);
                 m_nRecordCount = DOMUtils.getIntegerAttr(node, "RECS", 0);
                 m_nHitCount = DOMUtils.getIntegerAttr(node, "HITS", 0);
+                m_strDatabase = DOMUtils.getStringAttr(node, "BASE") ?? "";
                 XmlNode textNode = node.FirstChild;
                 if (null != textNode && textNode.NodeType==XmlNodeType.Text)
                 {

@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 
 using TelraNo.Trip.Obsaria.Graph;
+using TelraNo.Trip.Obsaria.Utils;
 
 namespace TelraNo.Trip.Obsaria.Session
 {
@@ -45,9 +46,27 @@ namespace TelraNo.Trip.Obsaria.Session
       return true;
     }
 
+    /// <summary>A graph comforter's PATH_LISTs (working or result paths) for the public overload.</summary>
     internal virtual bool OnGraphComforter(XmlNodeList graphLists)
     {
-      return true;
+      TdbGraphNotification detail = new TdbGraphNotification();
+      foreach (XmlNode list in graphLists)
+      {
+        if (list.Name != XpiNames.GraphPathList) continue;
+        TdbGraphPathSink paths = new TdbGraphPathSink(m_session);
+        DOMUtils.sinkChildren(list, paths, null);
+        if (DOMUtils.getStringAttr(list, XpiNames.GraphPathListType) == XpiNames.GraphPathResultList)
+        {
+          detail.ResultPaths = paths.Paths;
+          detail.TotalResultCount = paths.TotalCount;
+        }
+        else
+        {
+          detail.WorkingPaths = paths.Paths;
+          detail.TotalWorkingCount = paths.TotalCount;
+        }
+      }
+      return OnGraphComforter(detail);
     }
 
     public virtual bool OnGraphComforter(TdbGraphNotification notificationDetail)

@@ -220,6 +220,7 @@ namespace XpiServer
                 work = Scratch(import ? new Database { Name = db.Name, Kind = db.Kind, ExtendedType = db.ExtendedType } : db, db.Name, db.Owner);
             }
             Apply(work, req);
+            AddGraphFields(work);
             Refuse(DesignProblems(work));
             if (db == null) Store.Databases[name] = db = work;
             else db.CopyDesignFrom(work);

@@ -199,6 +199,7 @@ namespace XpiServer
             d.SetAttribute("SEARCH", set.Number.ToString());
             d.SetAttribute("RECS", set.Recs.ToString());
             d.SetAttribute("HITS", set.Hits.ToString());
+            if (set.Db.Property("GRAPH") == "T") d.SetAttribute("GRAPH", "T");
         }
 
         // DELETE ALL, or DELETE {_SXX}=n ...: the remaining sets as HISTORY, or when none remain

@@ -25,6 +25,7 @@ namespace XpiServer
             RegisterForms();
             RegisterFields();
             RegisterSearch();
+            RegisterGraph();
         }
 
         // Each area registers its requests and the features it serves, in a file of its own.
@@ -36,6 +37,7 @@ namespace XpiServer
         partial void RegisterForms();
         partial void RegisterFields();
         partial void RegisterSearch();
+        partial void RegisterGraph();
         // Keeps the search history of a logout with SAVE for the user's next login with RESTART.
         partial void KeepSearch(ServerSession session, XmlElement req);
 
