@@ -486,9 +486,8 @@ namespace TelraNo.Trip.Obsaria.Data
 				}
 				else
 				{
-					// Only a decimal point is allowed, so a sign or exponent in the stored text
-					// makes parsing throw.
-					return double.Parse(s,System.Globalization.NumberStyles.AllowDecimalPoint,System.Globalization.CultureInfo.InvariantCulture);
+					// Read as the setter writes it ("G", invariant): with sign and exponent.
+					return double.Parse(s,System.Globalization.NumberStyles.Float,System.Globalization.CultureInfo.InvariantCulture);
 				}
 			}
 			set

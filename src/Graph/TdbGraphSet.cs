@@ -61,7 +61,7 @@ namespace TelraNo.Trip.Obsaria.Graph
         public TdbGraphRecord this[int index]
 		{
 			// The index is passed straight to the lazily loaded search set; a record that is not a
-			// graph record throws and reports its record id.
+			// graph record throws and reports its index.
 			get
 			{
 				TdbRecord rec = SearchSet[index];
@@ -71,7 +71,7 @@ namespace TelraNo.Trip.Obsaria.Graph
 				}
 				else
 				{
-					throw new TdbException(String.Format("The record at index {0} is not a graph record", rec.RecordId));
+					throw new TdbException(String.Format("The record at index {0} is not a graph record", index));
 				}
 			}
 		}

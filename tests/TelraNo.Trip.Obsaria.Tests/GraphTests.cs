@@ -88,7 +88,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbGraph g = new TdbGraph(s, name);
             TdbGraphRecord v0 = g.CreateVertex("alice", p[0], true), v1 = g.CreateVertex("bob", people, p[1].RecordId, "p1", true);
             TdbGraphRecord knows = g.CreateEdge("knows", p[0], p[1], false);
-            knows.Weight = 2.5;
+            knows.Weight = 0.00001;
             knows.SetProperty("since", "2020");
             knows.Commit();
             g.CreateEdge("likes", people, p[1].RecordId, people, p[0].RecordId, true);
@@ -102,7 +102,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             Dictionary<string, TdbGraphRecord> edges = all.Where(r => r.IsEdge).ToDictionary(r => r.Name);
             Assert.Equal(3, edges.Count);
             TdbGraphRecord e = edges["knows"];
-            Assert.Equal(new object[] { people, p[0].RecordId, people, p[1].RecordId, 2.5, 1, "2020" },
+            Assert.Equal(new object[] { people, p[0].RecordId, people, p[1].RecordId, 0.00001, 1, "2020" },
                 new object[] { e.SourceDatabase, e.SourceRecordId, e.TargetDatabase, e.TargetRecordId, e.Weight, e.PropertyCount, e.GetProperty("since") });
             Assert.Equal(new[] { p[1].RecordId, p[0].RecordId }, new[] { edges["likes"].SourceRecordId, edges["likes"].TargetRecordId });
             Assert.Equal(new object[] { name.ToUpper(), v0.RecordId, v1.RecordId }, new object[] { edges["same"].SourceDatabase, edges["same"].SourceRecordId, edges["same"].TargetRecordId });
