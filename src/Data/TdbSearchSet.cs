@@ -669,8 +669,8 @@ namespace TelraNo.Trip.Obsaria.Data
         {
             // Only DETAIL nodes are applied; other nodes are ignored. Missing numeric attributes
             // become 0, and the command text is taken only when the first child is a text node.
-            // The GRAPH flag and BASE set here decide whether RetrievalTemplate switches to a
-            // graph template.
+            // The GRAPH flag set here decides whether RetrievalTemplate switches to a graph
+            // template.
             if (node.Name.Equals("DETAIL"))
             {
                 m_nSearchSet = DOMUtils.getIntegerAttr(node, "SEARCH", 0);
