@@ -676,6 +676,7 @@ namespace TelraNo.Trip.Obsaria.Data
                 m_nSearchSet = DOMUtils.getIntegerAttr(node, "SEARCH", 0);
                 m_nRecordCount = DOMUtils.getIntegerAttr(node, "RECS", 0);
                 m_nHitCount = DOMUtils.getIntegerAttr(node, "HITS", 0);
+                m_strDatabase = DOMUtils.getStringAttr(node, "BASE") ?? "";
                 XmlNode textNode = node.FirstChild;
                 if (null != textNode && textNode.NodeType==XmlNodeType.Text)
                 {

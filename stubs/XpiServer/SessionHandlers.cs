@@ -26,6 +26,7 @@ namespace XpiServer
             RegisterFields();
             RegisterSearch();
             RegisterFacets();
+            RegisterGraph();
         }
 
         // Each area registers its requests and the features it serves, in a file of its own.
@@ -38,6 +39,7 @@ namespace XpiServer
         partial void RegisterFields();
         partial void RegisterSearch();
         partial void RegisterFacets();
+        partial void RegisterGraph();
         // Keeps the search history of a logout with SAVE for the user's next login with RESTART.
         partial void KeepSearch(ServerSession session, XmlElement req);
 
