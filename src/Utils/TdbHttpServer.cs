@@ -474,7 +474,7 @@ namespace TelraNo.Trip.Obsaria.Utils
             {
                 srv.m_client = srv.m_listener.EndAcceptTcpClient(ar);
             }
-            catch (ObjectDisposedException)
+            catch (Exception e) when (e is ObjectDisposedException || e is SocketException)
             {
                 // Stop() stopped the listener while an accept was pending.
                 return;
