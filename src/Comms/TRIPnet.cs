@@ -179,14 +179,12 @@ namespace TelraNo.Trip.Obsaria.Comms
       if (!IsConnected) Reconnect();
       try
       {
-        byte[] data = Encoding.UTF8.GetBytes(request.OuterXml);
-        writeFrame(m_crypt != null ? m_crypt.Encrypt(data, 0, data.Length) : data);
+        writeMessage(request);
         XmlDocument reply = readMessage();
         // The server's notifications come before the reply, each answered over the same connection.
         while (reply.DocumentElement != null && reply.DocumentElement.Name == XpiNames.Notification)
         {
-          data = Encoding.UTF8.GetBytes(notify(reply.DocumentElement).OuterXml);
-          writeFrame(m_crypt != null ? m_crypt.Encrypt(data, 0, data.Length) : data);
+          writeMessage(notify(reply.DocumentElement));
           reply = readMessage();
         }
         return reply;
@@ -209,6 +207,12 @@ namespace TelraNo.Trip.Obsaria.Comms
     {
       int value;
       return int.TryParse(text, out value) ? value : 0;
+    }
+
+    private void writeMessage(XmlDocument message)
+    {
+      byte[] data = Encoding.UTF8.GetBytes(message.OuterXml);
+      writeFrame(m_crypt != null ? m_crypt.Encrypt(data, 0, data.Length) : data);
     }
 
     private XmlDocument readMessage()
