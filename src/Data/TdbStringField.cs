@@ -647,7 +647,7 @@ namespace TelraNo.Trip.Obsaria.Data
                     {
                         //Convert rendition data to bytes
                         writer = new BinaryWriter(outp, Encoding.UTF8);
-                        writer.Write(m_rendition);
+                        writer.Write(Encoding.UTF8.GetBytes(m_rendition));
                         writer.Close();
                     }
 				}

@@ -119,6 +119,9 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbStringField mime = Str(Fetch(d, rec.RecordId, new TdbRendition("DOC", TdbRenditionType.MimeEncodedHTML)), "DOC");
             Assert.Equal(TdbRenditionType.MimeEncodedHTML, mime.RenditionType);
             Assert.Contains("multipart/related", mime.Rendition);
+            string file = Path.GetTempFileName();
+            mime.CopyToFile(file);
+            Assert.Equal(Encoding.UTF8.GetBytes(mime.Rendition), File.ReadAllBytes(file));
 
             // Words of the query that hit the source text field are marked; OSLO is not in BODY.
             TdbRecord template = new TdbRecord(m_s, d, false);
