@@ -436,13 +436,15 @@ namespace TelraNo.Trip.Obsaria.Data
         public void CopyFromFile(String filename)
         {
 			Stream s = null;
-			// Clear wipes the extraction target, so it is saved here and put back, keeping a
-			// target that was set before the file is loaded.
-			String copyTextField = m_textfield;
+			// Clear wipes the extraction and property targets, so they are saved here and put
+			// back, keeping targets that were set before the file is loaded.
+			String copyTextField = m_textfield, copyNameField = m_propertyNameField, copyValueField = m_propertyValueField;
 
             Clear();
 
             m_textfield = copyTextField;
+            m_propertyNameField = copyNameField;
+            m_propertyValueField = copyValueField;
 			try
 			{
 				FileInfo file = new FileInfo(filename);

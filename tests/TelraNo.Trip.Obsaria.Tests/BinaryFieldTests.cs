@@ -168,11 +168,16 @@ namespace TelraNo.Trip.Obsaria.Tests
 #pragma warning disable CS0618
             Str(back, "DOC").ExtractionTarget = "BODY";
 #pragma warning restore CS0618
-            Str(back, "DOC").Blob = Encoding.UTF8.GetBytes("Fresh text");
+            Str(back, "DOC").PropertyNameField = "TNAME";
+            Str(back, "DOC").PropertyValueField = "TVALUE";
+            File.WriteAllText(file, "Fresh text");
+            Str(back, "DOC").CopyFromFile(file);
             back.Commit();
             back = Fetch(d, rec.RecordId);
             Assert.Equal("Annual Report|Sales grew in Oslo.|The board met twice.", Text(back, "NOTES"));
             Assert.Equal("Fresh text", Text(back, "BODY"));
+            Assert.Equal("Title|Words|Bytes", Text(back, "TNAME"));
+            Assert.Equal("Fresh text|2|10", Text(back, "TVALUE"));
         }
 
         [Fact]
