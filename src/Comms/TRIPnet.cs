@@ -250,8 +250,8 @@ namespace TelraNo.Trip.Obsaria.Comms
 
     /// <summary>
     /// Answers GET_FIELD_DATA with the next block (BLOCK_SIZE bytes at most) of the stream the
-    /// session's upload sink keeps for the field and part; MORE="F" with the last. BREAK when the
-    /// sink keeps none.
+    /// session's upload sink keeps for the field and part; MORE="F" with the last, after which the
+    /// sink hands out the key's next stream. BREAK when the sink keeps none.
     /// </summary>
     private XmlDocument fieldData(XmlElement notification)
     {
@@ -270,6 +270,7 @@ namespace TelraNo.Trip.Obsaria.Comms
       Array.Resize(ref block, done);
       XmlElement el = DOMUtils.appendField(answer.DocumentElement, XpiNames.StreamBlock, m_sink.Session.Base64.encode(block));
       DOMUtils.setBooleanAttr(el, XpiNames.StreamMoreBlocks, done == size);
+      if (done < size) m_sink.Session.UploadSink.EndStream(data);
       return answer;
     }
 

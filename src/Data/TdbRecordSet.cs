@@ -752,10 +752,10 @@ namespace TelraNo.Trip.Obsaria.Data {
             XmlElement ele = req.DocumentElement;
             
             ele.AppendChild(createFetchDomain(req));
-            // values must not be null; it is dereferenced here with no check.
-            ele.AppendChild(values.makeUpdateValues(req));
 
             try {
+                // values must not be null; it is dereferenced here with no check.
+                ele.AppendChild(values.makeUpdateValues(req));
                 xmlTransaction(req,"UPDATE_RES",this,this);
             } finally {
                 Session.UploadSink.Clear();
@@ -796,6 +796,7 @@ namespace TelraNo.Trip.Obsaria.Data {
             tgt.SetAttribute("BASE",m_database);
             rt.AppendChild(tgt);
 
+            try {
             foreach (Object tdb in records) {
             // Elements that are not TdbRecord instances are skipped silently and do not raise an
             // error.
@@ -805,8 +806,6 @@ namespace TelraNo.Trip.Obsaria.Data {
                 TdbRecord rec = (TdbRecord)tdb;
                 rt.AppendChild(rec.makeInsertRecord(req));
             }
-
-            try {
                 xmlTransaction(req,"INSERT_RES",this,this);
             } finally {
                 Session.UploadSink.Clear();

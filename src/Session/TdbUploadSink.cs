@@ -6,27 +6,38 @@ namespace TelraNo.Trip.Obsaria.Session
 {
   /// <summary>
   /// Keeps the data streams of a commit, each under its field name, part id and part name, for
-  /// the server to ask for while the INSERT or UPDATE runs (CALLBACK="T" on the FIELD).
+  /// the server to ask for while the INSERT or UPDATE runs (CALLBACK="T" on the FIELD). Streams
+  /// under one key (the same field of several records) are handed out in the order they were added.
   /// </summary>
   internal class TdbUploadSink
   {
-    private Dictionary<string, Stream> m_streams = new Dictionary<string, Stream>();
+    private Dictionary<string, Queue<Stream>> m_streams = new Dictionary<string, Queue<Stream>>();
 
     internal void AddStream(string fieldName, int partId, string partName, Stream data)
     {
       string key = Key(fieldName, partId, partName);
-      Stream old;
-      if (m_streams.TryGetValue(key, out old)) old.Dispose();
-      m_streams[key] = data;
+      Queue<Stream> queue;
+      if (!m_streams.TryGetValue(key, out queue)) m_streams[key] = queue = new Queue<Stream>();
+      queue.Enqueue(data);
     }
 
     /// <summary>
-    /// The stream kept for the field and part, or null.
+    /// The first stream kept for the field and part that was not read to its end, or null.
     /// </summary>
     internal Stream GetStream(string fieldName, int partId, string partName)
     {
-      Stream data;
-      return m_streams.TryGetValue(Key(fieldName, partId, partName), out data) ? data : null;
+      Queue<Stream> queue;
+      return m_streams.TryGetValue(Key(fieldName, partId, partName), out queue) && queue.Count > 0 ? queue.Peek() : null;
+    }
+
+    /// <summary>
+    /// Drops the stream <see cref="GetStream"/> gave once it was read to its end, so the next
+    /// one under its key is handed out.
+    /// </summary>
+    internal void EndStream(Stream data)
+    {
+      foreach (Queue<Stream> queue in m_streams.Values)
+        if (queue.Count > 0 && queue.Peek() == data) queue.Dequeue().Dispose();
     }
 
     private static string Key(string fieldName, int partId, string partName)
@@ -39,7 +50,8 @@ namespace TelraNo.Trip.Obsaria.Session
     /// </summary>
     internal void Clear()
     {
-      foreach (Stream s in m_streams.Values) s.Dispose();
+      foreach (Queue<Stream> queue in m_streams.Values)
+        foreach (Stream s in queue) s.Dispose();
       m_streams.Clear();
     }
   }

@@ -97,6 +97,17 @@ namespace TelraNo.Trip.Obsaria.Tests
             Str(Fetch(d, rec.RecordId), "DOC").CopyToFile(file);
             Assert.True(big.SequenceEqual(File.ReadAllBytes(file)));
 
+            // Two records of one insert, each streaming its own document up.
+            byte[] other = big.Reverse().ToArray();
+            TdbRecord a = new TdbRecord(m_s, d, true), b = new TdbRecord(m_s, d, true);
+            Str(a, "DOC").Blob = big;
+            Str(b, "DOC").Blob = other;
+            TdbRecordSet rs = new TdbRecordSet(m_s);
+            rs.Database = "BIGDOCS";
+            rs.Insert(new[] { a, b });
+            Assert.True(big.SequenceEqual(Str(Fetch(d, rs.Records[0].RecordId), "DOC").Blob));
+            Assert.True(other.SequenceEqual(Str(Fetch(d, rs.Records[1].RecordId), "DOC").Blob));
+
             // A small document streams past the size the fetch asks for.
             back = Fetch(d, rec.RecordId, new TdbFieldTemplate("COPY", TdbFieldFetchType.EntireValue, 10));
             Assert.True(Str(back, "COPY").IsStream);
