@@ -35,7 +35,7 @@ namespace XpiServer
         partial void RegisterFields()
         {
             m_features.Add(6); // StreamingDownload
-            m_features.Add(7); // StreamingUpload
+            m_features.Add(7); // StreamingUpload, to library TCP connections only
             m_features.Add(8); // ExtractFromStored
             Register("STREAM_REQ", FieldStream);
         }

@@ -95,6 +95,7 @@ namespace XpiServer
                     NetworkStream stream = client.GetStream();
                     XmlDocument hello = Parse(ReadFrame(stream) ?? throw new IOException("The client closed the connection."));
                     bool encrypt = hello.DocumentElement.GetAttribute("ENCRYPT_VER").Length > 0;
+                    session.AnswersFieldData = hello.DocumentElement.HasAttributes;
                     XmlDocument info = new XmlDocument();
                     XmlElement host = info.CreateElement("HOST");
                     info.AppendChild(host);

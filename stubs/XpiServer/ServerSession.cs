@@ -15,6 +15,11 @@ namespace XpiServer
         // Null for HTTP sessions, which take no notifications.
         public Func<XmlDocument, XmlDocument> Notifier;
 
+        // A TCP connection of the library (its HOST hello has attributes; the kernel stand-in's
+        // bare <HOST/> answers every notification CONTINUE): the only one that answers NOTIFY
+        // GET_FIELD_DATA, so the only one told of StreamingUpload.
+        public bool AnswersFieldData;
+
         // Sends NOTIFY TYPE=type, filled by fill, and returns the client's NOTIFY_RES (null without
         // a TCP connection).
         public XmlElement Notify(string type, Action<XmlElement> fill)

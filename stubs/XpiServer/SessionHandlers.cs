@@ -69,7 +69,8 @@ namespace XpiServer
                     break;
                 case "CAPABILITIES":
                     XmlElement caps = Add(res, "CAPS");
-                    foreach (int feature in m_features) Add(caps, "VALUE", feature.ToString());
+                    foreach (int feature in m_features)
+                        if (feature != 7 || session.AnswersFieldData) Add(caps, "VALUE", feature.ToString()); // 7: StreamingUpload
                     break;
                 case "CREATE_TOKEN":
                     IssueTokens(session.User.Name, res);

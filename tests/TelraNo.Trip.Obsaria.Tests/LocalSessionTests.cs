@@ -84,6 +84,28 @@ namespace TelraNo.Trip.Obsaria.Tests
         }
 
         [Fact]
+        public void BigBlobsGoInlineWhereTheServerCannotPullThem()
+        {
+            TdbSession web = new TdbWebSession(StandIn.Host, m_server.HttpPort);
+            web.Login(StandIn.Manager, StandIn.ManagerPassword);
+            byte[] big = new byte[2100000];
+            new Random(3).NextBytes(big);
+            foreach (TdbSession s in new[] { Local(StandIn.Manager, StandIn.ManagerPassword), web })
+            {
+                TdbDatabaseDesign forms = new TdbDatabaseDesign(s);
+                forms.Get("BOOKFORMS");
+                TdbRecord rec = new TdbRecord(s, forms, true);
+                ((TdbStringField)rec.Head["FORM"]).Blob = big;
+                rec.Commit();
+                TdbRecord back = new TdbRecord(s, forms, false);
+                back.RecordId = rec.RecordId;
+                back.Get();
+                Assert.True(big.SequenceEqual(((TdbStringField)back.Head["FORM"]).Blob));
+                s.Logout();
+            }
+        }
+
+        [Fact]
         public void WrongPasswordThrowsTheServersCode()
         {
             Assert.Equal(Dispatcher.ErrBadLogin, StandIn.Code(() => Local(StandIn.Manager, "wrong")));
