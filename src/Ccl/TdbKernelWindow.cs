@@ -212,7 +212,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 					sb.Append("\\'").Append(((int)ch).ToString("X2"));
 				}
 				else if (ch >= 0x100) {
-					sb.Append("\\u").Append((int)ch);			
+					sb.Append("\\u").Append((short)ch).Append(' ');
 				}
 				else sb.Append(ch);
 			}
@@ -224,10 +224,9 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 				+(normal.Underline?"\\ul":"")+"\\f0"+"\\fs"+(normal.Size*2).ToString();
 			StringBuilder sb = new StringBuilder();
 			
-			// The ANSI code page is taken from the local machine's default encoding, not from the
-			// session.
+			// The ANSI code page is taken from the local machine, not from the session.
 			sb.Append("{"+"\\rtf1"+"\\ansi"+"\\ansicpg")
-				.Append(System.Text.Encoding.Default.CodePage).Append("\\uc0\\deff0");
+				.Append(System.Globalization.CultureInfo.CurrentCulture.TextInfo.ANSICodePage).Append("\\uc0\\deff0");
 			
 			// Both fonts share the GDI charset that matches the session encoding. Unlisted
 			// encodings fall back to 0.
