@@ -304,6 +304,10 @@ namespace TelraNo.Trip.Obsaria.Data
 		{
 			get
 			{
+				if(m_type == TdbGraphRecordType.Invalid && RecordId > 0)
+				{
+					LoadRecordType();
+				}
 				return m_type;
 			}
 			set
