@@ -1,7 +1,8 @@
 // Stand-in for the text-database server (not the real product): QUERY_REQ (CCL and XPath
 // statements, checkpoint, rollback, history detail) and WINDOW_REQ. Its CCL is a plain subset:
 //   BASE db                     open a database: a search set of all its records
-//   FIND expr                   search the open database (Query.cs; {_SXX}=n names set n)
+//   FIND expr                   search the open database (Query.cs; {_SXX}=n names set n); made
+//                               only of set references, search the database of the first set
 //   DELETE {_SXX}=n, DELETE ALL delete search sets
 //   DISPLAY [n], SHOW [n]       the records of set n (default the last) into a kernel window
 //   EXPAND field[=mask]         the index terms of a field as a term list (SearchTerms.cs)
@@ -72,7 +73,7 @@ namespace XpiServer
                     if (q.GetAttribute("DIALECT") == "XPATH")
                         XPath(session, q.InnerText.Trim(), res);
                     else
-                        Ccl(session, q.InnerText.Trim(), Flag(q, "HISTORY_DELTA"), Flag(q, "PAGED_DISPLAY"), res);
+                        Ccl(session, q.InnerText.Trim(), Flag(q, "PAGED_DISPLAY"), res);
                     break;
                 case "CHECKPOINT":
                     session.Checkpoint = session.Search.Copy();
@@ -94,7 +95,7 @@ namespace XpiServer
         private static readonly Dictionary<string, string> CclTokens = new Dictionary<string, string>
             { { "{_FIN}", "FIND" }, { "{_OPN}", "BASE" }, { "{_DEL}", "DELETE" }, { "{_ORX}", "OR" } };
 
-        private void Ccl(ServerSession session, string statement, bool delta, bool paged, XmlElement res)
+        private void Ccl(ServerSession session, string statement, bool paged, XmlElement res)
         {
             string text = Regex.Replace(statement, @"\{_(FIN|OPN|DEL|ORX)\}", m => CclTokens[m.Value]);
             text = Regex.Replace(text, @"\s+", " ");
@@ -115,11 +116,14 @@ namespace XpiServer
                         all.Hits[r] = 0;
                         all.HitFields[r] = new HashSet<string>();
                     }
-                    NewSet(session, db, "BASE " + db.Name, "", all, delta, res);
+                    NewSet(session, db, "BASE " + db.Name, "", all, res);
                     break;
                 case "FIND":
-                    if (s.Base == null) throw new XpiError(ErrBadQuery, "No database is open: use BASE first");
-                    Search(session, s.Base, rest, "FIND " + rest, delta, res);
+                    Match sets = Regex.Match(rest, @"^(?:\s|\(|\)|(?:AND|OR|NOT)\b|\{_SXX\}\s*=\s*(\d+))+$", RegexOptions.IgnoreCase);
+                    SearchSet first = sets.Success && sets.Groups[1].Success ? s.Set(int.Parse(sets.Groups[1].Captures[0].Value)) : null;
+                    Database over = first != null ? first.Db : s.Base;
+                    if (over == null) throw new XpiError(ErrBadQuery, "No database is open: use BASE first");
+                    Search(session, over, rest, "FIND " + rest, res);
                     break;
                 case "DELETE":
                     DeleteSets(session, rest, res);
@@ -155,11 +159,11 @@ namespace XpiServer
             if (!m.Success) throw new XpiError(ErrBadQuery, "XPath not served: " + xpath);
             Database db = m.Groups[1].Success ? Store.Database(m.Groups[1].Value) : session.Search.Base;
             if (db == null) throw new XpiError(ErrBadQuery, "No database is open");
-            Search(session, db, m.Groups[2].Value + "=\"" + m.Groups[4].Value + "\"", xpath, false, res);
+            Search(session, db, m.Groups[2].Value + "=\"" + m.Groups[4].Value + "\"", xpath, res);
         }
 
         // Runs a search with a comforter before and after; a client that breaks off gets ABORT.
-        private void Search(ServerSession session, Database db, string query, string command, bool delta, XmlElement res)
+        private void Search(ServerSession session, Database db, string query, string command, XmlElement res)
         {
             SearchState s = session.Search;
             if (!session.Comfort("SEARCH_COMFORTER", "Searching " + db.Name + ": " + command))
@@ -173,7 +177,7 @@ namespace XpiServer
                 Add(res, "ABORT");
                 return;
             }
-            NewSet(session, db, command, query, result, delta, res);
+            NewSet(session, db, command, query, result, res);
             if (result.Records.Count == 0)
             {
                 string dym = DidYouMean(db, query);
@@ -181,24 +185,13 @@ namespace XpiServer
             }
         }
 
-        // Adds a set to the history. Without HISTORY_DELTA a mapped history window shows the
-        // whole history first; the HISTORY update carries the new set.
-        private void NewSet(ServerSession session, Database db, string command, string query, QueryResult result, bool delta, XmlElement res)
+        // Adds a set to the history; the HISTORY update carries the new set. No window is written:
+        // only a command that displays into a window writes it.
+        private void NewSet(ServerSession session, Database db, string command, string query, QueryResult result, XmlElement res)
         {
             SearchState s = session.Search;
             SearchSet set = new SearchSet { Number = ++s.LastNumber, Db = db, Command = command, Query = query, Result = result };
             s.Sets.Add(set);
-            int id;
-            if (!delta && session.Mapped.TryGetValue("HISTORY", out id))
-            {
-                KernelWindow w = session.Windows[id];
-                w.Lines.Clear();
-                w.Hits.Clear();
-                w.Top = 0;
-                foreach (SearchSet h in s.Sets)
-                    w.Lines.Add(h.Number + " " + h.Db.Name + " " + h.Recs + " records " + h.Hits + " hits: " + h.Command);
-                WriteWindow(res, w);
-            }
             XmlElement history = Add(res, "HISTORY");
             history.SetAttribute("TYPE", "UPDATE");
             Detail(history, set);

@@ -118,6 +118,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal("knows", fromA.Follow("knows", V(g, "D"))[0].Name);
             Assert.Equal(1, intoD.Backtrack("likes", V(g, "A")).EdgeCount);
             Assert.Equal(0, intoD.Backtrack("knows", V(g, "A")).EdgeCount);
+            new TdbSearch(s).Execute("BASE BOOKS");
             TdbGraphSet merged = fromA.Merge(intoD);
             Assert.Equal(3, merged.EdgeCount);
             Assert.Equal(new[] { 1.0, 1.0, 5.0 }, Enumerable.Range(0, 3).Select(i => merged[i].Weight));
@@ -152,6 +153,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbGraph g = Abcd(out s);
             TdbGraphQueryResult edges = g.GraphSet.Query("TYPE=E AND NAME=knows"), vertex = g.GraphSet.Query("NAME=B");
             Assert.True(edges.IsEdgeSet);
+            Assert.Equal(TdbGraphRecordType.Edge, edges.ToGraphSet()[0].GraphRecordType);
             Assert.Equal(new[] { 3, 3, 3 }, new[] { edges.RecordCount, edges.ToGraphSet().EdgeCount, edges.ToSearchSet().RecordCount });
             Assert.Equal(2.0, edges.ToGraphSet()[1].Weight);
             Assert.True(vertex.IsVertexSet);

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
@@ -82,8 +85,6 @@ namespace TelraNo.Trip.Obsaria.Tests
             search.Execute("FIND gardening");
             int garden = search.LastSearchSet.SearchId;
             search.Execute("FIND ranking");
-            Assert.Equal(TdbKernelWindowType.History, search.AffectedWindow.Type);
-            Assert.EndsWith("hits: FIND ranking", search.AffectedWindow.Lines.Last());
             search.HistoryDelta = true;
             search.Execute("FIND {_SXX}=" + garden + " {_ORX} {_SXX}=" + search.LastSearchSet.SearchId);
             Assert.Null(search.AffectedWindow);
@@ -147,6 +148,35 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.True(w.IsAtTop);
             w.Close();
             Assert.Equal(XpiServer.Dispatcher.ErrNotFound, StandIn.Code(() => w.ScrollDown()));
+        }
+
+        [Fact]
+        public void RtfReadsBackAsTheLine()
+        {
+            TdbSearch search = Search();
+            TdbRecord rec = new TdbRecord(search.Session);
+            rec.Database = "BOOKS";
+            rec.Head.CreateField("TITLE", TdbFieldType.PhraseField).AppendValue("Rhône, Київ to 한강");
+            rec.Head.CreateField("AUTHOR", TdbFieldType.PhraseField).AppendValue("Rtf");
+            rec.Commit();
+            search.Execute("FIND rtf");
+            search.Execute("DISPLAY");
+            string rtf = search.AffectedWindow.ToRtfString(new TdbKernelWindowFont(), new TdbKernelWindowFont());
+            int cp = CultureInfo.CurrentCulture.TextInfo.ANSICodePage;
+            Assert.Contains("\\ansicpg" + cp + "\\", rtf);
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            string line = Regex.Replace(Regex.Match(rtf, @"TITLE: (.*?)\\par").Groups[1].Value, @"\\u(-?\d+) ?|\\'(..)", m => m.Groups[1].Success
+                ? ((char)short.Parse(m.Groups[1].Value)).ToString() : Encoding.GetEncoding(cp).GetString(new[] { Convert.ToByte(m.Groups[2].Value, 16) }));
+            Assert.Equal("Rhône, Київ to 한강", line);
+        }
+
+        [Fact]
+        public void SearchObjectsShareASession()
+        {
+            TdbSearch first = Search(), second = new TdbSearch(first.Session);
+            second.Execute("FIND ranking");
+            first.Execute("FIND ada");
+            Assert.Equal(new[] { 1, 2 }, new[] { second.LastSearchSet.RecordCount, first.LastSearchSet.RecordCount });
         }
 
         [Fact]
