@@ -187,6 +187,8 @@ namespace TelraNo.Trip.Obsaria.Forms {
 			// This object is the sink, so the returned L nodes go through sinkNode. They are
 			// appended to m_lines, which is not cleared here.
 			xmlTransaction (xml, "FORM_RES", this, this);
+			ControlObject.Name = frmname;
+			ControlObject.Database = dbname;
 		}
 		
 		public void Get(string frmname)
@@ -196,6 +198,7 @@ namespace TelraNo.Trip.Obsaria.Forms {
 
 			XmlDocument xml = mkGet (frmname, null);
 			xmlTransaction (xml, "FORM_RES", this, this);
+			ControlObject.Name = frmname;
 		}
 		
 		public void Get ()

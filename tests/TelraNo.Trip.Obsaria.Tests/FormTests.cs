@@ -53,8 +53,8 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal("SYSTEM", form.Owner);
             listed("LIFE");
 
-            TdbFormat back = make(lists[0]().Get("LIFE", TdbControlObjectType.Unknown));
-            back.Get();
+            TdbFormat back = make(new TdbControlObject());
+            if (db == null) back.Get("LIFE"); else back.Get("LIFE", db);
             Assert.Equal(new[] { "TITLE", "", "AUTHOR" }, back.Content);
             Assert.Equal("first", back.Comment);
             back.Content = new[] { "AUTHOR" };
