@@ -271,21 +271,26 @@ namespace TelraNo.Trip.Obsaria.Utils
                                     {
                                         // The header has been read; from here bHeaderFinished marks the trailer.
                                         bHeaderFinished = false;
-                                        byte[] buf = new byte[8192];
+                                        byte[] buf = new byte[8192 + 5];
                                         int nRead;
+                                        int nKept = 0;
                                         int nTotal = 0;
 
-                                        while (!bHeaderFinished && ((nContentLength == 0) || (nTotal < nContentLength)) && (nRead = ns.Read(buf, 0, 8192)) > 0)
+                                        while (!bHeaderFinished && ((nContentLength == 0) || (nTotal < nContentLength)) && (nRead = ns.Read(buf, nKept, 8192)) > 0)
                                         {
+                                            nTotal += nRead;
+                                            nRead += nKept;
                                             if ((nRead >= 6) && (nContentLength == 0) && (Encoding.ASCII.GetString(buf, nRead - 6, 6).Equals("HoXXoH")))
                                             {
                                                 nRead -= 6;
                                                 bHeaderFinished = true;
                                             }
-                                            this.m_outputStream.Write(buf, 0, nRead);
-
-                                            nTotal += nRead;
+                                            // The last bytes wait for the next read: the trailer may fall across two reads.
+                                            nKept = bHeaderFinished ? 0 : Math.Min(nRead, 5);
+                                            this.m_outputStream.Write(buf, 0, nRead - nKept);
+                                            Array.Copy(buf, nRead - nKept, buf, 0, nKept);
                                         }
+                                        this.m_outputStream.Write(buf, 0, nKept);
 
                                         ns.Write(okHeader, 0, okHeader.Length);
                                     }

@@ -52,6 +52,16 @@ namespace TelraNo.Trip.Obsaria.Tests
         }
 
         [Fact]
+        public void PostedPageWhoseTrailerFallsAcrossTwoReads()
+        {
+            // 127 bytes of headers and tags around the text: a posted page of 8,189 bytes, so a
+            // read of 8,192 bytes ends inside the trailer.
+            string text = new string('x', 8062);
+            Document(text).Convert(TdbRenditionType.MimeEncodedHTML, Path.Combine(m_dir, "menu.txt"), null, null, null, null, false);
+            Assert.Equal(8189, new FileInfo(Path.Combine(m_dir, "menu.mht")).Length);
+        }
+
+        [Fact]
         public void FieldOfARecordReadThroughASessionIsRefusedWithoutLicence()
         {
             TdbSession s = m_server.Login(StandIn.Manager, StandIn.ManagerPassword);
