@@ -306,6 +306,8 @@ namespace TelraNo.Trip.Obsaria.Pool
                     }
                     if (!replaced)
                     {
+                        // A session that failed goes out of the pool; ReplaceSession closed it already.
+                        if (session != null) session.Close();
                         throw ex;
                     }
                 }
@@ -433,6 +435,7 @@ namespace TelraNo.Trip.Obsaria.Pool
                 }
                 catch (Exception) 
                 {
+                    if (newSess != null) newSess.Close();
                     newSess = null;
                     // The delay is skipped after the last attempt, so a failed replacement waits
                     // at most (RestoreRetries - 1) times RestoreDelay: 10 retries at 500 ms wait

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -125,6 +127,23 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal(1, pool.Size);
             next.CreateTokenPair();
             pool.Close();
+        }
+
+        [Fact]
+        public void SessionWhoseLoginFailsLeavesThePool()
+        {
+            TdbConnectionPool pool = new TdbTripNetConnectionPool(StandIn.Host, m_server.TcpPort, StandIn.User, "wrong", TdbLanguage.English, 1);
+            pool.Limit = 2;
+            for (int i = 0; i < 3; i++) Assert.Equal(Dispatcher.ErrBadLogin, StandIn.Code(() => pool.Acquire()));
+            Assert.Equal(0, pool.Size);
+            // Nothing listens on the port: the session and its replacements all fail.
+            TcpListener gone = new TcpListener(IPAddress.Loopback, 0);
+            gone.Start();
+            gone.Stop();
+            pool = new TdbTripNetConnectionPool(StandIn.Host, ((IPEndPoint)gone.LocalEndpoint).Port, StandIn.User, StandIn.UserPassword, TdbLanguage.English, 1);
+            pool.RestoreDelay = 0;
+            Assert.True(StandIn.Code(() => pool.Acquire()) < 0);
+            Assert.Equal(0, pool.Size);
         }
 
         [Fact]
