@@ -324,35 +324,38 @@ namespace TelraNo.Trip.Obsaria.Pool
         /// </exception>
         public void Reserve(int reserve)
         {
-            int resDelta = reserve;
+            lock (this)
+            {
+                int resDelta = reserve;
 
-            // we won't exceed pool size limit!
-            if (m_limit > 0 && m_size + reserve > m_limit)
-            {
-                resDelta = m_limit - m_size;
-            }
-            if (resDelta < 1)
-            {
-                throw new TdbException(TdbError.UNSUPPORTED, 
-                    string.Format("Session pool size limit ({0}) reached.", m_limit));
-            }
+                // we won't exceed pool size limit!
+                if (m_limit > 0 && m_size + reserve > m_limit)
+                {
+                    resDelta = m_limit - m_size;
+                }
+                if (resDelta < 1)
+                {
+                    throw new TdbException(TdbError.UNSUPPORTED, 
+                        string.Format("Session pool size limit ({0}) reached.", m_limit));
+                }
 
-            if (m_log != null)
-            {
-                Log(string.Format("Reserve - requested {0} sessions to be added, reserving {1}", reserve, resDelta));
-            }
+                if (m_log != null)
+                {
+                    Log(string.Format("Reserve - requested {0} sessions to be added, reserving {1}", reserve, resDelta));
+                }
 
-            // m_size counts only the AddToPool calls that returned, so a throw partway leaves it
-            // at the number already added.
-            for (int i = 0; i < resDelta; i++)
-            {
-                AddToPool();
-                m_size++;
-            }
+                // m_size counts only the AddToPool calls that returned, so a throw partway leaves it
+                // at the number already added.
+                for (int i = 0; i < resDelta; i++)
+                {
+                    AddToPool();
+                    m_size++;
+                }
 
-            if (m_log != null)
-            {
-                LogStatus("Reserve");
+                if (m_log != null)
+                {
+                    LogStatus("Reserve");
+                }
             }
         }
 
@@ -393,19 +396,22 @@ namespace TelraNo.Trip.Obsaria.Pool
         /// </summary>
         protected internal void ReturnToPool(TdbPooledSession sess)
         {
-            // After Close the session is closed rather than kept, since the pool no longer hands
-            // sessions out.
-            if (m_closed)
+            lock (this)
             {
-                sess.Close();
-                return;
-            }
-            m_available.Add(sess);
-            m_inuse.Remove(sess);
+                // After Close the session is closed rather than kept, since the pool no longer hands
+                // sessions out.
+                if (m_closed)
+                {
+                    sess.Close();
+                    return;
+                }
+                m_available.Add(sess);
+                m_inuse.Remove(sess);
 
-            if (m_log != null)
-            {
-                LogStatus("ReturnToPool");
+                if (m_log != null)
+                {
+                    LogStatus("ReturnToPool");
+                }
             }
         }
 
@@ -451,15 +457,18 @@ namespace TelraNo.Trip.Obsaria.Pool
 
         protected internal void RemoveSession(TdbPooledSession sess)
         {
-            if (m_available.Contains(sess))
-                m_available.Remove(sess);
+            lock (this)
+            {
+                if (m_available.Contains(sess))
+                    m_available.Remove(sess);
 
-            if (m_inuse.Contains(sess))
-                m_inuse.Remove(sess);
+                if (m_inuse.Contains(sess))
+                    m_inuse.Remove(sess);
 
-            // Size never goes below 0 here.
-            if (m_size > 0)
-                m_size--;
+                // Size never goes below 0 here.
+                if (m_size > 0)
+                    m_size--;
+            }
         }
 
         private void SetupPurgeTimer()

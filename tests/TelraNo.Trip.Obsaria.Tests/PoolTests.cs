@@ -147,6 +147,27 @@ namespace TelraNo.Trip.Obsaria.Tests
         }
 
         [Fact]
+        public void EightThreadsShareOnePool()
+        {
+            TdbConnectionPool pool = Pool(false, 1);
+            pool.Limit = 4;
+            pool.IsolateSessions = false;
+            Exception failure = null;
+            Thread[] threads = Enumerable.Range(0, 8).Select(_ => new Thread(() =>
+            {
+                try { for (int i = 0; i < 20000 && failure == null; i++) pool.Acquire(10000).Logout(); }
+                catch (Exception ex) { failure = ex; }
+            })).ToArray();
+            foreach (Thread t in threads) t.Start();
+            Assert.All(threads, t => Assert.True(t.Join(60000)));
+            Assert.Null(failure);
+            // No session was lost: the four of the limit are all lent again at once.
+            Assert.Equal(4, pool.Size);
+            for (int i = 0; i < 4; i++) Assert.NotNull(pool.Acquire(0));
+            pool.Close();
+        }
+
+        [Fact]
         public void PoolLogLinesReachFileStreamAndConsole()
         {
             string path = Path.GetTempFileName();
