@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -124,6 +126,44 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.NotSame(first, next);
             Assert.Equal(1, pool.Size);
             next.CreateTokenPair();
+            pool.Close();
+        }
+
+        [Fact]
+        public void SessionWhoseLoginFailsLeavesThePool()
+        {
+            TdbConnectionPool pool = new TdbTripNetConnectionPool(StandIn.Host, m_server.TcpPort, StandIn.User, "wrong", TdbLanguage.English, 1);
+            pool.Limit = 2;
+            for (int i = 0; i < 3; i++) Assert.Equal(Dispatcher.ErrBadLogin, StandIn.Code(() => pool.Acquire()));
+            Assert.Equal(0, pool.Size);
+            // Nothing listens on the port: the session and its replacements all fail.
+            TcpListener gone = new TcpListener(IPAddress.Loopback, 0);
+            gone.Start();
+            gone.Stop();
+            pool = new TdbTripNetConnectionPool(StandIn.Host, ((IPEndPoint)gone.LocalEndpoint).Port, StandIn.User, StandIn.UserPassword, TdbLanguage.English, 1);
+            pool.RestoreDelay = 0;
+            Assert.True(StandIn.Code(() => pool.Acquire()) < 0);
+            Assert.Equal(0, pool.Size);
+        }
+
+        [Fact]
+        public void EightThreadsShareOnePool()
+        {
+            TdbConnectionPool pool = Pool(false, 1);
+            pool.Limit = 4;
+            pool.IsolateSessions = false;
+            Exception failure = null;
+            Thread[] threads = Enumerable.Range(0, 8).Select(_ => new Thread(() =>
+            {
+                try { for (int i = 0; i < 20000 && failure == null; i++) pool.Acquire(10000).Logout(); }
+                catch (Exception ex) { failure = ex; }
+            })).ToArray();
+            foreach (Thread t in threads) t.Start();
+            Assert.All(threads, t => Assert.True(t.Join(60000)));
+            Assert.Null(failure);
+            // No session was lost: the four of the limit are all lent again at once.
+            Assert.Equal(4, pool.Size);
+            for (int i = 0; i < 4; i++) Assert.NotNull(pool.Acquire(0));
             pool.Close();
         }
 
