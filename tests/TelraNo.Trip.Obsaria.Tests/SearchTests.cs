@@ -162,6 +162,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             search.Execute("FIND rtf");
             search.Execute("DISPLAY");
             string rtf = search.AffectedWindow.ToRtfString(new TdbKernelWindowFont(), new TdbKernelWindowFont());
+            rec.Delete(); // BOOKS keeps the three books the other tests count
             int cp = CultureInfo.CurrentCulture.TextInfo.ANSICodePage;
             Assert.Contains("\\ansicpg" + cp + "\\", rtf);
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
