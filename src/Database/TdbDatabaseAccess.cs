@@ -221,13 +221,13 @@ namespace TelraNo.Trip.Obsaria.Database
         /// </summary>
         public void Clear()
         {
-            // The dirty flag is left as it is, so Clear alone does not cause a later Put to send
-            // anything.
+            // The object is marked dirty, so a later Put sends the cleared rights.
             this.m_rac = this.m_wac = TdbAccessRights.None;
             this.m_rscope = "";
             this.m_wscope = "";
             this.m_rflds.Clear();
             this.m_wflds.Clear();
+            this.m_dirty = true;
         }
 
         /// <summary>
@@ -252,8 +252,10 @@ namespace TelraNo.Trip.Obsaria.Database
             this.m_db = db; this.m_ug = ug;
             // The lists must be emptied before parsing, because sinkNode only appends field
             // numbers. Without this, a second Get would mix the old field numbers with the new
-            // ones. Clear does not change m_dirty, m_db or m_ug.
+            // ones. Clear does not change m_db or m_ug; the dirty flag is kept as it was.
+            bool dirty = this.m_dirty;
             this.Clear();
+            this.m_dirty = dirty;
             XmlDocument req = DOMUtils.createRequest(this.Session, XpiNames.DatabaseAccessRequest);
             XmlElement r_el = req.DocumentElement;
             r_el.SetAttribute(XpiNames.Name, db);
