@@ -31,20 +31,19 @@ namespace TelraNo.Trip.Obsaria.Database
             XmlDocument request = DOMUtils.createRequest(Session, "RCS_REQ");
             request.DocumentElement.SetAttribute("OP", "PATHS");
             xmlTransaction(request, "RCS_RES", (TdbMessageProvider)this, (DOMSink)this);
-            // The merge order is unprivileged, then group, then privileged. Dictionary.Add throws
-            // on a duplicate name, so the same location name at two levels aborts construction
-            // instead of letting one level override another.
+            // The merge order is unprivileged, then group, then privileged, so the same location
+            // name at a higher level overrides the lower one.
             foreach (string key in m_unpriv.Keys)
             {
-                m_merged.Add(key, m_unpriv[key]);
+                m_merged[key] = m_unpriv[key];
             }
             foreach (string key in m_group.Keys)
             {
-                m_merged.Add(key, m_group[key]);
+                m_merged[key] = m_group[key];
             }
             foreach (string key in m_priv.Keys)
             {
-                m_merged.Add(key, m_priv[key]);
+                m_merged[key] = m_priv[key];
             }
         }
 
