@@ -175,6 +175,15 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.True(holders.Contains(StandIn.User, TdbControlObjectType.User));
             Assert.True(holders.Contains("public", TdbControlObjectType.Group));
             Assert.True(new TdbPublicAccessList(session).Contains("BOOKS"));
+
+            // Cleared rights are put, so they are revoked.
+            TdbDatabaseAccess revoke = new TdbDatabaseAccess(session);
+            revoke.Get("BOOKS", StandIn.User);
+            revoke.Clear();
+            revoke.Put();
+            own.Get("BOOKS", StandIn.User);
+            Assert.Equal(TdbAccessRights.None, own.ReadAccess);
+            Assert.Equal("", own.ReadScope);
             user.Logout();
             session.Logout();
         }
@@ -208,6 +217,8 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbLocations locations = new TdbLocations(bob);
             Assert.Equal(new[] { "SYSDATA", "TEAMDATA", "USERDATA" }, locations.LocationNames);
             Assert.Equal("/srv/tdb/team", locations.GetLocationPath("TEAMDATA"));
+            // A name at two levels takes the higher level's path.
+            Assert.Equal("/srv/tdb/team/users", locations.GetLocationPath("USERDATA"));
             bob.Logout();
 
             TdbSession user = m_server.Login(StandIn.User, StandIn.UserPassword);
