@@ -185,7 +185,8 @@ namespace TelraNo.Trip.Obsaria.Forms {
 			
 			XmlDocument xml = mkGet (frmname, dbname);
 			// This object is the sink, so the returned L nodes go through sinkNode. They are
-			// appended to m_lines, which is not cleared here.
+			// appended to m_lines, which is cleared first.
+			m_lines.Clear();
 			xmlTransaction (xml, "FORM_RES", this, this);
 			ControlObject.Name = frmname;
 			ControlObject.Database = dbname;
@@ -197,6 +198,7 @@ namespace TelraNo.Trip.Obsaria.Forms {
 				throw new TdbException (BadParam);
 
 			XmlDocument xml = mkGet (frmname, null);
+			m_lines.Clear();
 			xmlTransaction (xml, "FORM_RES", this, this);
 			ControlObject.Name = frmname;
 		}
@@ -209,6 +211,7 @@ namespace TelraNo.Trip.Obsaria.Forms {
 				throw new TdbException (BadParam);
 			
 			XmlDocument xml = mkGet (frmname, dbname);
+			m_lines.Clear();
 			xmlTransaction (xml, "FORM_RES", this, this);
 		}
 		

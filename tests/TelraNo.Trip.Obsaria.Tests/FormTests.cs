@@ -60,6 +60,9 @@ namespace TelraNo.Trip.Obsaria.Tests
             back.Content = new[] { "AUTHOR" };
             back.Comment = "second";
             back.Put();
+            // Reading again replaces the lines held.
+            back.Get();
+            Assert.Equal(new[] { "AUTHOR" }, back.Content);
             TdbFormat again = make(lists[0]().Get("LIFE", TdbControlObjectType.Unknown));
             again.Get();
             Assert.Equal(new[] { "AUTHOR" }, again.Content);
