@@ -712,10 +712,11 @@ namespace TelraNo.Trip.Obsaria.Database
         internal void serialize(XmlElement root)
         {
             // Element names written here must match those read in sinkNode. The type is written
-            // only as its STYPE text, and the integer type id has no element of its own.
+            // as its STYPE text and as its integer type id in TYPE.
             XmlElement field = root.OwnerDocument.CreateElement("FIELD");
             DOMUtils.appendField(field, "NAME", m_fieldName);
             DOMUtils.appendField(field, "STYPE", m_fieldTypeStr);
+            DOMUtils.appendField(field, "TYPE", (int)m_fieldType);
             DOMUtils.appendField(field, "HOLDER", m_copyrightField);
             DOMUtils.appendField(field, "COMMENT", m_comment);
             DOMUtils.appendField(field, "RESTRICTION", m_restrictions);
@@ -906,7 +907,7 @@ namespace TelraNo.Trip.Obsaria.Database
         /// <returns>The hash code for an instance of this class.</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return m_fieldNumber;
         }
 
         /// <summary>

@@ -122,6 +122,8 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal(Dispatcher.ErrBadDesign, StandIn.Code(() => d.RemoveField(d["TITLE"])));
 
             TdbDatabaseDesign check = Get(s, "CHANGES");
+            // Fields of the same number are equal, also as hash keys.
+            Assert.Single(new[] { d["YEAR"], check["YEAR"] }.Distinct());
             Assert.Equal("changed", check.Description);
             Assert.Equal("Year of issue", check["YEAR"].Description);
             Assert.Null(check["NOTE"]);
