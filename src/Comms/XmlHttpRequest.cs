@@ -54,7 +54,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 
 				// A non-OK status is reported as code -2, the same code used for transport
 				// failures caught below.
-				if (rsp.StatusCode != HttpStatusCode.OK) throw new TdbException (-2);
+				if (rsp.StatusCode != HttpStatusCode.OK) { rsp.Close(); throw new TdbException (-2); }
 
 				string set_cookie = rsp.Headers["Set-Cookie"];
 				// Only a Set-Cookie header beginning with JSESSIONID= replaces the stored cookie;
@@ -67,7 +67,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 				try { doc.Load (rsp.GetResponseStream()); }
 				catch (XmlException ex) { throw new TdbException (-4, ex); }
 				finally {
-					rsp.GetResponseStream().Close();
+					rsp.Close();
 				}
 
 				return doc;
