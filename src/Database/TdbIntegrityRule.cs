@@ -132,7 +132,7 @@ namespace TelraNo.Trip.Obsaria.Database
             if (obj is TdbIntegrityRule)
             {
                 TdbIntegrityRule rhs = (TdbIntegrityRule) obj;
-                if (m_outgoing == rhs.m_outgoing && m_key.ToUpper().Equals(rhs.m_key.ToUpper()))
+                if (m_outgoing == rhs.m_outgoing && string.Equals(m_key?.ToUpper(), rhs.m_key?.ToUpper()))
                     return true;
             }
             return false;
