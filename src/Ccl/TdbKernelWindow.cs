@@ -415,9 +415,9 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 		public void sinkNode(XmlNode node, object arg) {
 			XmlElement elem = (XmlElement)node;
 			string name = node.Name;
-			// An L element with no children adds nothing, but an L whose first child is not text
-			// adds an empty line. This keeps hit line numbers aligned.
-			if (name.Equals("L") && node.ChildNodes.Count > 0) {
+			// An L element with no children, or whose first child is not text, adds an empty line.
+			// This keeps hit line numbers aligned.
+			if (name.Equals("L")) {
 				XmlNode dat = node.FirstChild;
 				if (dat != null && dat.NodeType == XmlNodeType.Text) {
 					string b64val = this.Session.Base64.decodeText(dat.Value);

@@ -120,9 +120,8 @@ namespace XpiServer
                             if (part.Field(def.Name) != null) printed.AddRange(part.Field(def.Name).Values);
                     foreach (string text in printed)
                     {
-                        XmlElement line = Add(window, "L", Convert.ToBase64String(Encoding.UTF8.GetBytes(text)));
                         // An empty line comes as an L with no text in it.
-                        if (text.Length == 0) line.AppendChild(res.OwnerDocument.CreateCDataSection(""));
+                        Add(window, "L", Convert.ToBase64String(Encoding.UTF8.GetBytes(text)));
                     }
                 }
         }
