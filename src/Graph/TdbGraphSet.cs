@@ -357,6 +357,7 @@ namespace TelraNo.Trip.Obsaria.Graph
 			root.SetAttribute("BASE", m_graph.GraphDatabaseName);
 			root.SetAttribute("OP", "QUERY");
 			root.SetAttribute("QUERY", expression);
+			DOMUtils.setIntegerAttr(root, "GRAPH_SET", SearchId);
 
 			TdbGraphQueryResult resultHndl = new TdbGraphQueryResult(m_graph);
 			m_graph.Transact(doc, resultHndl, null);
@@ -513,9 +514,9 @@ namespace TelraNo.Trip.Obsaria.Graph
 				strVal = component.GetField("WEIGHT").ToString();
 				if (strVal.Length > 0)
 				{
-					// The weight is parsed with the current culture and no sign allowed, unlike
-					// the invariant culture used for path weights.
-					path.AddEdge(component.GetField("NAME").ToString(), double.Parse(strVal, NumberStyles.AllowDecimalPoint));
+					// The weight is parsed as the record writes it: invariant culture, with sign
+					// and exponent.
+					path.AddEdge(component.GetField("NAME").ToString(), double.Parse(strVal, NumberStyles.Float, CultureInfo.InvariantCulture));
 				}
 				else
 				{

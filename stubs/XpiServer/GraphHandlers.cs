@@ -9,7 +9,8 @@
 //   RESOLVE     the target (GET_TARGET=T) or source records of GRAPH_SET's edges, one database
 //   TRANSITIVE  the edges reachable from SOURCE_SET in MAX_DEPTH steps (0: any), against their
 //               direction with REVERSE, only those leading to TARGET_SET when it is given
-//   QUERY       a search (Query.cs) in the graph database; edges only make a graph set
+//   QUERY       a search (Query.cs) in the graph database (in GRAPH_SET when given); edges only
+//               make a graph set
 //   GET_PATHS   the simple paths from SOURCE_SET to TARGET_SET (ALL, at most MAX_PATHS) or the
 //               lightest (SHORTEST); with GRAPH_DETAILS SNAPSHOT=T each step sends a
 //               GRAPH_COMFORTER with the working and result paths, and a BREAK ends the search
@@ -93,6 +94,7 @@ namespace XpiServer
                     break;
                 case "QUERY":
                     QueryResult q = Query.Evaluate(g, req.GetAttribute("QUERY"), n => s.Set(n) == null ? null : s.Set(n).Result);
+                    if (graphSet > 0) q.Records.RemoveAll(r => !SetOf(s, graphSet).Result.Records.Contains(r));
                     bool edgesOnly = q.Records.Count > 0 && Edges(g, q.Records, "").Count == q.Records.Count;
                     GraphResult(res, NewGraphSet(s, g, "GRAPH QUERY " + req.GetAttribute("QUERY"), q.Records), edgesOnly ? "GRAPH" : "NORMAL");
                     break;
