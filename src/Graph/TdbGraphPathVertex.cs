@@ -30,8 +30,9 @@ namespace TelraNo.Trip.Obsaria.Graph
                 // Get is tried again on the next access.
                 if (m_design == null)
                 {
-                    m_design = new TdbDatabaseDesign(Session);
-                    m_design.Get(m_database);
+                    TdbDatabaseDesign design = new TdbDatabaseDesign(Session);
+                    design.Get(m_database);
+                    m_design = design;
                 }
                 return m_design;
             }
