@@ -159,6 +159,8 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.True(vertex.IsVertexSet);
             Assert.Null(vertex.ToGraphSet());
             Assert.Equal("B", ((TdbGraphRecord)vertex.ToSearchSet()[0]).Name);
+            // A query on a subgraph searches only its edges.
+            Assert.Equal(1, g.GraphSet.Source(V(g, "A")).Query("NAME=knows").RecordCount);
         }
 
         [Fact]
@@ -179,6 +181,12 @@ namespace TelraNo.Trip.Obsaria.Tests
             for (; v.OutputEdge != null; v = v.OutputEdge.Target) steps.Add(v.OutputEdge.Name + v.OutputEdge.Weight);
             Assert.Equal(new[] { "knows1", "knows2", "knows1" }, steps);
             Assert.Equal(g.GraphDatabaseName.ToUpper(), v.DatabaseName);
+            // While the database is renamed away its design can't be read; once back, the record is read.
+            TdbDatabaseDesign d = new TdbDatabaseDesign(s);
+            d.Get(v.DatabaseName);
+            d.Rename(v.DatabaseName + "X");
+            Assert.NotEqual(0, StandIn.Code(() => v.GetRecord(true, true)));
+            d.Rename(v.DatabaseName);
             Assert.Equal("D", ((TdbGraphRecord)v.GetRecord(true, true)).Name);
             Assert.Null(g.GraphSet.ShortestPath(V(g, "D"), null, V(g, "A")));
         }
