@@ -53,10 +53,13 @@ namespace TelraNo.Trip.Obsaria.Graph
         private void Initialize(String name)
         {
             m_name = name;
-            // Execute gives null unless the open updated the history, and reading from null on the
-            // next line would then throw.
+            // Execute gives null unless the open updated the history; the graph set then has no
+            // set id and no edges.
             m_graphDbSet = Graph.Execute("{_OPN} " + m_name);
-            SetSearchData(m_graphDbSet.SearchId, m_graphDbSet.RecordCount);
+            if (m_graphDbSet != null)
+            {
+                SetSearchData(m_graphDbSet.SearchId, m_graphDbSet.RecordCount);
+            }
         }
 
         public String Name
