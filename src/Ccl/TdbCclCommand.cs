@@ -360,9 +360,10 @@ namespace TelraNo.Trip.Obsaria.Ccl
 				int window = Int32.Parse(((XmlElement)node).GetAttribute("ID"));
 				TdbKernelWindowType type = TdbKernelWindow.mapWindowNameToType(((XmlElement)node).GetAttribute("TYPE"));
 
-				// The dictionary indexer throws KeyNotFoundException for a window type that was
-				// neither created in the constructor nor mapped, before the null check runs.
-				TdbKernelWindow affected = m_windows[type];
+				// A window type that was neither created in the constructor nor mapped gives null,
+				// which the check below refuses.
+				TdbKernelWindow affected;
+				m_windows.TryGetValue(type, out affected);
 				// Throwing here aborts the reply mid-parse; windows of type Undefined skip the ID
 				// match, mapped windows must carry the ID they were mapped with.
 				if (affected == null || (affected.Type != TdbKernelWindowType.Undefined && affected.Id != window)) {
