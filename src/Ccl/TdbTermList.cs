@@ -74,7 +74,9 @@ namespace TelraNo.Trip.Obsaria.Ccl {
           throw new TdbException(-11, "An on-demand term list has timed out.");
         }
 
-        // If xmlTransaction throws, lastAccess keeps the time of the last access that succeeded.
+        // If xmlTransaction throws, lastAccess stays 0, so Valid is false from then on whenever a
+        // timeout is set.
+        lastAccess = 0;
         xmlTransaction(request, expected, (TdbMessageProvider)this.Session, sink);
         if (timeout > 0) {
           lastAccess = (DateTime.Now.ToFileTime()/10000000);
