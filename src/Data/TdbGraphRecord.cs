@@ -314,7 +314,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
 				// The type can be set freely before commit or repeated with the same value;
 				// changing a committed record's type throws -6.
-				if(m_type == TdbGraphRecordType.Invalid || m_type == value || RecordId < 1)
+				if(GraphRecordType == TdbGraphRecordType.Invalid || m_type == value || RecordId < 1)
 				{
 					m_type = value;
 					switch(m_type)
@@ -870,8 +870,9 @@ namespace TelraNo.Trip.Obsaria.Data
 		internal override void OnBeforeCommit()
 		{
 			base.OnBeforeCommit();
-			// The type must be set before commit; the base checks run first.
-			if(m_type == TdbGraphRecordType.Invalid)
+			// The type must be set before commit, or stored with a committed record; the base
+			// checks run first.
+			if(GraphRecordType == TdbGraphRecordType.Invalid)
 			{
 				throw new TdbException(-6,"Graph record type not specified");
 			}

@@ -233,5 +233,18 @@ namespace TelraNo.Trip.Obsaria.Tests
             TdbGraphRecord v = g.CreateVertex("A", null, true);
             Assert.Equal(-6, StandIn.Code(() => v.GraphRecordType = TdbGraphRecordType.Edge));
         }
+
+        [Fact]
+        public void ReadRecordIsChangedAndCommitted()
+        {
+            TdbSession s;
+            TdbGraph g = Abcd(out s);
+            TdbGraphRecord likes = g.GraphSet.Follow("likes", 0)[0];
+            likes.Weight = 7;
+            likes.Commit();
+            Assert.Equal(7.0, new TdbGraph(s, g.GraphDatabaseName).GraphSet.Follow("likes", 0)[0].Weight);
+            TdbGraphRecord knows = g.GraphSet.Follow("knows", 0)[0];
+            Assert.Equal(-6, StandIn.Code(() => knows.GraphRecordType = TdbGraphRecordType.Vertex));
+        }
     }
 }
