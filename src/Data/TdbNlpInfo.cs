@@ -421,9 +421,9 @@ namespace TelraNo.Trip.Obsaria.Data {
 				}
 			}
 			
-			// This is the stored list, not a copy, so fields added by the fallback below stay in
-			// m_inputFields and are sent again on every later serialize call.
-			List<string> inputFields = m_inputFields;
+			// A copy of the stored list, so fields added by the fallback below are not kept in
+			// m_inputFields for later serialize calls.
+			List<string> inputFields = new List<string>(m_inputFields);
 			
 			// With no input fields given, every text field that is not a part field is used; a
 			// database with none of these makes the request fail.

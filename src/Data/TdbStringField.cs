@@ -395,6 +395,7 @@ namespace TelraNo.Trip.Obsaria.Data
             // If field contents are being streamed, clean streaming information also
             m_blob = null;
             m_rendition = null;
+            m_rend = TdbRenditionType.DefaultRendition;
             m_textfield = null;
             m_propertyNameField = null;
             m_propertyValueField = null;
@@ -559,9 +560,8 @@ namespace TelraNo.Trip.Obsaria.Data
 				XmlElement root = doc.DocumentElement;
 				DOMUtils.setIntegerAttr(root, "SEARCH_SET", rec.FromSearchSet);
 				DOMUtils.setIntegerAttr(root, "RIS", rec.Ordinal);
-				// m_parentComponent is read without a null check, so this needs the field to
-				// belong to a component even when rec came from m_parentRecord.
-				DOMUtils.setIntegerAttr(root, "PART", m_parentComponent.Id);
+				// A field in no component is taken to be in part 0, the head.
+				DOMUtils.setIntegerAttr(root, "PART", m_parentComponent != null ? m_parentComponent.Id : 0);
 				if (!cofLauncher.IsTripView)
 				{
 					//Also words required for TRIPxam

@@ -176,10 +176,9 @@ namespace TelraNo.Trip.Obsaria.Data
 			get {return m_extractFromStored;}
 			set 
 			{
-				// This dereferences m_session without a null check, so setting true throws
-				// NullReferenceException when no session could be resolved. Setting false never
-				// queries the server.
-				if(value && !m_session.SupportsFeature(TdbTripFeature.ExtractFromStored))
+				// Only a resolved session is asked; with none the flag is set unchecked. Setting
+				// false never queries the server.
+				if(value && m_session != null && !m_session.SupportsFeature(TdbTripFeature.ExtractFromStored))
 				{
 				    throw new TdbException(-10,
 					    "This feature requires a newer version of TRIPsystem.");
@@ -252,9 +251,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
 				el.SetAttribute("BINARY_COPY_FIELD", m_binaryCopyFieldName);
 			}
-            // This dereferences m_session before the null checks below, so with no session
-            // serialization fails here.
-            if (m_session.SupportsFeature(TdbTripFeature.ExtractFromStored)) {
+            if (m_session != null && m_session.SupportsFeature(TdbTripFeature.ExtractFromStored)) {
                 el.SetAttribute("EXTRACT_FROM_STORED", ExtractFromStored ? "T" : "F");
             }
 			
@@ -266,9 +263,7 @@ namespace TelraNo.Trip.Obsaria.Data
                 if (m_session != null && m_session.SupportsFeature(TdbTripFeature.StreamingUpload)) {
                     el.SetAttribute("CALLBACK", "T");
                     Stream ss = new MemoryStream(m_binaryCopyFieldObj.Blob);
-                    // This uses the session argument's sink, not m_session; the stream branch
-                    // below uses m_session.UploadSink.
-                    session.UploadSink.AddStream(m_textField, m_nPartId, m_partName, ss);
+                    m_session.UploadSink.AddStream(m_textField, m_nPartId, m_partName, ss);
                 } else {
                     Stream ms = new MemoryStream(m_binaryCopyFieldObj.Blob);
                     if (m_session == null) {
@@ -306,7 +301,7 @@ namespace TelraNo.Trip.Obsaria.Data
                     Stream mm = new FileStream(m_filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     // The file stream stays open for the sink to read later. FileShare.ReadWrite
                     // lets other writers keep the file open meanwhile.
-                    session.UploadSink.AddStream(m_textField, m_nPartId, m_partName, mm);
+                    m_session.UploadSink.AddStream(m_textField, m_nPartId, m_partName, mm);
                 } else {
                     Stream fs = new FileStream(m_filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     if (m_session == null) {

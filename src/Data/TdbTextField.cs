@@ -127,9 +127,9 @@ namespace TelraNo.Trip.Obsaria.Data {
             set
             {
                 m_text.Clear();
-                // Unlike SetText, this bypasses the formatted read-only check and leaves FieldSize
-                // stale.
+                // Unlike SetText, this bypasses the formatted read-only check.
                 m_value = value;
+                calculateFieldSize(false);
                 SetChanged(true);
             }
         }
@@ -413,10 +413,10 @@ namespace TelraNo.Trip.Obsaria.Data {
 			}
             XmlElement el = utils.CreateField(req, m_template, update);
             // When server-side extraction is on, the extraction payload replaces the paragraphs,
-            // so the field's text is not sent. session is dereferenced here without a null check.
+            // so the field's text is not sent.
             if (m_textExtractInfo != null && TextExtractionInfo.ExtractText && !TextExtractionInfo.ClientSide) {
                 el.AppendChild(m_textExtractInfo.serialize(session, req, update));
-                if (session.SupportsFeature(TdbTripFeature.StreamingUpload)) {
+                if (m_session != null && m_session.SupportsFeature(TdbTripFeature.StreamingUpload)) {
                     el.SetAttribute("CALLBACK", "T");
                 }
 			} else if (m_value != null) {

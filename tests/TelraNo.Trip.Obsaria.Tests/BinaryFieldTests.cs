@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml;
 
 using TelraNo.Trip.Obsaria.Data;
 using TelraNo.Trip.Obsaria.Database;
@@ -133,6 +134,10 @@ namespace TelraNo.Trip.Obsaria.Tests
             string file = Path.GetTempFileName();
             mime.CopyToFile(file);
             Assert.Equal(Encoding.UTF8.GetBytes(mime.Rendition), File.ReadAllBytes(file));
+            // A file loaded into it replaces the rendition.
+            File.WriteAllBytes(file, Report);
+            mime.CopyFromFile(file);
+            Assert.Equal(Report, mime.Blob);
 
             // Words of the query that hit the source text field are marked; OSLO is not in BODY.
             TdbRecord template = new TdbRecord(m_s, d, false);
@@ -189,6 +194,19 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal("Fresh text", Text(back, "BODY"));
             Assert.Equal("Title|Words|Bytes", Text(back, "TNAME"));
             Assert.Equal("Fresh text|2|10", Text(back, "TVALUE"));
+
+            // A field serialized alone, with no session given, uses its own or none.
+            TdbTextField alone = (TdbTextField)Fetch(d, rec.RecordId).Head["NOTES"];
+            alone.TextExtractionInfo.ExtractText = true;
+            alone.TextExtractionInfo.FileName = file;
+            Assert.Equal("T", alone.serialize(null, new XmlDocument(), false).GetAttribute("CALLBACK"));
+            alone.TextExtractionInfo.StringField = Str(back, "COPY");
+            Assert.Equal("T", alone.serialize(null, new XmlDocument(), false).GetAttribute("CALLBACK"));
+            m_s.UploadSink.Clear();
+            TdbTextField loose = new TdbTextField("NOTES");
+            loose.TextExtractionInfo.ExtractText = true;
+            loose.TextExtractionInfo.Stream = new MemoryStream(Report);
+            Assert.Equal(Convert.ToBase64String(Report), loose.serialize(null, new XmlDocument(), false).InnerText);
         }
 
         [Fact]
@@ -222,10 +240,14 @@ namespace TelraNo.Trip.Obsaria.Tests
 
             TdbRecord german = new TdbRecord(m_s, d, true);
             german.Head["NOTES"].AppendValue("Der Hund und die Katze und der Vogel und das Pferd.");
-            german.NlpInfo.AddInputField("NOTES");
+            german.Head["BODY"].AppendValue("Boats");
             german.NlpInfo.SetInputLanguage("GER");
             german.NlpInfo.ExtractKeywords = true;
             german.NlpInfo.KeywordField = "KEYWORDS";
+            // With no input fields, every text field is read, for this commit alone.
+            german.Commit();
+            Assert.Equal("boats|hund|katze|vogel|pferd", Text(Fetch(d, german.RecordId), "KEYWORDS"));
+            german.NlpInfo.AddInputField("NOTES");
             german.Commit();
             Assert.Equal("hund|katze|vogel|pferd", Text(Fetch(d, german.RecordId), "KEYWORDS"));
         }
