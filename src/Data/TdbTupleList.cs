@@ -64,7 +64,10 @@ namespace TelraNo.Trip.Obsaria.Data {
 		/// </summary>
 		public void Remove()
 		{
-			// This does not check IsDeleted.
+			if(IsDeleted)
+				throw new TdbException(-1,
+					"The tuple that this object represents has been removed.");
+
 			m_list.Remove(m_nFieldIndex);
 		}
 
@@ -242,6 +245,11 @@ namespace TelraNo.Trip.Obsaria.Data {
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
 			m_strDefinition = "";
 			m_fields = new List<TdbField>();
+			// Tuples handed out before stand for rows of the old columns.
+			if(m_tupleCache != null)
+				foreach(TdbTuple t in m_tupleCache)
+					if(t != null)
+						t.IsDeleted = true;
 			m_tupleCache = new List<TdbTuple>();
 
 			pos = start = 0;
@@ -264,9 +272,8 @@ namespace TelraNo.Trip.Obsaria.Data {
 				start = pos + 1;
 			}
 			pos = strFieldList.Length - 1;
-			// pos > start skips a trailing name of one character, for example "a;b" keeps only
-			// "a". This branch still runs when the list has no delimiter at all.
-			if(pos > start)
+			// The name after the last delimiter, or the whole list when it has no delimiter.
+			if(pos >= start)
 			{
 				fieldName = strFieldList.Substring(start);
 				if(fieldName.Length > 0)
@@ -333,10 +340,8 @@ namespace TelraNo.Trip.Obsaria.Data {
 			get{return m_strDefinition;}
 			set
 			{
-				// The check is on the current definition, not on value, so a null value reaches
-				// Initialize and fails there. The list is rebuilt only on a case-insensitive
-				// change.
-				if(m_strDefinition != null)
+				// The list is rebuilt only on a case-insensitive change.
+				if(value != null)
 				{
 					if(!m_strDefinition.Equals(value, StringComparison.CurrentCultureIgnoreCase))
 						Initialize(value);
@@ -355,12 +360,12 @@ namespace TelraNo.Trip.Obsaria.Data {
 			get{return m_component;}
 			set
 			{
-				if(m_component != null)
+				if(value != null)
 				{
 					if(m_component != value)
 					{						
-						// Rebuilds the columns with the new component's fields; cached tuples are
-						// discarded without being marked deleted.
+						// Rebuilds the columns with the new component's fields; Initialize marks the
+						// cached tuples deleted.
 						m_component = value;
 						Initialize(m_strDefinition);
 					}

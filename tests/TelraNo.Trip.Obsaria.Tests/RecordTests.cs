@@ -275,6 +275,17 @@ namespace TelraNo.Trip.Obsaria.Tests
 
             props = new TdbTupleList(s, Fetch(s, rec.RecordId).Head, "PROP_NAME;PROP_VALUE");
             Assert.Equal(new[] { "weight:light", "size:large", "smell:sweet" }, Rows(props));
+            t = props[0];
+            t.Remove();
+            Assert.Equal(-1, StandIn.Code(t.Remove));
+            Assert.Equal(new[] { "size:large", "smell:sweet" }, Rows(props));
+
+            // Fields of one-letter names.
+            TdbComponent c = new TdbRecord(s).Head;
+            c.CreateField("K", TdbFieldType.PhraseField).AppendValue("k");
+            c.CreateField("V", TdbFieldType.PhraseField).AppendValue("v");
+            Assert.Equal(new[] { "k:v" }, Rows(new TdbTupleList(s, c, "K;V")));
+            Assert.Equal("k", new TdbTupleList(s, c, "K")[0][0]);
             s.Logout();
         }
 
