@@ -154,7 +154,7 @@ namespace TelraNo.Trip.Obsaria.Data
 				m_extractMergeParts = value.Equals(TdbFieldFetchType.ExtractMergeParts) || value.Equals(TdbFieldFetchType.FocusOrExtractMergeParts) ? true : false;
 				m_summary = value.Equals(TdbFieldFetchType.Summary);
 				// Content is marked as absent only for NoValue; any other type marks it present.
-				m_fieldContent = value.Equals(TdbFieldFetchType.NoValue);
+				m_fieldContent = !value.Equals(TdbFieldFetchType.NoValue);
 			}
 		}
 

@@ -184,7 +184,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			while ( (i = val.IndexOf(groupSeparator, j)) >= 0)
 			{
 					buf.Append(val.Substring(j, (i) - (j)));
-					j = i + 1;
+					j = i + groupSeparator.Length;
 			}
 			if (j<val.Length)
 			{
