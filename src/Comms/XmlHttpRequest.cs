@@ -72,7 +72,11 @@ namespace TelraNo.Trip.Obsaria.Comms {
 
 				return doc;
 			}
-			catch (SystemException ex) { throw new TdbException (-2, ex); }
+			catch (SystemException ex) {
+				// A status that GetResponse refuses comes with its response, which is closed here.
+				if (ex is WebException && ((WebException)ex).Response != null) ((WebException)ex).Response.Close();
+				throw new TdbException (-2, ex);
+			}
 		}
 		#endregion
 	}
