@@ -176,8 +176,8 @@ namespace TelraNo.Trip.Obsaria.Grid
 			inner_req.SetAttribute("NAME", name);
 
 			// Passing this as the sink routes MEMBER entries into m_members and OBJECT into the
-			// control object. Members are appended to the current list, which is not cleared
-			// first.
+			// control object. The members read replace those held before.
+			m_members.Clear();
 			xmlTransaction(req, "PROXY_CLUSTER_RES", this, this);
 		}
 

@@ -121,7 +121,8 @@ namespace TelraNo.Trip.Obsaria.Grid
             request.SetAttribute("OP", "GET");
             request.SetAttribute("NAME", m_name);
             // The host is both the message provider and the sink, so the reply is fed back into
-            // sinkNode here.
+            // sinkNode here; the publications read replace those held before.
+            m_pubs.Clear();
             base.xmlTransaction(xmlReq, "PROXY_HOST_RES", this, this);
         }
 
@@ -165,8 +166,6 @@ namespace TelraNo.Trip.Obsaria.Grid
                 // stored half empty.
                 if (db.Length > 0 && cluster.Length > 0)
                 {
-                    // Publications are appended, not replaced, so calling Get again on the same
-                    // object adds the same entries a second time.
                     m_pubs.Add(new TdbGridHostPublication(db, cluster));
                 }
             }

@@ -188,7 +188,9 @@ namespace TelraNo.Trip.Obsaria.Grid
             n.SetAttribute("NAME", name);
 
             // Only GET passes this object as the sink, so only GET reads members from the
-            // response. The other operations update just the control object.
+            // response, in place of those held before. The other operations update just the
+            // control object.
+            m_members.Clear();
             xmlTransaction(doc, "PROXY_REPSET_RES", this, this);
         }
 
