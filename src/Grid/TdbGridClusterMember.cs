@@ -144,9 +144,8 @@ namespace TelraNo.Trip.Obsaria.Grid
 
 		public override int GetHashCode()
 		{
-			// The hash is reference-based while Equals is value-based. Two equal members can
-			// therefore hash differently in hashed collections.
-			return base.GetHashCode();
+			// Built from the same fields as Equals, so equal members hash alike.
+			return HashCode.Combine(m_type, m_name, m_host);
 		}
 
 		#endregion // Internal interface

@@ -69,9 +69,8 @@ namespace TelraNo.Trip.Obsaria.Grid
         public override int 
         GetHashCode()
         {
-            // The hash is the object identity, so two equal publications usually hash differently
-            // and hash based lookups will not match them.
-            return base.GetHashCode();
+            // Built from the same fields as Equals, so equal publications hash alike.
+            return HashCode.Combine(m_db, m_cluster);
         }
     }
 }

@@ -64,9 +64,8 @@ namespace TelraNo.Trip.Obsaria.Grid
         public override int 
         GetHashCode()
         {
-            // The hash is the object identity, so two equal members usually hash differently and
-            // hash based lookups will not match them.
-            return base.GetHashCode();
+            // Built from the same fields as Equals, so equal members hash alike.
+            return HashCode.Combine(m_host, m_name);
         }
     }
 }
