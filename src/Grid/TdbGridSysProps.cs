@@ -3,6 +3,7 @@ namespace TelraNo.Trip.Obsaria.Grid
     using System;
     using System.Xml;
     using System.Collections.Generic;
+    using System.Linq;
     using TelraNo.Trip.Obsaria.Utils;
     using TelraNo.Trip.Obsaria.Session;
 
@@ -144,8 +145,7 @@ namespace TelraNo.Trip.Obsaria.Grid
         public void
         Remove(string name)
         {
-            // A name can be marked even if it is not in m_props, but Put only sends names that are
-            // in m_props.
+            // A name can be marked even if it is not in m_props; Put sends its removal as well.
             m_deletes[name] = true;
         }
 
@@ -176,16 +176,16 @@ namespace TelraNo.Trip.Obsaria.Grid
             XmlDocument xml = DOMUtils.createRequest(base.Session, "PROXY_SYSPROPS_REQ");
             XmlElement  r   = xml.DocumentElement; 
             r.SetAttribute("OP", "PUT");
-            // Every known property is sent, not just the changed ones, and each goes out either as
-            // DELETE or with a value.
-            foreach (string name in m_props.Keys)
+            // Every known or marked property is sent, not just the changed ones, and each goes out
+            // either as DELETE or with a value.
+            foreach (string name in m_props.Keys.Union(m_deletes.Keys))
             {
-                string val = m_props[name];
+                string val = m_props.GetValueOrDefault(name);
                 XmlElement e = xml.CreateElement("PROPERTY");
                 e.SetAttribute("NAME", name);
-                // An empty value counts as a delete, so setting "" removes the property on the
-                // server.
-                if (m_deletes.ContainsKey(name) || val.Length == 0)
+                // An empty or null value counts as a delete, so setting "" or null removes the
+                // property on the server.
+                if (m_deletes.ContainsKey(name) || String.IsNullOrEmpty(val))
                 {
                     e.SetAttribute("DELETE", "T");
                 }
