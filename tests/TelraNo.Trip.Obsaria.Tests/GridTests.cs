@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 
 using TelraNo.Trip.Obsaria.Data;
@@ -70,6 +71,9 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal("Two shards", cluster.Comment);
             Assert.True(cluster.Contains(new TdbGridClusterMember(Here, "BOOKS")));
             Assert.True(cluster.Contains(new TdbGridClusterMember("RS_C")) && cluster.Members[1].IsReplicaSet);
+            // A second Get reads the members again in place of those held.
+            cluster.Get();
+            Assert.Equal(2, cluster.Members.Count);
             made.Add(new TdbGridClusterMember(Here, "JOURNAL"));
             made.Put();
             TdbGridCluster again = new TdbGridCluster(s) { Name = "GC" };
@@ -98,6 +102,7 @@ namespace TelraNo.Trip.Obsaria.Tests
 
             TdbGridHost back = new TdbGridHost(s, "localhost");
             back.Get();
+            back.Get();
             Assert.Equal(new object[] { "grid.ini", 7001, 20 }, new object[] { back.IniFile, back.Port, back.Timeout });
             Assert.Equal(new TdbGridHostPublication("BOOKS", "HC"), Assert.Single(back.Publications));
             Assert.True(new TdbGridHostList(s).Contains("localhost", TdbControlObjectType.Host));
@@ -119,7 +124,9 @@ namespace TelraNo.Trip.Obsaria.Tests
             set.Put();
             back = new TdbGridReplicaSet(s) { Name = "RS" };
             back.Get();
+            back.Get();
             Assert.Equal(2, back.Members.Count);
+            Assert.Contains(new TdbGridReplicaSetMember(Here, "SAMPLES"), new HashSet<TdbGridReplicaSetMember>(back.Members));
 
             set.Rename("RS2");
             Assert.Equal("RS2", set.Name);
@@ -140,13 +147,15 @@ namespace TelraNo.Trip.Obsaria.Tests
             props.ConsoleLogging = true;
             props.DebugMessages = false;
             props["REAPER"] = "600";
+            props["TRACE"] = "T";
             props.Remove("REAPER");
             Assert.False(props.Properties.ContainsKey("REAPER"));
             props.Unremove("REAPER");
             props.Put();
             props.Remove("ANONYMOUSPASSWORD");
-            // An empty value removes the property as well.
+            // An empty or null value removes the property as well.
             props.AnonymousUser = "";
+            props["TRACE"] = null;
             props.Put();
 
             TdbGridSysProps back = new TdbGridSysProps(s);
@@ -154,6 +163,7 @@ namespace TelraNo.Trip.Obsaria.Tests
             Assert.Equal("auth.local", back.AuthenticationServer);
             Assert.Null(back.AnonymousUser);
             Assert.Null(back.AnonymousPassword);
+            Assert.Null(back["TRACE"]);
             Assert.True(back.ConsoleLogging);
             Assert.False(back.DebugMessages);
             Assert.Equal("F", back["DEBUG"]);
