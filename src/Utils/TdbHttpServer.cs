@@ -325,8 +325,15 @@ namespace TelraNo.Trip.Obsaria.Utils
                             string strError = String.Format("HTTP/1.1 500 Internal Server Error\r\nContent-Type: text/html\r\nContent-Length: {0}\r\n\r\n", strContent.Length);
                             byte[] errorResponse = Encoding.UTF8.GetBytes(strError);
 
-                            ns.Write(errorResponse, 0, errorResponse.Length);
-                            ns.Write(strContent, 0, strContent.Length);
+                            try
+                            {
+                                ns.Write(errorResponse, 0, errorResponse.Length);
+                                ns.Write(strContent, 0, strContent.Length);
+                            }
+                            catch (IOException)
+                            {
+                                // The client has gone; the server goes on with the next one.
+                            }
                         }
 
                         ns.Close(5000);
@@ -343,6 +350,10 @@ namespace TelraNo.Trip.Obsaria.Utils
             {
                 try
                 {
+                    if (m_client != null)
+                    {
+                        m_client.Close();
+                    }
                     m_listener.Stop();
                 }
                 catch (Exception)
@@ -448,27 +459,34 @@ namespace TelraNo.Trip.Obsaria.Utils
 
             Byte[] buf = new Byte[8192];
             nTotal = 0;
-            while ((nReaden = fs.Read(buf, 0, 8192)) > 0)
+            try
             {
-                if (nFileLength < (nTotal + nReaden))
+                while ((nReaden = fs.Read(buf, 0, 8192)) > 0)
                 {
-                    nReaden = (int)(nFileLength - nTotal);
+                    if (nFileLength < (nTotal + nReaden))
+                    {
+                        nReaden = (int)(nFileLength - nTotal);
+                    }
+                    if (nReaden > 0)
+                    {
+                        ns.Write(buf, 0, nReaden);
+                        nTotal += nReaden;
+                    }
                 }
-                if (nReaden > 0)
-                {
-                    ns.Write(buf, 0, nReaden);
-                    nTotal += nReaden;
-                }
-            }
 
-            for (; nTotal < nFileLength; nTotal++)
-            {
-                // file was deleted meanwhile, pad the missing rest with spaces to achieve correct header length
-                ns.WriteByte(32);
+                for (; nTotal < nFileLength; nTotal++)
+                {
+                    // file was deleted meanwhile, pad the missing rest with spaces to achieve correct header length
+                    ns.WriteByte(32);
+                }
             }
-            if (memoryStreamUsed && fs != null)
+            finally
             {
-                fs.Close();
+                // The copy of a non-seekable input stays open: it is sent again on the next request.
+                if (memoryStreamUsed && fs != null && fs != m_inputStream)
+                {
+                    fs.Close();
+                }
             }
         }
 

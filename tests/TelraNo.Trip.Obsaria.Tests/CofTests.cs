@@ -1,9 +1,13 @@
 using System;
 using System.IO;
+using System.Net.Http;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 
 using TelraNo.Trip.Obsaria.Data;
 using TelraNo.Trip.Obsaria.Session;
+using TelraNo.Trip.Obsaria.Utils;
 using Xunit;
 
 namespace TelraNo.Trip.Obsaria.Tests
@@ -59,6 +63,20 @@ namespace TelraNo.Trip.Obsaria.Tests
             string text = new string('x', 8062);
             Document(text).Convert(TdbRenditionType.MimeEncodedHTML, Path.Combine(m_dir, "menu.txt"), null, null, null, null, false);
             Assert.Equal(8189, new FileInfo(Path.Combine(m_dir, "menu.mht")).Length);
+        }
+
+        [Fact]
+        public async Task DocumentServerOutlivesAClientThatLeavesBeforeAsking()
+        {
+            TdbHttpServer server = new TdbHttpServer(new MemoryStream(Encoding.UTF8.GetBytes("menu")), m_dir, 0);
+            server.Start();
+            using (TcpClient gone = new TcpClient("127.0.0.1", server.Port))
+            {
+                // Closed with a reset, before any request.
+                gone.LingerState = new LingerOption(true, 0);
+            }
+            Assert.Equal("menu", await new HttpClient().GetStringAsync("http://127.0.0.1:" + server.Port + "/"));
+            server.Stop();
         }
 
         [Fact]
