@@ -483,10 +483,10 @@ namespace TelraNo.Trip.Obsaria.Session
                 try
                 {
                     tco = GetDatabaseControlObject(dbname);
-                    if (tco == null)
-                        tco = new TdbControlObject();
 
-                    dbdes = new TdbDatabaseDesign(this.Session, tco);
+                    // A design missing from the database list gets a control object of its own,
+                    // named below.
+                    dbdes = new TdbDatabaseDesign(this.Session, tco ?? new TdbControlObject());
                 }
                 catch (TdbException)
                 {
