@@ -18,7 +18,7 @@ namespace TelraNo.Trip.Obsaria.Logging
 		//
 		//--------------------------------------------------------------------
 		public TdbConsoleLogger(bool pretty)
-			:base(Console.OpenStandardOutput(), Encoding.Default, pretty, false)
+			:base(Console.OpenStandardOutput(), Console.OutputEncoding, pretty, false)
 		{
 		}
 	}
