@@ -161,8 +161,9 @@ namespace TelraNo.Trip.Obsaria.Tests
             foreach (Thread t in threads) t.Start();
             Assert.All(threads, t => Assert.True(t.Join(60000)));
             Assert.Null(failure);
-            // No session was lost: the four of the limit are all lent again at once.
-            Assert.Equal(4, pool.Size);
+            // No session was lost: the pool kept to its limit (it grows only as far as the threads
+            // overlapped), and the four of the limit are all lent again at once.
+            Assert.InRange(pool.Size, 1, 4);
             for (int i = 0; i < 4; i++) Assert.NotNull(pool.Acquire(0));
             pool.Close();
         }
