@@ -74,7 +74,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 			}
 			catch (SystemException ex) {
 				// A status that GetResponse refuses comes with its response, which is closed here.
-				if (ex is WebException && ((WebException)ex).Response != null) ((WebException)ex).Response.Close();
+				(ex as WebException)?.Response?.Close();
 				throw new TdbException (-2, ex);
 			}
 		}
