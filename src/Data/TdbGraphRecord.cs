@@ -71,7 +71,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			session.validate(TdbInterfaceType.PHYSICAL);
 			if(design == null || !design.IsGraph)
 			{
-				throw new TdbException(-6,"Specified database is not a graph database");
+				throw new TdbException(TdbError.INVALID_ARGUMENT,"Specified database is not a graph database");
 			}
 			InitTemplate(design);
 		}
@@ -91,7 +91,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			// db is never null at this point, so only IsGraph decides.
 			if(db == null || !db.IsGraph)
 			{
-				throw new TdbException(-6,"Specified database is not a graph database");
+				throw new TdbException(TdbError.INVALID_ARGUMENT,"Specified database is not a graph database");
 			}
 			InitTemplate(db);
 		}
@@ -116,7 +116,7 @@ namespace TelraNo.Trip.Obsaria.Data
 		{
 			if(!db.IsGraph)
 			{
-				throw new TdbException(-6,"Database"+db.Name+" is not a graph database.");
+				throw new TdbException(TdbError.INVALID_ARGUMENT,"Database"+db.Name+" is not a graph database.");
 			}
 			readDesign(db,true);
 		}
@@ -339,7 +339,7 @@ namespace TelraNo.Trip.Obsaria.Data
 				}
 				else
 				{
-					throw new TdbException(-6,"Cannot change graph record type once it has been set.");
+					throw new TdbException(TdbError.INVALID_ARGUMENT,"Cannot change graph record type once it has been set.");
 				}
 			}
 		}
@@ -375,7 +375,7 @@ namespace TelraNo.Trip.Obsaria.Data
 				// record id.
 				if(value != null && value.RecordId < 1)
 				{
-					throw new TdbException(-6,"Reference record is not committed.");
+					throw new TdbException(TdbError.INVALID_ARGUMENT,"Reference record is not committed.");
 				}
 				if(value != null)
 				{
@@ -512,7 +512,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
 				if(value == null || value.RecordId < 1)
 				{
-					throw new TdbException(-6,"Source record is not committed");
+					throw new TdbException(TdbError.INVALID_ARGUMENT,"Source record is not committed");
 				}
 				// A graph record that has no type yet is stored as a plain record, "R".
 				if(value is TdbGraphRecord)
@@ -632,7 +632,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
 				if(value == null || value.RecordId < 1)
 				{
-					throw new TdbException(-6,"Target record is not committed");
+					throw new TdbException(TdbError.INVALID_ARGUMENT,"Target record is not committed");
 				}
 				if(value is TdbGraphRecord)
 				{
@@ -874,7 +874,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			// checks run first.
 			if(GraphRecordType == TdbGraphRecordType.Invalid)
 			{
-				throw new TdbException(-6,"Graph record type not specified");
+				throw new TdbException(TdbError.INVALID_ARGUMENT,"Graph record type not specified");
 			}
 			string n = RecordName;
 			if(n == null || n.Length == 0)

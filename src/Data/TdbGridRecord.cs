@@ -31,7 +31,7 @@ namespace TelraNo.Trip.Obsaria.Data
 		public override void Commit()
 		{
 			// Grid records are read-only, so every commit fails with -5.
-			throw new TdbException(-5);
+			throw new TdbException(TdbError.NOT_ALLOWED);
 		}
 
 		/// <summary>
@@ -43,7 +43,7 @@ namespace TelraNo.Trip.Obsaria.Data
 		/// </exception>
 		public override void Delete()
 		{
-			throw new TdbException(-5);
+			throw new TdbException(TdbError.NOT_ALLOWED);
 		}
 
 		/// <summary>

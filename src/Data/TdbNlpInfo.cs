@@ -374,7 +374,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 			
 			if(fld == null)
 			{
-				throw new TdbException( -6, "Field \"" + name + "\" does not exist in the \"" + db.Name + "\" database." );
+				throw new TdbException( TdbError.INVALID_ARGUMENT, "Field \"" + name + "\" does not exist in the \"" + db.Name + "\" database." );
 			}
 			
 			if(types != null && types.Length > 0)
@@ -393,7 +393,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 				
 				if(!ok)
 				{
-					throw new TdbException( -6, "FIeld \"" + name + "\" is not of the required type." );
+					throw new TdbException( TdbError.INVALID_ARGUMENT, "FIeld \"" + name + "\" is not of the required type." );
 				}
 			}
 		}

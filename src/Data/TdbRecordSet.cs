@@ -112,7 +112,7 @@ namespace TelraNo.Trip.Obsaria.Data {
                 // Name and Query are mutually exclusive; the Name setter has the mirror check.
                 // Clearing either one with null or "" is always allowed.
                 if (m_name.Length>0 && value != null && value.Length>0) {
-                    throw new TdbException(-6);
+                    throw new TdbException(TdbError.INVALID_ARGUMENT);
                 }
                 m_query = (value == null) ? "" : value;
             }
@@ -384,7 +384,7 @@ namespace TelraNo.Trip.Obsaria.Data {
             // Only the upper bound is checked. The unset value -1 is returned as -1, not as an
             // error.
             if (m_id > (long)Int32.MaxValue) {
-                    throw new TdbException(-6,"Id value is too large");
+                    throw new TdbException(TdbError.INVALID_ARGUMENT,"Id value is too large");
                 }
                 return (int)m_id;
             }
@@ -439,7 +439,7 @@ namespace TelraNo.Trip.Obsaria.Data {
                 // The query check happens before the assignment, so a rejected name leaves every
                 // field unchanged.
                 if (m_query.Length > 0 && value != null && value.Length > 0) {
-                    throw new TdbException(-6);
+                    throw new TdbException(TdbError.INVALID_ARGUMENT);
                 }
                 m_name = (value == null) ? "" : value;
                 m_from = -1L;
@@ -618,10 +618,10 @@ namespace TelraNo.Trip.Obsaria.Data {
             // Offsets past the end raise -6, but an offset equal to Count raises -7. This
             // separates one-past-the-end from any other bad subscript.
             if (offset<0 || offset>m_records.Count) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             if (offset==m_records.Count) {
-                throw new TdbException(-7);
+                throw new TdbException(TdbError.INDEX_OUT_OF_RANGE);
             }
             return m_records[offset];
         }
@@ -786,7 +786,7 @@ namespace TelraNo.Trip.Obsaria.Data {
             // Insert needs an explicit target database and no query, since the request carries
             // only a TARGET BASE and never a DOMAIN.
             if (m_database.Length == 0 || m_query.Length > 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             XmlDocument req = DOMUtils.createRequest(Session,"INSERT_REQ");
