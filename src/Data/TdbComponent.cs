@@ -175,10 +175,10 @@ namespace TelraNo.Trip.Obsaria.Data
                 // cached after the first successful read.
                 if (m_name.Length == 0)
                 {
-                    TdbFieldDesign wpnFld = m_rec.ReadablePartNameField;
-                    if (wpnFld != null)
+                    TdbFieldDesign partNameField = m_rec.ReadablePartNameField;
+                    if (partNameField != null)
                     {
-                        TdbField sf = this[wpnFld.Name];
+                        TdbField sf = this[partNameField.Name];
                         if (sf != null)
                         {
                             this.m_name = sf[0];
@@ -203,8 +203,8 @@ namespace TelraNo.Trip.Obsaria.Data
                 // leaves the component as it was.
                 m_rec.checkPartName(value);
                 
-                TdbFieldDesign wpnFld = m_rec.ReadablePartNameField;
-                if (wpnFld != null)
+                TdbFieldDesign partNameField = m_rec.ReadablePartNameField;
+                if (partNameField != null)
                 {
                     // Only the first name before a rename is kept, so after several renames
                     // OldPartName still gives the name that was there first.
@@ -216,7 +216,7 @@ namespace TelraNo.Trip.Obsaria.Data
                     m_name = value.Trim();
                     // CreateField replaces any existing part-name field, so the name is written
                     // into a new field.
-                    TdbField sf = CreateField(wpnFld);
+                    TdbField sf = CreateField(partNameField);
                     sf[0] = m_name;
                 }
                 else
@@ -272,10 +272,10 @@ namespace TelraNo.Trip.Obsaria.Data
         {
             // The field stays in the component with its contents cleared, so the storage layer
             // still sees it; RemoveField drops it from memory only.
-            TdbField tmp = this[name];
-            if (tmp != null)
+            TdbField field = this[name];
+            if (field != null)
             {
-                tmp.Clear();
+                field.Clear();
             }
         }
 
@@ -312,32 +312,32 @@ namespace TelraNo.Trip.Obsaria.Data
             if (name == null)
                 throw new TdbException(TdbException.ITX_INVALID_ARGUMENT);
 
-            TdbField tmp;
+            TdbField field;
             // Field names are upper-cased before the field is built, so the field and its
             // dictionary key agree.
-            String name2 = name.ToUpper();
+            String upperName = name.ToUpper();
             switch (type)
             {
-                case TdbFieldType.DateField: tmp = new TdbDateField(name2);
+                case TdbFieldType.DateField: field = new TdbDateField(upperName);
                     break;
-                case TdbFieldType.IntegerField: tmp = new TdbIntegerField(name2);
+                case TdbFieldType.IntegerField: field = new TdbIntegerField(upperName);
                     break;
-                case TdbFieldType.NumberField: tmp = new TdbNumberField(name2);
+                case TdbFieldType.NumberField: field = new TdbNumberField(upperName);
                     break;
-                case TdbFieldType.PhraseField: tmp = new TdbPhraseField(name2);
+                case TdbFieldType.PhraseField: field = new TdbPhraseField(upperName);
                     break;
                 // Only string fields take the owning record.
-                case TdbFieldType.StringField: tmp = new TdbStringField(m_rec, name2);
+                case TdbFieldType.StringField: field = new TdbStringField(m_rec, upperName);
                     break;
-                case TdbFieldType.TextField: tmp = new TdbTextField(name2);
+                case TdbFieldType.TextField: field = new TdbTextField(upperName);
                     break;
-                case TdbFieldType.TimeField: tmp = new TdbTimeField(name2);
+                case TdbFieldType.TimeField: field = new TdbTimeField(upperName);
                     break;
                 default: throw new TdbException(TdbException.ITX_INVALID_ARGUMENT);
             }
 
-            PutField(name2, tmp);
-            return tmp;
+            PutField(upperName, field);
+            return field;
         }
 
         internal void ClearChanges()
