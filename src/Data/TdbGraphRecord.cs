@@ -851,10 +851,10 @@ namespace TelraNo.Trip.Obsaria.Data
 		/// <param name="index">The index of the property.</param>
 		public string GetPropertyValue(int index)
 		{
-			TdbField names = Head["PROP_VALUE"];
-			if(names != null && index >=0 && index < names.ValueCount)
+			TdbField values = Head["PROP_VALUE"];
+			if(values != null && index >=0 && index < values.ValueCount)
 			{
-				return names.GetValue(index);
+				return values.GetValue(index);
 			}
 			else
 			{

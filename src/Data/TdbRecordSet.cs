@@ -695,9 +695,9 @@ namespace TelraNo.Trip.Obsaria.Data {
 
             // Only the owner document of the last node sunk is kept. If no node is sunk, the
             // method returns null.
-            docSink sold = new docSink();
-            xmlTransaction(req,FetchResponse,this,sold);
-            return sold.m_doc;
+            docSink sink = new docSink();
+            xmlTransaction(req,FetchResponse,this,sink);
+            return sink.m_doc;
         }
 
         /// <summary>
