@@ -109,7 +109,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			if (i >= 0)
 			{
 					StringBuilder buf = new StringBuilder();
-					buf.Append(val.Substring(0, (i) - (0)));
+					buf.Append(val.Substring(0, i));
 					buf.Append(separator);
 					buf.Append(val.Substring(i + 1));
 					// Pads the fraction with zeros up to the culture's decimal digits; longer
@@ -150,7 +150,7 @@ namespace TelraNo.Trip.Obsaria.Data
 					StringBuilder buf = new StringBuilder();
 					// Group separators are stripped only before the decimal separator. For
 					// example, "1.234,5" with "." grouping gives "1234.5".
-					buf.Append(RemoveGroupSeps(val.Substring(0, (i) - (0))));
+					buf.Append(RemoveGroupSeps(val.Substring(0, i)));
 					buf.Append('.');
 					buf.Append(val.Substring(i + 1));
 					return buf.ToString();
@@ -183,7 +183,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			// Copies the text between matches. For example, "1.234.567" gives "1234567".
 			while ( (i = val.IndexOf(groupSeparator, j)) >= 0)
 			{
-					buf.Append(val.Substring(j, (i) - (j)));
+					buf.Append(val.Substring(j, i - j));
 					j = i + groupSeparator.Length;
 			}
 			if (j<val.Length)
