@@ -124,7 +124,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		{
 			// Values outside 9 to 16 are ignored and the previous language is kept; 0 means no
 			// language and leaves out the LANG attribute.
-			if(lang >= 9 && lang <= 16)
+			if(lang >= (int)TdbLanguage.English && lang <= (int)TdbLanguage.Japanese)
 			{
 				m_inputLanguage = lang;
 			}
