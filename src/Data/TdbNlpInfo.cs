@@ -383,7 +383,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 				
 				foreach(TdbFieldType type in types)
 				{
-					// An Undefined entry in the list accepts a field of any type.
+					// An UnknownField entry in the list accepts a field of any type.
 					if(type == TdbFieldType.UnknownField || fld.TypeId == type)
 					{
 						ok = true;
