@@ -735,7 +735,7 @@ namespace TelraNo.Trip.Obsaria.Data
 					Base64 enc;
 					if (sess != null) { enc = sess.Base64; }
 					else { enc = Base64.getInstance(); }
-					field.AppendChild((XmlNode) req.CreateTextNode(enc.encode(m_blob)));
+					field.AppendChild(req.CreateTextNode(enc.encode(m_blob)));
 				}
 			}
 			return field;
