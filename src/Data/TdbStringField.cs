@@ -701,15 +701,15 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
 				if( m_textfield != null && m_textfield.Length > 0 )
 				{
-					field.SetAttribute(update? "TARGET":"TARGET", m_textfield);
+					field.SetAttribute(update? XpiNames.UpdateStringFieldExtractionTarget:XpiNames.InsertStringFieldExtractionTarget, m_textfield);
 				}
                 if (m_propertyNameField != null && m_propertyNameField.Length > 0)
                 {
-                    field.SetAttribute(update ? "PROPERTY_NAME_TARGET" : "PROPERTY_NAME_TARGET", m_propertyNameField);
+                    field.SetAttribute(update ? XpiNames.UpdatePropertyNameExtractionTarget : XpiNames.InsertPropertyNameExtractionTarget, m_propertyNameField);
                 }
                 if (m_propertyValueField != null && m_propertyValueField.Length > 0)
                 {
-                    field.SetAttribute(update ? "PROPERTY_VALUE_TARGET" : "PROPERTY_VALUE_TARGET", m_propertyValueField);
+                    field.SetAttribute(update ? XpiNames.UpdatePropertyValueExtractionTarget : XpiNames.InsertPropertyValueExtractionTarget, m_propertyValueField);
                 }
  				
                 // Blobs over 2048000 bytes are sent through the upload sink as a CALLBACK stream

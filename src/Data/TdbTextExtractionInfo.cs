@@ -226,7 +226,7 @@ namespace TelraNo.Trip.Obsaria.Data
 				}
 			}
 
-			XmlElement el = req.CreateElement(update ? "EXTRACT_INFO" : "EXTRACT_INFO");
+			XmlElement el = req.CreateElement(update ? XpiNames.UpdateTextExtractInfo : XpiNames.InsertTextExtractInfo);
 
 			if (m_propertyNameField != null && m_propertyNameField.Length > 0)
 			{
