@@ -113,12 +113,12 @@ namespace TelraNo.Trip.Obsaria.Data
 			// fails after the base object was initialised.
 			if (type != TdbRenditionType.BasicHTML && type != TdbRenditionType.MimeEncodedHTML && type != TdbRenditionType.TripXmlExport)
 			{
-				throw new TdbException(-6, "Only BasicHTML, MimeEncodedHTML and TripXmlExport are permitted rendition types for highlight renditions.");
+				throw new TdbException(TdbError.INVALID_ARGUMENT, "Only BasicHTML, MimeEncodedHTML and TripXmlExport are permitted rendition types for highlight renditions.");
 			}
 			// Only null is rejected. An empty text field name is accepted.
 			if ( textFieldName == null )
 			{
-				throw new TdbException(-6, "The name of a text field must be provided to produce a highlighted rendition.");
+				throw new TdbException(TdbError.INVALID_ARGUMENT, "The name of a text field must be provided to produce a highlighted rendition.");
 			}
 			m_textField = textFieldName;
 		}
@@ -127,11 +127,11 @@ namespace TelraNo.Trip.Obsaria.Data
 		{
 			if (type != TdbRenditionType.BasicHTML && type != TdbRenditionType.MimeEncodedHTML && type != TdbRenditionType.TripXmlExport)
 			{
-				throw new TdbException(-6, "Only BasicHTML, MimeEncodedHTML and TripXmlExport are permitted rendition types for highlight renditions.");
+				throw new TdbException(TdbError.INVALID_ARGUMENT, "Only BasicHTML, MimeEncodedHTML and TripXmlExport are permitted rendition types for highlight renditions.");
 			}
 			if ( textFieldName == null )
 			{
-				throw new TdbException(-6, "The name of a text field must be provided to produce a highlighted rendition.");
+				throw new TdbException(TdbError.INVALID_ARGUMENT, "The name of a text field must be provided to produce a highlighted rendition.");
 			}
 			m_textField = textFieldName;
 		}

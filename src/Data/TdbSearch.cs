@@ -110,7 +110,7 @@ namespace TelraNo.Trip.Obsaria.Data
             {
                 if (index < 0 || index >= m_searchTrail.Count)
                 {
-                    throw new TdbException(-6,
+                    throw new TdbException(TdbError.INVALID_ARGUMENT,
                         string.Format(
                             "Index {0} is out of bounds.",
                             index.ToString())

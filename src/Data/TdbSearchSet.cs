@@ -342,7 +342,7 @@ namespace TelraNo.Trip.Obsaria.Data
                 // trimming happens one block per later fetch.
                 if (value < 1)
                 {
-                    throw new TdbException(-6,
+                    throw new TdbException(TdbError.INVALID_ARGUMENT,
                         string.Format("Attempted to assign {0} to the CacheSize property, which requires a positive integer.", value)
                     );
                 }

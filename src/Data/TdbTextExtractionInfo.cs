@@ -180,7 +180,7 @@ namespace TelraNo.Trip.Obsaria.Data
 				// false never queries the server.
 				if(value && m_session != null && !m_session.SupportsFeature(TdbTripFeature.ExtractFromStored))
 				{
-				    throw new TdbException(-10,
+				    throw new TdbException(TdbError.UNSUPPORTED,
 					    "This feature requires a newer version of TRIPsystem.");
 				}
 
@@ -212,7 +212,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			if(m_stream == null && m_filename != null
 				&& !File.Exists(m_filename) && !ExtractFromStored)
 			{
-				throw new TdbException(-8, 
+				throw new TdbException(TdbError.INPUT_MISSING, 
 					string.Format("The text extraction import file \"{0}\" does not exist.", 
 					m_filename));
 			}
@@ -221,7 +221,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
 				if (m_binaryCopyFieldName == null || m_binaryCopyFieldName.Length == 0)
 				{
-					throw new TdbException(-8, 
+					throw new TdbException(TdbError.INPUT_MISSING, 
 						"ExtractFromStored requires that BinaryCopyField is defined.");
 				}
 			}

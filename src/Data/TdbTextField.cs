@@ -152,7 +152,7 @@ namespace TelraNo.Trip.Obsaria.Data {
             }
             set {
                 if (index < 0 || m_value != null) {
-                    throw new TdbException(-6);
+                    throw new TdbException(TdbError.INVALID_ARGUMENT);
                 }
                 // Missing paragraphs are padded with empty strings, so setting index 3 on an empty
                 // field yields 4 paragraphs. This setter does not check the formatted flag.
@@ -249,7 +249,7 @@ namespace TelraNo.Trip.Obsaria.Data {
                 return m_value;
             }
             if (index < 0 || index >= m_text.Count) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             return m_text[index];
         }
@@ -259,10 +259,10 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// </summary>
         public void SetValue(int index, string val) {
             if(m_formattedValue) {
-                throw new TdbException(-10, "Formatted fields are read-only");
+                throw new TdbException(TdbError.UNSUPPORTED, "Formatted fields are read-only");
             }
             if (index < 0 || index >= m_text.Count || m_value != null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             m_text[index] = val;
             calculateFieldSize(false);
@@ -274,11 +274,11 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// </summary>
         public void AppendValue(string val) {
             if(m_formattedValue) {
-                throw new TdbException(-10, "Formatted fields are read-only");
+                throw new TdbException(TdbError.UNSUPPORTED, "Formatted fields are read-only");
             }
 
             if (m_value != null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             m_text.Add(val);
@@ -291,13 +291,13 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// </summary>
         public void AppendValues(IEnumerable<string> values) {
             if(m_formattedValue) {
-                throw new TdbException(-10, "Formatted fields are read-only");
+                throw new TdbException(TdbError.UNSUPPORTED, "Formatted fields are read-only");
             }
             if (m_value != null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             if(values == null) {
-                throw new TdbException(-6, "NULL value collection specified.");
+                throw new TdbException(TdbError.INVALID_ARGUMENT, "NULL value collection specified.");
             }
             m_text.AddRange(values);
             calculateFieldSize(false);
@@ -309,14 +309,14 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// </summary>
         public void InsertValue(int index, string val) {
             if(m_formattedValue) {
-                throw new TdbException(-10, "Formatted fields are read-only");
+                throw new TdbException(TdbError.UNSUPPORTED, "Formatted fields are read-only");
             }
             if (m_value != null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             // index == Count is allowed and appends.
             if(index < 0 || index > m_text.Count) {
-                throw new TdbException(-6, "Paragraph index is out of bounds.");
+                throw new TdbException(TdbError.INVALID_ARGUMENT, "Paragraph index is out of bounds.");
             }
 
             m_text.Insert(index,val);
@@ -329,13 +329,13 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// </summary>
         public void InsertValues(int index, IEnumerable<string> values) {
             if(m_formattedValue) {
-                throw new TdbException(-10, "Formatted fields are read-only");
+                throw new TdbException(TdbError.UNSUPPORTED, "Formatted fields are read-only");
             }
             if (m_value != null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             if(values == null) {
-                throw new TdbException(-6, "NULL value collection specified.");
+                throw new TdbException(TdbError.INVALID_ARGUMENT, "NULL value collection specified.");
             }
 
             // Unlike InsertValue, the index is not range-checked here; a bad index surfaces as the
@@ -350,13 +350,13 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// </summary>
         public void RemoveValue(int index) {
             if(m_formattedValue) {
-                throw new TdbException(-10, "Formatted fields are read-only");
+                throw new TdbException(TdbError.UNSUPPORTED, "Formatted fields are read-only");
             }
             if (m_value != null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             if (index < 0 || index >= m_text.Count) {
-                throw new TdbException(-6, "Paragraph index is out of bounds.");
+                throw new TdbException(TdbError.INVALID_ARGUMENT, "Paragraph index is out of bounds.");
             }
             m_text.RemoveAt(index);
             calculateFieldSize(false);
@@ -368,7 +368,7 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// </summary>
         public void SetText(string val) {
             if(m_formattedValue) {
-                throw new TdbException(-10, "Formatted fields are read-only");
+                throw new TdbException(TdbError.UNSUPPORTED, "Formatted fields are read-only");
             }
             m_text.Clear();
             m_value = val;
@@ -381,7 +381,7 @@ namespace TelraNo.Trip.Obsaria.Data {
         /// </summary>
         public void AppendText(string val) {
             if(m_formattedValue) {
-                throw new TdbException(-10, "Formatted fields are read-only");
+                throw new TdbException(TdbError.UNSUPPORTED, "Formatted fields are read-only");
             }
             // Any paragraphs are discarded and the field switches to single-value mode; the old
             // paragraphs are not concatenated first.

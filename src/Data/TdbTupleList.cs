@@ -50,7 +50,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public void Clear()
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
 			for(int i=0; i<m_list.ColumnCount; i++)
@@ -65,7 +65,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public void Remove()
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
 			m_list.Remove(m_nFieldIndex);
@@ -90,7 +90,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public string GetValue(int fieldIndex)
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
 			return m_list.GetField(fieldIndex).GetValue(m_nFieldIndex);
@@ -105,7 +105,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public void SetValue(int fieldIndex, string newValue)
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
 			m_list.GetField(fieldIndex).SetValue(m_nFieldIndex, newValue);
@@ -148,7 +148,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		private TdbField FindField(string name)
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
 			for(int i=0; i<m_list.ColumnCount; i++)
@@ -158,7 +158,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 					return f;
 			}
 
-			throw new TdbException(-6,
+			throw new TdbException(TdbError.INVALID_ARGUMENT,
 				"Unknown field \"" + name + "\"");
 		}
 	}
@@ -201,7 +201,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 			// finds every name.
 			TdbFieldGroupDesign fg = db.GetFieldGroupByName(fieldGroupName);
 			if(fg == null)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					string.Format("Unknown field group \"{0}\"", fieldGroupName));
 
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -225,7 +225,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		{
 			if(index < 0 || index >= m_fields.Count)
 			{
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list column index " + index + " is out of bounds.");
 			}
 
@@ -262,7 +262,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 					throw new TdbException(string.Format("Unknown field \"{0}\"", fieldName));
 				if(!(field is TdbStructuredField))
 				{
-					throw new TdbException(-6,
+					throw new TdbException(TdbError.INVALID_ARGUMENT,
 						"The type of the field \"" + field.Name + "\" is not valid for a tuple list.");
 				}
 
@@ -282,7 +282,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 						throw new TdbException(string.Format("Unknown field \"{0}\"", fieldName));
 					if(!(field is TdbStructuredField))
 					{
-						throw new TdbException(-6,
+						throw new TdbException(TdbError.INVALID_ARGUMENT,
 							"The type of the field \"" + field.Name + "\" is not valid for a tuple list.");
 					}
 
@@ -318,7 +318,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 					field = m_fields[i];
                     for (int j = valueCounts[i] + 1; j <= maxLength; j++) {
                         if (!(field is TdbStructuredField)) {
-                            throw new TdbException(-6,
+                            throw new TdbException(TdbError.INVALID_ARGUMENT,
                                 "The type of the field \"" + field.Name + "\" is not valid for a tuple list.");
                         }
                         field.AppendValue("");
@@ -399,7 +399,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public string GetColumnName(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex >= m_fields.Count)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			return m_fields[tupleIndex].Name;
@@ -413,7 +413,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public TdbFieldType GetColumnType(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex >= m_fields.Count)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			return m_fields[tupleIndex].Type;
@@ -437,7 +437,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public TdbTuple Get(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex >= RowCount)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			if(m_tupleCache[tupleIndex] == null)
@@ -454,7 +454,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public TdbTuple Insert(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex > RowCount)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			if(tupleIndex == RowCount)
@@ -494,7 +494,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public void Remove(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex >= RowCount)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			for(int i=0; i<m_fields.Count; i++)

@@ -342,7 +342,7 @@ namespace TelraNo.Trip.Obsaria.Data
             stream.ReadTimeout = timeoutSeconds * 1000;     // Because Read() wants milliseconds!
             if (ReadFully(stream, buf, 4) != 4)
             {
-                throw new TdbException(-999, "Incomplete package size from TRIPcof. Connection reset.");
+                throw new TdbException(TdbError.GENERAL_ERROR, "Incomplete package size from TRIPcof. Connection reset.");
             }
 
             int bufOffset = 0;
@@ -351,7 +351,7 @@ namespace TelraNo.Trip.Obsaria.Data
             int bufLen = DecodeInt(buf, ref bufOffset);
             if (bufLen < 0)
             {
-                throw new TdbException(-999, "Invalid package size from TRIPcof. Connection reset.");
+                throw new TdbException(TdbError.GENERAL_ERROR, "Invalid package size from TRIPcof. Connection reset.");
             }
 
             p = new TripCofPacket(0);
@@ -378,7 +378,7 @@ namespace TelraNo.Trip.Obsaria.Data
                 // full body.
                 if (remaining != 0)
                 {
-                    throw new TdbException(-999, "Incomplete data packet from TRIPcof. Connection reset.");
+                    throw new TdbException(TdbError.GENERAL_ERROR, "Incomplete data packet from TRIPcof. Connection reset.");
                 }
 
                 p.data = packetData.ToArray();

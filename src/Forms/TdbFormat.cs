@@ -17,7 +17,7 @@ namespace TelraNo.Trip.Obsaria.Forms {
 		/// <summary>
 		/// The single error code thrown by every argument check in this class.
 		/// </summary>
-		private const int BadParam = -6;
+		private const int BadParam = TdbError.INVALID_ARGUMENT;
 		
 		// form text lines
 		private List<string> m_lines;
