@@ -79,7 +79,7 @@ namespace TelraNo.Trip.Obsaria.Data
             handshake_packet[offset++] = (byte)'I';
             // The body is the 'I' tag followed by OT_HANDSHAKE, which has the same value 5 as the
             // length above.
-            TripCofPacket.EncodeInt(5, handshake_packet, ref offset);
+            TripCofPacket.EncodeInt(OT_HANDSHAKE, handshake_packet, ref offset);
             return handshake_packet;
         }
 
