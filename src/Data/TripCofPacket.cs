@@ -146,9 +146,9 @@ namespace TelraNo.Trip.Obsaria.Data
             // Each byte is masked to 0..255 before shifting. A top byte of 0x80 or more gives a
             // negative result, which callers must handle.
             return ((int)b[offset++] & 0x0FF) +
-                ((int)(b[offset++] & 0x0FF) << 8) +
-                ((int)(b[offset++] & 0x0FF) << 16) +
-                ((int)(b[offset++] & 0x0FF) << 24);
+                ((b[offset++] & 0x0FF) << 8) +
+                ((b[offset++] & 0x0FF) << 16) +
+                ((b[offset++] & 0x0FF) << 24);
         }
 
         /// <summary>
