@@ -311,7 +311,6 @@ namespace TelraNo.Trip.Obsaria.Data
 		{
 			if (node.Name.Equals("SUB")) // SUB found
 			{
-                String val;
                 bool formatStep;
 				String orig;
 
@@ -327,8 +326,7 @@ namespace TelraNo.Trip.Obsaria.Data
 				m_orig.Add(orig);
 				if (formatStep)
 				{
-					val = utils.TextValue(m_template, node, false, out formatStep);
-                    m_values.Add(val);
+                    m_values.Add(utils.TextValue(m_template, node, false, out formatStep));
 				}
 				else
 				{
