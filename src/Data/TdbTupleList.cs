@@ -12,7 +12,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 
 	public class TdbTuple
 	{
-		internal int m_nFieldIndex;
+		internal int m_nTupleIndex;
 		private TdbTupleList m_list;
 		private bool m_bDeleted;
 
@@ -24,7 +24,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		{
 			m_bDeleted = false;
 			m_list = tupleList;
-			m_nFieldIndex = index;
+			m_nTupleIndex = index;
 		}
 		/// <summary>
 		/// Returns true if the tuple has been deleted
@@ -55,7 +55,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 
 			for(int i=0; i<m_list.ColumnCount; i++)
 			{
-				m_list.GetField(i).SetValue(m_nFieldIndex, "");
+				m_list.GetField(i).SetValue(m_nTupleIndex, "");
 			}
 		}
 
@@ -68,7 +68,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
-			m_list.Remove(m_nFieldIndex);
+			m_list.Remove(m_nTupleIndex);
 		}
 
 		/// <summary>
@@ -93,7 +93,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
-			return m_list.GetField(fieldIndex).GetValue(m_nFieldIndex);
+			return m_list.GetField(fieldIndex).GetValue(m_nTupleIndex);
 		}
 
 		/// <summary>
@@ -108,7 +108,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
-			m_list.GetField(fieldIndex).SetValue(m_nFieldIndex, newValue);
+			m_list.GetField(fieldIndex).SetValue(m_nTupleIndex, newValue);
 		}
 
 
@@ -130,7 +130,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		/// <returns>The tuple field value</returns>
 		public string GetValue(string name)
 		{
-			return FindField(name).GetValue(m_nFieldIndex);
+			return FindField(name).GetValue(m_nTupleIndex);
 		}
 
 
@@ -142,7 +142,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		/// <returns></returns>
 		public void SetValue(string name, string newValue)
 		{
-			FindField(name).SetValue(m_nFieldIndex, newValue);
+			FindField(name).SetValue(m_nTupleIndex, newValue);
 		}
 
 		private TdbField FindField(string name)
@@ -512,7 +512,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		{
 			for(int i=from; i<m_tupleCache.Count; i++)
 				if(m_tupleCache[i] != null)
-					m_tupleCache[i].m_nFieldIndex = i;
+					m_tupleCache[i].m_nTupleIndex = i;
 		}
 	}
 }
