@@ -33,9 +33,6 @@ namespace TelraNo.Trip.Obsaria
     GraphDatabases = 10,
     FQNameTemplateRetrieval = 11,
     FetchMergeParts = 12,
-	/// <summary>
-	/// Keep at 13; the odd indentation does not change the value.
-	/// </summary>
 	FacetBaseline = 13,
     DatabaseInSearchHistory = 14,
     JsonStorage = 15,
