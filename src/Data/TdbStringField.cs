@@ -696,7 +696,7 @@ namespace TelraNo.Trip.Obsaria.Data
 			bool useCallbacks = false;
 			if (sess != null) useCallbacks = sess.SupportsFeature( TdbTripFeature.StreamingUpload);
 
-			XmlElement field = utils.CreateField(req, m_template, update);
+			XmlElement field = FieldUtils.CreateField(req, m_template, update);
 			if( m_blob != null )
 			{
 				if( m_textfield != null && m_textfield.Length > 0 )

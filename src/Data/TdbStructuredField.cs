@@ -322,11 +322,11 @@ namespace TelraNo.Trip.Obsaria.Data
 				// The first call reads the server text. Only when it reports that a format step
 				// applies is the local value read again from the node; otherwise it is made with
 				// FormatTripToLocale.
-				orig = utils.TextValue(m_template, node, true, out formatStep);
+				orig = FieldUtils.TextValue(m_template, node, true, out formatStep);
 				m_orig.Add(orig);
 				if (formatStep)
 				{
-                    m_values.Add(utils.TextValue(m_template, node, false, out formatStep));
+                    m_values.Add(FieldUtils.TextValue(m_template, node, false, out formatStep));
 				}
 				else
 				{
@@ -358,11 +358,11 @@ namespace TelraNo.Trip.Obsaria.Data
 			// is written as an empty field.
 			if (m_values.Count > 0 || m_values.Count != m_orig.Count)
 			{
-				XmlElement field = utils.CreateField(req, m_template, update);
+				XmlElement field = FieldUtils.CreateField(req, m_template, update);
 				foreach (String val in m_values)
 				{
                     //Subfields must be in TRIP format
-					field.AppendChild(utils.CreateSubfield(req, FormatLocaleToTrip(val), update));
+					field.AppendChild(FieldUtils.CreateSubfield(req, FormatLocaleToTrip(val), update));
 				}
 				return field;
 			}

@@ -411,7 +411,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 			{
 				return null;
 			}
-            XmlElement el = utils.CreateField(req, m_template, update);
+            XmlElement el = FieldUtils.CreateField(req, m_template, update);
             // When server-side extraction is on, the extraction payload replaces the paragraphs,
             // so the field's text is not sent.
             if (m_textExtractInfo != null && TextExtractionInfo.ExtractText && !TextExtractionInfo.ClientSide) {
@@ -420,10 +420,10 @@ namespace TelraNo.Trip.Obsaria.Data {
                     el.SetAttribute("CALLBACK", "T");
                 }
 			} else if (m_value != null) {
-                el.AppendChild(utils.CreateParagraph(req, m_value, update));
+                el.AppendChild(FieldUtils.CreateParagraph(req, m_value, update));
             } else {
                 foreach(string s in m_text) {
-                    el.AppendChild(utils.CreateParagraph(req, s, update));
+                    el.AppendChild(FieldUtils.CreateParagraph(req, s, update));
                 }
             }
             return el;
@@ -436,13 +436,13 @@ namespace TelraNo.Trip.Obsaria.Data {
                     m_partial = true;
                 }
                 bool trunc;
-                string origText = utils.TextValue(m_template, node, true, out trunc);
+                string origText = FieldUtils.TextValue(m_template, node, true, out trunc);
                 m_orig.Add(origText);
                 // When the original text was truncated, the display text is fetched again in
                 // non-original form, so m_orig and m_text can differ for that paragraph.
                 if(trunc) {
                     //Only as formatted wrt requested orig
-                    m_text.Add(utils.TextValue(m_template, node, false, out trunc));
+                    m_text.Add(FieldUtils.TextValue(m_template, node, false, out trunc));
                 } else {
                     // Add orig as text
                     m_text.Add(origText);

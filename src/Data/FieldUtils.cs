@@ -9,7 +9,7 @@ namespace TelraNo.Trip.Obsaria.Data
 	/// Helpers the field classes share to write their FIELD, P and SUB elements and to read the text
 	/// of fetched P and SUB elements. The update flag picks the UPDATE or INSERT name of a tag.
 	/// </summary>
-	internal static class utils
+	internal static class FieldUtils
 	{
 		/// <summary>
 		/// A FIELD element named after the template. It is returned unattached; the caller adds
