@@ -696,20 +696,20 @@ namespace TelraNo.Trip.Obsaria.Data
 			bool useCallbacks = false;
 			if (sess != null) useCallbacks = sess.SupportsFeature( TdbTripFeature.StreamingUpload);
 
-			XmlElement field = utils.CreateField(req, m_template, update);
+			XmlElement field = FieldUtils.CreateField(req, m_template, update);
 			if( m_blob != null )
 			{
 				if( m_textfield != null && m_textfield.Length > 0 )
 				{
-					field.SetAttribute(update? "TARGET":"TARGET", m_textfield);
+					field.SetAttribute(update? XpiNames.UpdateStringFieldExtractionTarget:XpiNames.InsertStringFieldExtractionTarget, m_textfield);
 				}
                 if (m_propertyNameField != null && m_propertyNameField.Length > 0)
                 {
-                    field.SetAttribute(update ? "PROPERTY_NAME_TARGET" : "PROPERTY_NAME_TARGET", m_propertyNameField);
+                    field.SetAttribute(update ? XpiNames.UpdatePropertyNameExtractionTarget : XpiNames.InsertPropertyNameExtractionTarget, m_propertyNameField);
                 }
                 if (m_propertyValueField != null && m_propertyValueField.Length > 0)
                 {
-                    field.SetAttribute(update ? "PROPERTY_VALUE_TARGET" : "PROPERTY_VALUE_TARGET", m_propertyValueField);
+                    field.SetAttribute(update ? XpiNames.UpdatePropertyValueExtractionTarget : XpiNames.InsertPropertyValueExtractionTarget, m_propertyValueField);
                 }
  				
                 // Blobs over 2048000 bytes are sent through the upload sink as a CALLBACK stream
@@ -735,7 +735,7 @@ namespace TelraNo.Trip.Obsaria.Data
 					Base64 enc;
 					if (sess != null) { enc = sess.Base64; }
 					else { enc = Base64.getInstance(); }
-					field.AppendChild((XmlNode) req.CreateTextNode(enc.encode(m_blob)));
+					field.AppendChild(req.CreateTextNode(enc.encode(m_blob)));
 				}
 			}
 			return field;

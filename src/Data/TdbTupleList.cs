@@ -12,7 +12,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 
 	public class TdbTuple
 	{
-		internal int m_nFieldIndex;
+		internal int m_nTupleIndex;
 		private TdbTupleList m_list;
 		private bool m_bDeleted;
 
@@ -24,7 +24,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		{
 			m_bDeleted = false;
 			m_list = tupleList;
-			m_nFieldIndex = index;
+			m_nTupleIndex = index;
 		}
 		/// <summary>
 		/// Returns true if the tuple has been deleted
@@ -50,12 +50,12 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public void Clear()
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
 			for(int i=0; i<m_list.ColumnCount; i++)
 			{
-				m_list.GetField(i).SetValue(m_nFieldIndex, "");
+				m_list.GetField(i).SetValue(m_nTupleIndex, "");
 			}
 		}
 
@@ -65,10 +65,10 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public void Remove()
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
-			m_list.Remove(m_nFieldIndex);
+			m_list.Remove(m_nTupleIndex);
 		}
 
 		/// <summary>
@@ -90,10 +90,10 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public string GetValue(int fieldIndex)
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
-			return m_list.GetField(fieldIndex).GetValue(m_nFieldIndex);
+			return m_list.GetField(fieldIndex).GetValue(m_nTupleIndex);
 		}
 
 		/// <summary>
@@ -105,10 +105,10 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public void SetValue(int fieldIndex, string newValue)
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
-			m_list.GetField(fieldIndex).SetValue(m_nFieldIndex, newValue);
+			m_list.GetField(fieldIndex).SetValue(m_nTupleIndex, newValue);
 		}
 
 
@@ -130,7 +130,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		/// <returns>The tuple field value</returns>
 		public string GetValue(string name)
 		{
-			return FindField(name).GetValue(m_nFieldIndex);
+			return FindField(name).GetValue(m_nTupleIndex);
 		}
 
 
@@ -142,13 +142,13 @@ namespace TelraNo.Trip.Obsaria.Data {
 		/// <returns></returns>
 		public void SetValue(string name, string newValue)
 		{
-			FindField(name).SetValue(m_nFieldIndex, newValue);
+			FindField(name).SetValue(m_nTupleIndex, newValue);
 		}
 
 		private TdbField FindField(string name)
 		{
 			if(IsDeleted)
-				throw new TdbException(-1,
+				throw new TdbException(TdbError.INTERNAL_ERROR,
 					"The tuple that this object represents has been removed.");
 
 			for(int i=0; i<m_list.ColumnCount; i++)
@@ -158,7 +158,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 					return f;
 			}
 
-			throw new TdbException(-6,
+			throw new TdbException(TdbError.INVALID_ARGUMENT,
 				"Unknown field \"" + name + "\"");
 		}
 	}
@@ -201,7 +201,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 			// finds every name.
 			TdbFieldGroupDesign fg = db.GetFieldGroupByName(fieldGroupName);
 			if(fg == null)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					string.Format("Unknown field group \"{0}\"", fieldGroupName));
 
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
@@ -225,7 +225,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		{
 			if(index < 0 || index >= m_fields.Count)
 			{
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list column index " + index + " is out of bounds.");
 			}
 
@@ -262,7 +262,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 					throw new TdbException(string.Format("Unknown field \"{0}\"", fieldName));
 				if(!(field is TdbStructuredField))
 				{
-					throw new TdbException(-6,
+					throw new TdbException(TdbError.INVALID_ARGUMENT,
 						"The type of the field \"" + field.Name + "\" is not valid for a tuple list.");
 				}
 
@@ -282,7 +282,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 						throw new TdbException(string.Format("Unknown field \"{0}\"", fieldName));
 					if(!(field is TdbStructuredField))
 					{
-						throw new TdbException(-6,
+						throw new TdbException(TdbError.INVALID_ARGUMENT,
 							"The type of the field \"" + field.Name + "\" is not valid for a tuple list.");
 					}
 
@@ -318,7 +318,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 					field = m_fields[i];
                     for (int j = valueCounts[i] + 1; j <= maxLength; j++) {
                         if (!(field is TdbStructuredField)) {
-                            throw new TdbException(-6,
+                            throw new TdbException(TdbError.INVALID_ARGUMENT,
                                 "The type of the field \"" + field.Name + "\" is not valid for a tuple list.");
                         }
                         field.AppendValue("");
@@ -399,7 +399,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public string GetColumnName(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex >= m_fields.Count)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			return m_fields[tupleIndex].Name;
@@ -413,7 +413,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public TdbFieldType GetColumnType(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex >= m_fields.Count)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			return m_fields[tupleIndex].Type;
@@ -437,7 +437,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public TdbTuple Get(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex >= RowCount)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			if(m_tupleCache[tupleIndex] == null)
@@ -454,7 +454,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public TdbTuple Insert(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex > RowCount)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			if(tupleIndex == RowCount)
@@ -494,7 +494,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		public void Remove(int tupleIndex)
 		{
 			if(tupleIndex < 0 || tupleIndex >= RowCount)
-				throw new TdbException(-6,
+				throw new TdbException(TdbError.INVALID_ARGUMENT,
 					"Tuple list index " + tupleIndex + " is out of bounds.");
 
 			for(int i=0; i<m_fields.Count; i++)
@@ -512,7 +512,7 @@ namespace TelraNo.Trip.Obsaria.Data {
 		{
 			for(int i=from; i<m_tupleCache.Count; i++)
 				if(m_tupleCache[i] != null)
-					m_tupleCache[i].m_nFieldIndex = i;
+					m_tupleCache[i].m_nTupleIndex = i;
 		}
 	}
 }

@@ -79,7 +79,7 @@ namespace TelraNo.Trip.Obsaria.Data
             handshake_packet[offset++] = (byte)'I';
             // The body is the 'I' tag followed by OT_HANDSHAKE, which has the same value 5 as the
             // length above.
-            TripCofPacket.EncodeInt(5, handshake_packet, ref offset);
+            TripCofPacket.EncodeInt(OT_HANDSHAKE, handshake_packet, ref offset);
             return handshake_packet;
         }
 
@@ -146,9 +146,9 @@ namespace TelraNo.Trip.Obsaria.Data
             // Each byte is masked to 0..255 before shifting. A top byte of 0x80 or more gives a
             // negative result, which callers must handle.
             return ((int)b[offset++] & 0x0FF) +
-                ((int)(b[offset++] & 0x0FF) << 8) +
-                ((int)(b[offset++] & 0x0FF) << 16) +
-                ((int)(b[offset++] & 0x0FF) << 24);
+                ((b[offset++] & 0x0FF) << 8) +
+                ((b[offset++] & 0x0FF) << 16) +
+                ((b[offset++] & 0x0FF) << 24);
         }
 
         /// <summary>
@@ -342,7 +342,7 @@ namespace TelraNo.Trip.Obsaria.Data
             stream.ReadTimeout = timeoutSeconds * 1000;     // Because Read() wants milliseconds!
             if (ReadFully(stream, buf, 4) != 4)
             {
-                throw new TdbException(-999, "Incomplete package size from TRIPcof. Connection reset.");
+                throw new TdbException(TdbError.GENERAL_ERROR, "Incomplete package size from TRIPcof. Connection reset.");
             }
 
             int bufOffset = 0;
@@ -351,7 +351,7 @@ namespace TelraNo.Trip.Obsaria.Data
             int bufLen = DecodeInt(buf, ref bufOffset);
             if (bufLen < 0)
             {
-                throw new TdbException(-999, "Invalid package size from TRIPcof. Connection reset.");
+                throw new TdbException(TdbError.GENERAL_ERROR, "Invalid package size from TRIPcof. Connection reset.");
             }
 
             p = new TripCofPacket(0);
@@ -378,7 +378,7 @@ namespace TelraNo.Trip.Obsaria.Data
                 // full body.
                 if (remaining != 0)
                 {
-                    throw new TdbException(-999, "Incomplete data packet from TRIPcof. Connection reset.");
+                    throw new TdbException(TdbError.GENERAL_ERROR, "Incomplete data packet from TRIPcof. Connection reset.");
                 }
 
                 p.data = packetData.ToArray();
