@@ -242,10 +242,10 @@ namespace TelraNo.Trip.Obsaria.Database
         /// </param>
         public void Get(string db, string ug)
         {
-            // Both names are required. Null or empty values raise TdbException(-6) before any
+            // Both names are required. Null or empty values raise TdbException(TdbError.INVALID_ARGUMENT) before any
             // state is changed.
             if (db == null || db.Length == 0 ||
-                 ug == null || ug.Length == 0) throw new TdbException(-6);
+                 ug == null || ug.Length == 0) throw new TdbException(TdbError.INVALID_ARGUMENT);
 
             // The names are stored before the request is sent, so a later parameterless Put
             // targets the same database and user group even if this transaction fails.
@@ -296,7 +296,7 @@ namespace TelraNo.Trip.Obsaria.Database
             if (!this.m_dirty) return;
 
             if (db == null || db.Length == 0 ||
-                 ug == null || ug.Length == 0) throw new TdbException(-6);
+                 ug == null || ug.Length == 0) throw new TdbException(TdbError.INVALID_ARGUMENT);
 
             XmlDocument req = DOMUtils.createRequest(this.Session, XpiNames.DatabaseAccessRequest);
             XmlElement r_el = req.DocumentElement;

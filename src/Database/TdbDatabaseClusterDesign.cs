@@ -167,7 +167,7 @@ namespace TelraNo.Trip.Obsaria.Database
         /// <exception cref="TdbException" />
         public void Get(string name, bool resolve)
         {
-            if (name == null || name.Length == 0) { throw new TdbException(-6); }
+            if (name == null || name.Length == 0) { throw new TdbException(TdbError.INVALID_ARGUMENT); }
 
             XmlDocument doc = DOMUtils.createRequest(Session, "CLUSTER_REQ");
             XmlElement el = doc.DocumentElement;
@@ -226,7 +226,7 @@ namespace TelraNo.Trip.Obsaria.Database
             // A clean cluster is not sent at all, so this returns before the name and updatable
             // checks are made.
             if (!m_dirty) { return; }
-            if (name == null || name.Length == 0) { throw new TdbException(-6); }
+            if (name == null || name.Length == 0) { throw new TdbException(TdbError.INVALID_ARGUMENT); }
             if (!m_updatable) { throw new TdbException(-8); }
 
             XmlDocument doc = DOMUtils.createRequest(Session, "CLUSTER_REQ");
@@ -271,7 +271,7 @@ namespace TelraNo.Trip.Obsaria.Database
             if (filename == null || filename.Length == 0
                 || name == null || name.Length == 0)
             {
-                throw new TdbException(-6); 
+                throw new TdbException(TdbError.INVALID_ARGUMENT); 
             }
 
             if (enc == null) { enc = Encoding.UTF8; }
@@ -335,7 +335,7 @@ namespace TelraNo.Trip.Obsaria.Database
         /// <exception cref="TdbException" />
         public void Delete(string name)
         {
-            if (name == null || name.Length == 0) { throw new TdbException(-6); }
+            if (name == null || name.Length == 0) { throw new TdbException(TdbError.INVALID_ARGUMENT); }
             XmlDocument doc = DOMUtils.createRequest(Session, "CLUSTER_REQ");
             XmlElement el = doc.DocumentElement;
             el.SetAttribute("OP", "DELETE");
@@ -356,7 +356,7 @@ namespace TelraNo.Trip.Obsaria.Database
         public void Rename(string newname)
         {
             if (newname == null || newname.Length == 0
-                || ControlObject.Name.Length == 0) { throw new TdbException(-6); }
+                || ControlObject.Name.Length == 0) { throw new TdbException(TdbError.INVALID_ARGUMENT); }
             XmlDocument doc = DOMUtils.createRequest(Session, "CLUSTER_REQ");
             XmlElement el = doc.DocumentElement;
             el.SetAttribute("OP", "RENAME");
@@ -374,7 +374,7 @@ namespace TelraNo.Trip.Obsaria.Database
         public void Copy(string newname, TdbControlObject newobj)
         {
             if (newname == null || newname.Length == 0
-                || ControlObject.Name.Length == 0) { throw new TdbException(-6); }
+                || ControlObject.Name.Length == 0) { throw new TdbException(TdbError.INVALID_ARGUMENT); }
             XmlDocument doc = DOMUtils.createRequest(Session, "CLUSTER_REQ");
             XmlElement el = doc.DocumentElement;
             el.SetAttribute("OP", "COPY");
@@ -391,7 +391,7 @@ namespace TelraNo.Trip.Obsaria.Database
         public void DeepCopy(string newname, TdbControlObject newobj)
         {
             if (newname == null || newname.Length == 0
-                || ControlObject.Name.Length == 0) { throw new TdbException(-6); }
+                || ControlObject.Name.Length == 0) { throw new TdbException(TdbError.INVALID_ARGUMENT); }
             XmlDocument doc = DOMUtils.createRequest(Session, "CLUSTER_REQ");
             XmlElement el = doc.DocumentElement;
             el.SetAttribute("OP", "CLONE");
@@ -404,7 +404,7 @@ namespace TelraNo.Trip.Obsaria.Database
         /// <exception cref="TdbException">Could not change database manager.</exception>
         public void ChangeMgr(string newmgr, string oldmgr, string name)
         {
-            if (newmgr == null || newmgr.Length == 0) { throw new TdbException(-6); }
+            if (newmgr == null || newmgr.Length == 0) { throw new TdbException(TdbError.INVALID_ARGUMENT); }
 
             // Select Base name ...
             string destName;
@@ -446,7 +446,7 @@ namespace TelraNo.Trip.Obsaria.Database
         {
             if (name == null || name.Length == 0)
             {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             // Cached results are reused when the name matches, ignoring case under the current
@@ -491,7 +491,7 @@ namespace TelraNo.Trip.Obsaria.Database
         {
             if (name == null || name.Length == 0)
             {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             if (m_commonDesign != null

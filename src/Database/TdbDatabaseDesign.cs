@@ -452,7 +452,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             }
             set {
                 if (value && !Session.SupportsFeature(TdbTripFeature.GraphDatabases))
-                    throw new TdbException(-10, "Creation of graph databases requires a newer version of TRIPsystem.");
+                    throw new TdbException(TdbError.UNSUPPORTED, "Creation of graph databases requires a newer version of TRIPsystem.");
                 this.m_graphEnabled = value;
                 this.m_dirty = true;
                 if (value) {
@@ -468,7 +468,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             }
             set {
                 if (value && !Session.SupportsFeature(TdbTripFeature.ConnectorDatabases))
-                    throw new TdbException(-10, "Creation of connector databases requires a newer version of TRIPsystem.");
+                    throw new TdbException(TdbError.UNSUPPORTED, "Creation of connector databases requires a newer version of TRIPsystem.");
                 this.m_connectorEnabled = value;
                 this.m_dirty = true;
                 if (value) {
@@ -628,7 +628,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Get(string name) {
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -649,7 +649,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Get(string name, bool update) {
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -682,7 +682,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// through it do not set the dirty flag, so Put may skip them.
         /// </summary>
         public TdbFieldDesign GetFieldById(int id) {
-            if (id <= 0) throw new TdbException(-6);
+            if (id <= 0) throw new TdbException(TdbError.INVALID_ARGUMENT);
             foreach (TdbFieldDesign fip in this.m_fields) {
                 if (fip.Number == id) return fip;
             }
@@ -691,7 +691,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public TdbFieldDesign GetFieldByIndex(int index) {
             if (index < 0 || index >= this.m_fields.Count) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             return this.m_fields[index];
         }
@@ -708,7 +708,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         }
 
         public TdbFieldGroupDesign GetFieldGroupById(int id) {
-            if (id <= 0) throw new TdbException(-6);
+            if (id <= 0) throw new TdbException(TdbError.INVALID_ARGUMENT);
             foreach (TdbFieldGroupDesign fgip in this.m_fieldGroups) {
                 if (fgip.GroupNumber == id) return fgip;
             }
@@ -717,7 +717,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public TdbFieldGroupDesign GetFieldGroupByIndex(int index) {
             if (index < 0 || index >= this.m_fieldGroups.Count) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             return this.m_fieldGroups[index];
         }
@@ -751,7 +751,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void ValidateField(TdbFieldDesign field) {
             if (this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -766,7 +766,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void Status(string name) {
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -783,7 +783,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Export(string db, string filename, bool full, bool incfiles, System.Text.Encoding enc) {
             if (db == null || db.Length == 0 || filename == null || filename.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -830,7 +830,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void Put(string name) {
             if (!this.m_dirty) return;
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -879,7 +879,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void PutProperties(string db) {
             if (!this.m_dirty) return;
             if (db == null || db.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -913,7 +913,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void PutFields() {
             if (!this.m_dirty || this.m_fields.Count == 0) return;
             if (this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -935,7 +935,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void PutField(TdbFieldDesign field) {
             if (this.ControlObject.Name.Length == 0 || field.Number <= 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             TdbFieldDesign temp = null;
             foreach (TdbFieldDesign tmp in this.m_fields) {
@@ -945,7 +945,7 @@ namespace TelraNo.Trip.Obsaria.Database {
                 }
             }
             if (temp == null) {
-                throw new TdbException(-6, null, field.Name);
+                throw new TdbException(TdbError.INVALID_ARGUMENT, null, field.Name);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root1 = req.DocumentElement;
@@ -966,7 +966,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void PutFieldGroups() {
             if (!this.m_dirty || this.m_fieldGroups.Count == 0) return;
             if (this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -987,7 +987,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void PutFieldGroup(TdbFieldGroupDesign fgroup) {
             if (this.ControlObject.Name.Length == 0 || fgroup.GroupNumber <= 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             TdbFieldGroupDesign temp = null;
             foreach (TdbFieldGroupDesign tmp in this.m_fieldGroups) {
@@ -997,7 +997,7 @@ namespace TelraNo.Trip.Obsaria.Database {
                 }
             }
             if (temp == null) {
-                throw new TdbException(-6, null, fgroup.GroupName);
+                throw new TdbException(TdbError.INVALID_ARGUMENT, null, fgroup.GroupName);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root1 = req.DocumentElement;
@@ -1019,7 +1019,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Delete(string name) {
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1037,7 +1037,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void RemoveField(TdbFieldDesign field) {
             if (this.ControlObject.Name.Length == 0 || field.Number <= 0 || this[field.Number] == null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1058,7 +1058,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void RemoveFieldGroup(TdbFieldGroupDesign fgroup) {
             if (this.ControlObject.Name.Length == 0 || fgroup.GroupNumber <= 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1077,7 +1077,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Rename(string newname) {
             if (newname == null || newname.Length == 0 || this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1093,7 +1093,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void ChangeMgr(string newmgr, string oldmgr, string name) {
             if (newmgr == null || newmgr.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             string onam;
             if (name != null && name.Length > 0) onam = name;
@@ -1121,7 +1121,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         private int do_index(string db, bool reindex, bool batchjob, bool requestJobId) {
             if (db == null || db.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
             XmlElement root = req.DocumentElement;
@@ -1153,7 +1153,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             // request, so "  x " is sent as "x".
             string coptx = (tform == null) ? "" : tform.Trim();
             if (this.ControlObject.Name.Length == 0 || coptx.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             string command = (jobtype == TdbBatchJobType.LOAD) ? "LOAD" : "LOADIX";
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
@@ -1190,7 +1190,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Load(string tform) {
             if (this.ControlObject.Name.Length == 0 || tform == null || tform.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
             XmlElement root = req.DocumentElement;
@@ -1202,7 +1202,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void LoadAndIndex(string tform) {
             if (this.ControlObject.Name.Length == 0 || tform == null || tform.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
             XmlElement root = req.DocumentElement;
@@ -1214,7 +1214,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void LoadAndReindex(string tform) {
             if (this.ControlObject.Name.Length == 0 || tform == null || tform.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
             XmlElement root = req.DocumentElement;
@@ -1231,7 +1231,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Copy(string newname, TdbControlObject newobj) {
             if (this.ControlObject.Name.Length == 0 || newname == null || newname.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1244,7 +1244,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void DeepCopy(string newname, TdbControlObject newobj) {
             if (this.ControlObject.Name.Length == 0 || newname == null || newname.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1264,7 +1264,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             if (this.ControlObject.Name.Length == 0 ||
                 key == null || key.Length == 0 || linkdb == null || linkdb.Length == 0 ||
                 linkfld == null || linkfld.Length == 0 || on_update == TdbIntegrityType.Undefined || on_delete == TdbIntegrityType.Undefined) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1288,7 +1288,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void DeleteForeignKey(string key) {
             if (this.ControlObject.Name.Length == 0 || key == null || key.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1318,7 +1318,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void DeleteForeignKeys() {
             if (this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1331,7 +1331,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void Diagnose(TdbErrorCheckSink sink, int phase) {
             if (this.ControlObject.Name.Length == 0 || sink == null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1354,7 +1354,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             // A finished context is a no-op, so calling again after completion sends nothing.
             if (ctx.IsComplete) return;
             if (this.ControlObject.Name.Length == 0 || ctx.NewName.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;

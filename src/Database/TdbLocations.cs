@@ -27,7 +27,7 @@ namespace TelraNo.Trip.Obsaria.Database
             // The PATHS request is only sent for sessions holding file manager or system manager
             // rights.
             if (!(session.IsFileManager || session.IsSystemManager))
-                throw new TdbException(-999, "File manager privileges are required.");
+                throw new TdbException(TdbError.GENERAL_ERROR, "File manager privileges are required.");
             XmlDocument request = DOMUtils.createRequest(Session, "RCS_REQ");
             request.DocumentElement.SetAttribute("OP", "PATHS");
             xmlTransaction(request, "RCS_RES", (TdbMessageProvider)this, (DOMSink)this);
