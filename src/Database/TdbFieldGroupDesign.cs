@@ -163,7 +163,7 @@ namespace TelraNo.Trip.Obsaria.Database
             // An index outside 0 to FieldCount - 1 throws TdbException with FIELD_NOT_FOUND, not
             // ArgumentOutOfRangeException.
             if (index < 0 || index >= m_fields.Count)
-                throw new TdbException((int)TdbError.FIELD_NOT_FOUND);
+                throw new TdbException(TdbError.FIELD_NOT_FOUND);
             return m_fields[index];
         }
 

@@ -30,7 +30,7 @@ namespace TelraNo.Trip.Obsaria.Database
                 throw new TdbException(TdbError.GENERAL_ERROR, "File manager privileges are required.");
             XmlDocument request = DOMUtils.createRequest(Session, "RCS_REQ");
             request.DocumentElement.SetAttribute("OP", "PATHS");
-            xmlTransaction(request, "RCS_RES", (TdbMessageProvider)this, (DOMSink)this);
+            xmlTransaction(request, "RCS_RES", this, this);
             // The merge order is unprivileged, then group, then privileged, so the same location
             // name at a higher level overrides the lower one.
             foreach (string key in m_unpriv.Keys)
