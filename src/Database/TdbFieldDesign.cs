@@ -27,8 +27,8 @@ namespace TelraNo.Trip.Obsaria.Database
         /// assigned directly.
         /// </summary>
         private const int FieldFlag_IsWordIndexed = 4;
-        private const int FieldFlag_IsSeparatelyIndexed = 16; // 0x00000010
-        private const int FieldFlag_IsIncludedInIR = 32; // 0x00000020
+        private const int FieldFlag_IsSeparatelyIndexed = 16;
+        private const int FieldFlag_IsIncludedInIR = 32;
         /// <summary>
         /// Name table for TdbDefaultFunction, shared by all instances. serialize looks up a name by
         /// the enum's integer value and sinkNode maps the name back, so these numbers must stay in
@@ -62,11 +62,11 @@ namespace TelraNo.Trip.Obsaria.Database
         static TdbFieldDesign()
         {
             m_funcs = new NameTypeMap();
-            m_funcs.Add("NONE", 0);
-            m_funcs.Add("USER", 1);
-            m_funcs.Add("DATE", 2);
-            m_funcs.Add("TIME", 3);
-            m_funcs.Add("TSTAMP", 4);
+            m_funcs.Add("NONE", (int)TdbDefaultFunction.NoFunction);
+            m_funcs.Add("USER", (int)TdbDefaultFunction.Username);
+            m_funcs.Add("DATE", (int)TdbDefaultFunction.CommitDate);
+            m_funcs.Add("TIME", (int)TdbDefaultFunction.CommitTime);
+            m_funcs.Add("TSTAMP", (int)TdbDefaultFunction.CommitTStamp);
         }
 
         /// <summary>
