@@ -176,12 +176,12 @@ namespace TelraNo.Trip.Obsaria.Database
             {
                 // Returns a new list on each call, so changes to it never reach the group. Only
                 // the setter replaces the names.
-                List<string> v = new List<string>();
+                List<string> names = new List<string>();
                 foreach (string f in m_fields)
                 {
-                    v.Add(f);
+                    names.Add(f);
                 }
-                return v;
+                return names;
             }
             set
             {
@@ -192,16 +192,16 @@ namespace TelraNo.Trip.Obsaria.Database
                 m_fields.Clear();
                 foreach (string f in value)
                 {
-                    bool doUpdate = false;
+                    bool duplicate = false;
                     foreach (string exfld in m_fields)
                     {
                         if (exfld.Equals(f, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            doUpdate = true;
+                            duplicate = true;
                             break;
                         }
                     }
-                    if (!doUpdate)
+                    if (!duplicate)
                     {
                         m_fields.Add(f);
                     }
@@ -253,21 +253,21 @@ namespace TelraNo.Trip.Obsaria.Database
         /// <param name="root">The root node.</param>
         internal void serialize(XmlElement root)
         {
-            XmlElement field = root.OwnerDocument.CreateElement("FIELD_GROUP");
-            DOMUtils.appendField(field, "NR", m_groupNumber);
-            DOMUtils.appendField(field, "NAME", m_groupName);
-            DOMUtils.appendField(field, "COMMENT", m_comment);
+            XmlElement group = root.OwnerDocument.CreateElement("FIELD_GROUP");
+            DOMUtils.appendField(group, "NR", m_groupNumber);
+            DOMUtils.appendField(group, "NAME", m_groupName);
+            DOMUtils.appendField(group, "COMMENT", m_comment);
             // The type is written as text rather than as its enum number, so sinkNode can read it
             // back by name.
             if (m_type == Type.Tuple)
-                DOMUtils.appendField(field, "TYPE", "TUPLE");
+                DOMUtils.appendField(group, "TYPE", "TUPLE");
             else
-                DOMUtils.appendField(field, "TYPE", "STRUCTURAL");
+                DOMUtils.appendField(group, "TYPE", "STRUCTURAL");
             foreach (string sfld in m_fields)
             {
-                DOMUtils.appendField(field, "FIELD", sfld);
+                DOMUtils.appendField(group, "FIELD", sfld);
             }
-            root.AppendChild(field);
+            root.AppendChild(group);
         }
 
         /// <summary>
