@@ -920,11 +920,11 @@ namespace TelraNo.Trip.Obsaria.Database {
             root.SetAttribute("NAME", this.ControlObject.Name);
             root.SetAttribute("OP", "PUT");
             root.SetAttribute("TYPE", this.DesignType);
-            XmlElement fldd = req.CreateElement("FIELDS");
-            foreach (TdbFieldDesign fldd2 in this.m_fields) {
-                fldd2.serialize(fldd);
+            XmlElement fdef = req.CreateElement("FIELDS");
+            foreach (TdbFieldDesign fdd in this.m_fields) {
+                fdd.serialize(fdef);
             }
-            root.AppendChild(fldd);
+            root.AppendChild(fdef);
             this.xmlTransaction(req, "BASE_RES", this, this.ControlObject);
         }
 
@@ -948,13 +948,13 @@ namespace TelraNo.Trip.Obsaria.Database {
                 throw new TdbException(TdbError.INVALID_ARGUMENT, null, field.Name);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
-            XmlElement root1 = req.DocumentElement;
-            root1.SetAttribute("NAME", this.ControlObject.Name);
-            root1.SetAttribute("OP", "PUT");
-            root1.SetAttribute("TYPE", this.DesignType);
-            XmlElement fldd = req.CreateElement("FIELDS");
-            field.serialize(fldd);
-            root1.AppendChild(fldd);
+            XmlElement root = req.DocumentElement;
+            root.SetAttribute("NAME", this.ControlObject.Name);
+            root.SetAttribute("OP", "PUT");
+            root.SetAttribute("TYPE", this.DesignType);
+            XmlElement fdef = req.CreateElement("FIELDS");
+            field.serialize(fdef);
+            root.AppendChild(fdef);
             this.xmlTransaction(req, "BASE_RES", this, this.ControlObject);
             temp.CopyFrom(field);
         }
@@ -1000,13 +1000,13 @@ namespace TelraNo.Trip.Obsaria.Database {
                 throw new TdbException(TdbError.INVALID_ARGUMENT, null, fgroup.GroupName);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
-            XmlElement root1 = req.DocumentElement;
-            root1.SetAttribute("NAME", this.ControlObject.Name);
-            root1.SetAttribute("OP", "UPDFIELDGRP");
-            root1.SetAttribute("TYPE", this.DesignType);
+            XmlElement root = req.DocumentElement;
+            root.SetAttribute("NAME", this.ControlObject.Name);
+            root.SetAttribute("OP", "UPDFIELDGRP");
+            root.SetAttribute("TYPE", this.DesignType);
             XmlElement fgd = req.CreateElement("FIELD_GROUPS");
             fgroup.serialize(fgd);
-            root1.AppendChild(fgd);
+            root.AppendChild(fgd);
             this.xmlTransaction(req, "BASE_RES", this, this.ControlObject);
             temp.GroupName = fgroup.GroupName;
             temp.Description = fgroup.Description;
@@ -1151,8 +1151,8 @@ namespace TelraNo.Trip.Obsaria.Database {
             }
             // A null tform counts as empty. The value is trimmed before both the check and the
             // request, so "  x " is sent as "x".
-            string coptx = (tform == null) ? "" : tform.Trim();
-            if (this.ControlObject.Name.Length == 0 || coptx.Length == 0) {
+            string trimmedForm = (tform == null) ? "" : tform.Trim();
+            if (this.ControlObject.Name.Length == 0 || trimmedForm.Length == 0) {
                 throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             string command = (jobtype == TdbBatchJobType.LOAD) ? "LOAD" : "LOADIX";
@@ -1161,7 +1161,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             DOMUtils.setBooleanAttr(root, "JOB_ID", true);
             root.SetAttribute("NAME", this.ControlObject.Name);
             root.SetAttribute("OP", command);
-            root.SetAttribute("TFORM", coptx);
+            root.SetAttribute("TFORM", trimmedForm);
             if (jobtype == TdbBatchJobType.LOAD_REINDEX) {
                 DOMUtils.setBooleanAttr(root, "REINDEX", true);
             }
