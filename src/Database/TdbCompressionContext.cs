@@ -105,9 +105,9 @@ namespace TelraNo.Trip.Obsaria.Database
         /// <param name="arg">Not used.</param>
         public void sinkNode(XmlNode node, object arg)
         {
-            string text = node.Name;
+            string name = node.Name;
             m_started = true;
-            if (text.Equals("HANDLE"))
+            if (name.Equals("HANDLE"))
             {
                 XmlElement el = (XmlElement)node;
                 m_handle = el.GetAttribute("ID");
@@ -116,7 +116,7 @@ namespace TelraNo.Trip.Obsaria.Database
                 m_max = Int32.Parse(el.GetAttribute("MAX"));
                 m_unindexed = el.GetAttribute("VALUE").Equals("T");
             }
-            else if (text.Equals("CONT"))
+            else if (name.Equals("CONT"))
             {
                 XmlElement el = (XmlElement)node;
                 // The operation ends as soon as VALUE is anything other than "T", including when

@@ -530,10 +530,10 @@ namespace TelraNo.Trip.Obsaria.Database
         /// Otherwise the node belongs to a cluster member or a design.</param>
         public void sinkNode(XmlNode node, object arg)
         {
-            string text = node.Name;
+            string nodeName = node.Name;
 
             // Administration Items ...
-            if (text.Equals("OBJECT"))
+            if (nodeName.Equals("OBJECT"))
             {
                 // A null arg means the OBJECT node describes this cluster itself; otherwise it is
                 // a member.
@@ -550,7 +550,7 @@ namespace TelraNo.Trip.Obsaria.Database
             }
 
             // Container Members ...
-            else if (text.Equals("MEMBERS"))
+            else if (nodeName.Equals("MEMBERS"))
             {
                 // Passes a non-null arg so that child OBJECT nodes are added as members instead of
                 // overwriting this cluster's control object.
@@ -558,19 +558,19 @@ namespace TelraNo.Trip.Obsaria.Database
             }
 
             // Description ...
-            else if (text.Equals("COMMENT"))
+            else if (nodeName.Equals("COMMENT"))
             {
                 m_comment = DOMUtils.getField(node);
             }
 
             // Ownership ...
-            else if (text.Equals("OWNER"))
+            else if (nodeName.Equals("OWNER"))
             {
                 m_owner = ((XmlElement)node).GetAttribute("VALUE").Equals("T");
             }
 
             // Database Designs ...
-            else if (text.Equals("BASE") && arg != null)
+            else if (nodeName.Equals("BASE") && arg != null)
             {
                 string name = ((XmlElement)node).GetAttribute("NAME");
                 foreach (TdbControlObject controlObj in m_members)
@@ -586,7 +586,7 @@ namespace TelraNo.Trip.Obsaria.Database
             }
 
             // Common Design ...
-            else if (text.Equals("FIELD"))
+            else if (nodeName.Equals("FIELD"))
             {
                 // Requires m_commonDesign to have been set by GetCommonFields; a FIELD node
                 // arriving from any other request would throw NullReferenceException.

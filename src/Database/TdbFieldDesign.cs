@@ -819,10 +819,10 @@ namespace TelraNo.Trip.Obsaria.Database
             }
             else if (name.Equals("FUNCTION"))
             {
-                string str = DOMUtils.getField(node);
+                string funcName = DOMUtils.getField(node);
                 // An empty FUNCTION element maps to value 0. Any other text is looked up by name
                 // in m_funcs.
-                m_func = (TdbDefaultFunction)(str.Length > 0 ? m_funcs[str] : 0);
+                m_func = (TdbDefaultFunction)(funcName.Length > 0 ? m_funcs[funcName] : 0);
             }
             else if (name.Equals("ORIG"))
             {
