@@ -792,8 +792,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             DOMUtils.setBooleanAttr(root, "FULL", full);
             DOMUtils.setBooleanAttr(root, "FILES", incfiles);
             DOMUtils.setBooleanAttr(root, "OWNER", true);
-            DOMFileSink sink = new DOMFileSink(filename, enc);
-            this.xmlTransaction(req, "BASE_RES", this, sink, null, true);
+            this.xmlTransaction(req, "BASE_RES", this, new DOMFileSink(filename, enc), null, true);
         }
 
         public void Export(string filename, bool full, bool incfiles) {
@@ -1704,8 +1703,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             // ENABLE, encoded with the session codec and Base64 V620.
             crpt.SetAttribute("VALUE", (this.m_encrypted == CryptStatus.ENABLE || this.m_encrypted == CryptStatus.ON) ? "T" : "F");
             if (this.m_encrypted == CryptStatus.ENABLE) {
-                StringCodec codec = this.Session.SessionCodec;
-                crpt.AppendChild(xdoc.CreateTextNode(codec.encrypt(Base64.getInstance(TdbBase64Version.V620), this.m_encKey)));
+                crpt.AppendChild(xdoc.CreateTextNode(this.Session.SessionCodec.encrypt(Base64.getInstance(TdbBase64Version.V620), this.m_encKey)));
             }
             sel.AppendChild(crpt);
             // Mirrors the CHINESE parsing in sinkNode. Any value outside the three known constants

@@ -68,10 +68,9 @@ namespace TelraNo.Trip.Obsaria.Database
             }
             else if (name.Equals("SUMMARY"))
             {
-                String summary = ((XmlElement)node).GetAttribute("ERRORS");
                 // Int32.Parse throws if the ERRORS attribute is missing or not a number; a missing
                 // SUMMARY leaves the count at 0.
-                m_errors = Int32.Parse(summary);
+                m_errors = Int32.Parse(((XmlElement)node).GetAttribute("ERRORS"));
             }
             else if (name.Equals("ERROR"))
             {
