@@ -452,7 +452,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             }
             set {
                 if (value && !Session.SupportsFeature(TdbTripFeature.GraphDatabases))
-                    throw new TdbException(-10, "Creation of graph databases requires a newer version of TRIPsystem.");
+                    throw new TdbException(TdbError.UNSUPPORTED, "Creation of graph databases requires a newer version of TRIPsystem.");
                 this.m_graphEnabled = value;
                 this.m_dirty = true;
                 if (value) {
@@ -468,7 +468,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             }
             set {
                 if (value && !Session.SupportsFeature(TdbTripFeature.ConnectorDatabases))
-                    throw new TdbException(-10, "Creation of connector databases requires a newer version of TRIPsystem.");
+                    throw new TdbException(TdbError.UNSUPPORTED, "Creation of connector databases requires a newer version of TRIPsystem.");
                 this.m_connectorEnabled = value;
                 this.m_dirty = true;
                 if (value) {
@@ -628,7 +628,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Get(string name) {
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -649,7 +649,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Get(string name, bool update) {
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -682,7 +682,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// through it do not set the dirty flag, so Put may skip them.
         /// </summary>
         public TdbFieldDesign GetFieldById(int id) {
-            if (id <= 0) throw new TdbException(-6);
+            if (id <= 0) throw new TdbException(TdbError.INVALID_ARGUMENT);
             foreach (TdbFieldDesign fip in this.m_fields) {
                 if (fip.Number == id) return fip;
             }
@@ -691,7 +691,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public TdbFieldDesign GetFieldByIndex(int index) {
             if (index < 0 || index >= this.m_fields.Count) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             return this.m_fields[index];
         }
@@ -708,7 +708,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         }
 
         public TdbFieldGroupDesign GetFieldGroupById(int id) {
-            if (id <= 0) throw new TdbException(-6);
+            if (id <= 0) throw new TdbException(TdbError.INVALID_ARGUMENT);
             foreach (TdbFieldGroupDesign fgip in this.m_fieldGroups) {
                 if (fgip.GroupNumber == id) return fgip;
             }
@@ -717,7 +717,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public TdbFieldGroupDesign GetFieldGroupByIndex(int index) {
             if (index < 0 || index >= this.m_fieldGroups.Count) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             return this.m_fieldGroups[index];
         }
@@ -751,7 +751,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void ValidateField(TdbFieldDesign field) {
             if (this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -766,7 +766,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void Status(string name) {
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -783,7 +783,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Export(string db, string filename, bool full, bool incfiles, System.Text.Encoding enc) {
             if (db == null || db.Length == 0 || filename == null || filename.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -792,8 +792,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             DOMUtils.setBooleanAttr(root, "FULL", full);
             DOMUtils.setBooleanAttr(root, "FILES", incfiles);
             DOMUtils.setBooleanAttr(root, "OWNER", true);
-            DOMFileSink sink = new DOMFileSink(filename, enc);
-            this.xmlTransaction(req, "BASE_RES", this, sink, null, true);
+            this.xmlTransaction(req, "BASE_RES", this, new DOMFileSink(filename, enc), null, true);
         }
 
         public void Export(string filename, bool full, bool incfiles) {
@@ -830,7 +829,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void Put(string name) {
             if (!this.m_dirty) return;
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -879,7 +878,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void PutProperties(string db) {
             if (!this.m_dirty) return;
             if (db == null || db.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -913,18 +912,18 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void PutFields() {
             if (!this.m_dirty || this.m_fields.Count == 0) return;
             if (this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
             root.SetAttribute("NAME", this.ControlObject.Name);
             root.SetAttribute("OP", "PUT");
             root.SetAttribute("TYPE", this.DesignType);
-            XmlElement fldd = req.CreateElement("FIELDS");
-            foreach (TdbFieldDesign fldd2 in this.m_fields) {
-                fldd2.serialize(fldd);
+            XmlElement fdef = req.CreateElement("FIELDS");
+            foreach (TdbFieldDesign fdd in this.m_fields) {
+                fdd.serialize(fdef);
             }
-            root.AppendChild(fldd);
+            root.AppendChild(fdef);
             this.xmlTransaction(req, "BASE_RES", this, this.ControlObject);
         }
 
@@ -935,7 +934,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void PutField(TdbFieldDesign field) {
             if (this.ControlObject.Name.Length == 0 || field.Number <= 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             TdbFieldDesign temp = null;
             foreach (TdbFieldDesign tmp in this.m_fields) {
@@ -945,16 +944,16 @@ namespace TelraNo.Trip.Obsaria.Database {
                 }
             }
             if (temp == null) {
-                throw new TdbException(-6, null, field.Name);
+                throw new TdbException(TdbError.INVALID_ARGUMENT, null, field.Name);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
-            XmlElement root1 = req.DocumentElement;
-            root1.SetAttribute("NAME", this.ControlObject.Name);
-            root1.SetAttribute("OP", "PUT");
-            root1.SetAttribute("TYPE", this.DesignType);
-            XmlElement fldd = req.CreateElement("FIELDS");
-            field.serialize(fldd);
-            root1.AppendChild(fldd);
+            XmlElement root = req.DocumentElement;
+            root.SetAttribute("NAME", this.ControlObject.Name);
+            root.SetAttribute("OP", "PUT");
+            root.SetAttribute("TYPE", this.DesignType);
+            XmlElement fdef = req.CreateElement("FIELDS");
+            field.serialize(fdef);
+            root.AppendChild(fdef);
             this.xmlTransaction(req, "BASE_RES", this, this.ControlObject);
             temp.CopyFrom(field);
         }
@@ -966,7 +965,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         public void PutFieldGroups() {
             if (!this.m_dirty || this.m_fieldGroups.Count == 0) return;
             if (this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -987,7 +986,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void PutFieldGroup(TdbFieldGroupDesign fgroup) {
             if (this.ControlObject.Name.Length == 0 || fgroup.GroupNumber <= 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             TdbFieldGroupDesign temp = null;
             foreach (TdbFieldGroupDesign tmp in this.m_fieldGroups) {
@@ -997,16 +996,16 @@ namespace TelraNo.Trip.Obsaria.Database {
                 }
             }
             if (temp == null) {
-                throw new TdbException(-6, null, fgroup.GroupName);
+                throw new TdbException(TdbError.INVALID_ARGUMENT, null, fgroup.GroupName);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
-            XmlElement root1 = req.DocumentElement;
-            root1.SetAttribute("NAME", this.ControlObject.Name);
-            root1.SetAttribute("OP", "UPDFIELDGRP");
-            root1.SetAttribute("TYPE", this.DesignType);
+            XmlElement root = req.DocumentElement;
+            root.SetAttribute("NAME", this.ControlObject.Name);
+            root.SetAttribute("OP", "UPDFIELDGRP");
+            root.SetAttribute("TYPE", this.DesignType);
             XmlElement fgd = req.CreateElement("FIELD_GROUPS");
             fgroup.serialize(fgd);
-            root1.AppendChild(fgd);
+            root.AppendChild(fgd);
             this.xmlTransaction(req, "BASE_RES", this, this.ControlObject);
             temp.GroupName = fgroup.GroupName;
             temp.Description = fgroup.Description;
@@ -1019,7 +1018,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Delete(string name) {
             if (name == null || name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1037,7 +1036,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void RemoveField(TdbFieldDesign field) {
             if (this.ControlObject.Name.Length == 0 || field.Number <= 0 || this[field.Number] == null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1058,7 +1057,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void RemoveFieldGroup(TdbFieldGroupDesign fgroup) {
             if (this.ControlObject.Name.Length == 0 || fgroup.GroupNumber <= 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1077,7 +1076,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Rename(string newname) {
             if (newname == null || newname.Length == 0 || this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1093,7 +1092,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void ChangeMgr(string newmgr, string oldmgr, string name) {
             if (newmgr == null || newmgr.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             string onam;
             if (name != null && name.Length > 0) onam = name;
@@ -1121,7 +1120,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         private int do_index(string db, bool reindex, bool batchjob, bool requestJobId) {
             if (db == null || db.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
             XmlElement root = req.DocumentElement;
@@ -1151,9 +1150,9 @@ namespace TelraNo.Trip.Obsaria.Database {
             }
             // A null tform counts as empty. The value is trimmed before both the check and the
             // request, so "  x " is sent as "x".
-            string coptx = (tform == null) ? "" : tform.Trim();
-            if (this.ControlObject.Name.Length == 0 || coptx.Length == 0) {
-                throw new TdbException(-6);
+            string trimmedForm = (tform == null) ? "" : tform.Trim();
+            if (this.ControlObject.Name.Length == 0 || trimmedForm.Length == 0) {
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             string command = (jobtype == TdbBatchJobType.LOAD) ? "LOAD" : "LOADIX";
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
@@ -1161,7 +1160,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             DOMUtils.setBooleanAttr(root, "JOB_ID", true);
             root.SetAttribute("NAME", this.ControlObject.Name);
             root.SetAttribute("OP", command);
-            root.SetAttribute("TFORM", coptx);
+            root.SetAttribute("TFORM", trimmedForm);
             if (jobtype == TdbBatchJobType.LOAD_REINDEX) {
                 DOMUtils.setBooleanAttr(root, "REINDEX", true);
             }
@@ -1190,7 +1189,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Load(string tform) {
             if (this.ControlObject.Name.Length == 0 || tform == null || tform.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
             XmlElement root = req.DocumentElement;
@@ -1202,7 +1201,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void LoadAndIndex(string tform) {
             if (this.ControlObject.Name.Length == 0 || tform == null || tform.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
             XmlElement root = req.DocumentElement;
@@ -1214,7 +1213,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void LoadAndReindex(string tform) {
             if (this.ControlObject.Name.Length == 0 || tform == null || tform.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "TASK_REQ");
             XmlElement root = req.DocumentElement;
@@ -1231,7 +1230,7 @@ namespace TelraNo.Trip.Obsaria.Database {
         /// </summary>
         public void Copy(string newname, TdbControlObject newobj) {
             if (this.ControlObject.Name.Length == 0 || newname == null || newname.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1244,7 +1243,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void DeepCopy(string newname, TdbControlObject newobj) {
             if (this.ControlObject.Name.Length == 0 || newname == null || newname.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1264,7 +1263,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             if (this.ControlObject.Name.Length == 0 ||
                 key == null || key.Length == 0 || linkdb == null || linkdb.Length == 0 ||
                 linkfld == null || linkfld.Length == 0 || on_update == TdbIntegrityType.Undefined || on_delete == TdbIntegrityType.Undefined) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1288,7 +1287,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void DeleteForeignKey(string key) {
             if (this.ControlObject.Name.Length == 0 || key == null || key.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1318,7 +1317,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void DeleteForeignKeys() {
             if (this.ControlObject.Name.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1331,7 +1330,7 @@ namespace TelraNo.Trip.Obsaria.Database {
 
         public void Diagnose(TdbErrorCheckSink sink, int phase) {
             if (this.ControlObject.Name.Length == 0 || sink == null) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1354,7 +1353,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             // A finished context is a no-op, so calling again after completion sends nothing.
             if (ctx.IsComplete) return;
             if (this.ControlObject.Name.Length == 0 || ctx.NewName.Length == 0) {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
             XmlDocument req = DOMUtils.createRequest(Session, "BASE_REQ");
             XmlElement root = req.DocumentElement;
@@ -1704,8 +1703,7 @@ namespace TelraNo.Trip.Obsaria.Database {
             // ENABLE, encoded with the session codec and Base64 V620.
             crpt.SetAttribute("VALUE", (this.m_encrypted == CryptStatus.ENABLE || this.m_encrypted == CryptStatus.ON) ? "T" : "F");
             if (this.m_encrypted == CryptStatus.ENABLE) {
-                StringCodec codec = this.Session.SessionCodec;
-                crpt.AppendChild(xdoc.CreateTextNode(codec.encrypt(Base64.getInstance(TdbBase64Version.V620), this.m_encKey)));
+                crpt.AppendChild(xdoc.CreateTextNode(this.Session.SessionCodec.encrypt(Base64.getInstance(TdbBase64Version.V620), this.m_encKey)));
             }
             sel.AppendChild(crpt);
             // Mirrors the CHINESE parsing in sinkNode. Any value outside the three known constants

@@ -27,10 +27,10 @@ namespace TelraNo.Trip.Obsaria.Database
             // The PATHS request is only sent for sessions holding file manager or system manager
             // rights.
             if (!(session.IsFileManager || session.IsSystemManager))
-                throw new TdbException(-999, "File manager privileges are required.");
+                throw new TdbException(TdbError.GENERAL_ERROR, "File manager privileges are required.");
             XmlDocument request = DOMUtils.createRequest(Session, "RCS_REQ");
             request.DocumentElement.SetAttribute("OP", "PATHS");
-            xmlTransaction(request, "RCS_RES", (TdbMessageProvider)this, (DOMSink)this);
+            xmlTransaction(request, "RCS_RES", this, this);
             // The merge order is unprivileged, then group, then privileged, so the same location
             // name at a higher level overrides the lower one.
             foreach (string key in m_unpriv.Keys)
