@@ -174,7 +174,7 @@ namespace TelraNo.Trip.Obsaria.Utils
                     // wait for a connection
                     m_listener.BeginAcceptTcpClient(new AsyncCallback(DoAcceptTcpClientCallback), this);
                     int index = WaitHandle.WaitAny(handles, this.m_nTimeoutValue);
-                    if (258 == index || 0 == index)
+                    if (WaitHandle.WaitTimeout == index || 0 == index)
                     {
                         this.m_listener.Stop();
                         break;
