@@ -31,10 +31,10 @@ namespace TelraNo.Trip.Obsaria.Utils
             m_strFileName = System.IO.Path.GetFullPath(filename);
             m_inputStream = null;
 
-            Int32 x = m_strFileName.LastIndexOfAny(new char[] { '\\', '/' });
-            if (x >= 0)
+            Int32 separator = m_strFileName.LastIndexOfAny(new char[] { '\\', '/' });
+            if (separator >= 0)
             {
-                m_strDirName = m_strFileName.Substring(0, x);
+                m_strDirName = m_strFileName.Substring(0, separator);
             }
             else
             {
@@ -384,15 +384,15 @@ namespace TelraNo.Trip.Obsaria.Utils
             }
             else
             {
-                Int32 x1 = line.IndexOf(' ', 4);
-                if (x1 < 0)
+                Int32 pathEnd = line.IndexOf(' ', 4);
+                if (pathEnd < 0)
                 {
                     state = 400;
                     fileName = "";
                 }
                 else
                 {
-                    fileName = m_strDirName + line.Substring(4, x1 - 4).Replace('/', Path.DirectorySeparatorChar);
+                    fileName = m_strDirName + line.Substring(4, pathEnd - 4).Replace('/', Path.DirectorySeparatorChar);
                 }
             }
             if (!fileName.Equals(GET_INPUTSTREAM) && !File.Exists(fileName))
@@ -407,7 +407,7 @@ namespace TelraNo.Trip.Obsaria.Utils
             Int64 nFileLength;
             Int32 nReaden;
             int nTotal;
-            bool memoryStreamUsed = false;
+            bool ownsStream = false;
 
             if ((m_inputStream != null) && (strRequestedFile.Equals(GET_INPUTSTREAM)))
             {
@@ -420,20 +420,20 @@ namespace TelraNo.Trip.Obsaria.Utils
                 else
                 {
                     // copy data of non seekable stream into a memory stream
-                    Stream gotoStream = new MemoryStream();
+                    Stream copy = new MemoryStream();
                     Byte[] buf1 = new Byte[1024];
                     nTotal = 0;
 
                     while ((nReaden = m_inputStream.Read(buf1, 0, buf1.Length)) > 0)
                     {
-                        gotoStream.Write(buf1, 0, nReaden);
+                        copy.Write(buf1, 0, nReaden);
                         nTotal += nReaden;
                     }
-                    gotoStream.Seek(0, SeekOrigin.Begin);
+                    copy.Seek(0, SeekOrigin.Begin);
 
                     nFileLength = nTotal;
-                    m_inputStream = gotoStream;
-                    memoryStreamUsed = true;
+                    m_inputStream = copy;
+                    ownsStream = true;
                 }
             }
             else
@@ -450,7 +450,7 @@ namespace TelraNo.Trip.Obsaria.Utils
             if (m_inputStream == null || !strRequestedFile.Equals(GET_INPUTSTREAM))
             {
                 fs = new FileStream(strRequestedFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                memoryStreamUsed = true;
+                ownsStream = true;
             }
             else
             {
@@ -483,7 +483,7 @@ namespace TelraNo.Trip.Obsaria.Utils
             finally
             {
                 // The copy of a non-seekable input stays open: it is sent again on the next request.
-                if (memoryStreamUsed && fs != null && fs != m_inputStream)
+                if (ownsStream && fs != null && fs != m_inputStream)
                 {
                     fs.Close();
                 }
