@@ -38,7 +38,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 		public const String DllName = "xpi.dll";
 
 		[DllImport(InnerXPI.DllName, CallingConvention = CallingConvention.Winapi)]
-		public static extern int TdbKernelVersion(ref int vmaj, ref int vmin, ref int vsvc, ref int IntPtr);
+		public static extern int TdbKernelVersion(ref int vmaj, ref int vmin, ref int vsvc, ref int reserved);
 
 		/// <summary>
 		/// Returns major, minor, service and the reserved value, in that order.
