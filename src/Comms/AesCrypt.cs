@@ -83,7 +83,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 				}
 				rnd.GetBytes(temp);
 				MemoryStream en = new MemoryStream();
-				CryptoStream cs = new CryptoStream((Stream)en, encryptor, CryptoStreamMode.Write);
+				CryptoStream cs = new CryptoStream(en, encryptor, CryptoStreamMode.Write);
 				cs.Write(data, offset, chunksz);
 				cs.Write(temp, 0, padding);
 				cs.FlushFinalBlock();
