@@ -68,7 +68,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 			// The lengths are written into 16-bit fields below, so an oversized chunk would be
 			// truncated there.
 			if(chunksz > AES_MAX_CHUNK_SIZE) {
-				throw new TdbException(-1, String.Format("Unexpected state: AES encryption chunk size too large: {0}", chunksz));
+				throw new TdbException(TdbError.INTERNAL_ERROR, String.Format("Unexpected state: AES encryption chunk size too large: {0}", chunksz));
 			}
 			// Yields 1 to 16, never 0, so a chunk that is a multiple of 16 gets a full extra
 			// block.
@@ -109,7 +109,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 			aes.GenerateIV();
 			int ivl = aes.IV.Length;
 			if(ivl != 16) {
-				throw new TdbException(-1, String.Format("AES Initialization Vector not of expected length: {0} bytes", ivl));
+				throw new TdbException(TdbError.INTERNAL_ERROR, String.Format("AES Initialization Vector not of expected length: {0} bytes", ivl));
 			}
 			// The ChunkCount is written as four little-endian bytes after the IV.
 			ICryptoTransform encryptor = aes.CreateEncryptor();
