@@ -54,7 +54,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 
 				// A non-OK status is reported as code -2, the same code used for transport
 				// failures caught below.
-				if (rsp.StatusCode != HttpStatusCode.OK) { rsp.Close(); throw new TdbException (-2); }
+				if (rsp.StatusCode != HttpStatusCode.OK) { rsp.Close(); throw new TdbException (TdbError.TRANSPORT_ERROR); }
 
 				string set_cookie = rsp.Headers["Set-Cookie"];
 				// Only a Set-Cookie header beginning with JSESSIONID= replaces the stored cookie;
@@ -65,7 +65,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 				// Malformed reply XML is reported as -4; because XmlException is not a
 				// SystemException, the outer catch does not turn it into -2.
 				try { doc.Load (rsp.GetResponseStream()); }
-				catch (XmlException ex) { throw new TdbException (-4, ex); }
+				catch (XmlException ex) { throw new TdbException (TdbError.MALFORMED_RESPONSE, ex); }
 				finally {
 					rsp.Close();
 				}
@@ -75,7 +75,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 			catch (SystemException ex) {
 				// A status that GetResponse refuses comes with its response, which is closed here.
 				(ex as WebException)?.Response?.Close();
-				throw new TdbException (-2, ex);
+				throw new TdbException (TdbError.TRANSPORT_ERROR, ex);
 			}
 		}
 		#endregion
@@ -111,7 +111,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 		public netApiTrip.TdbNotificationSink NotificationSink {
 			get { return null; }
 			// Assigning null is accepted and does nothing; any other sink throws -10.
-			set { if (value != null) throw new TdbException (-10,
+			set { if (value != null) throw new TdbException (TdbError.UNSUPPORTED,
 				"The NotificationSink property cannot be used for web service sessions."); }
 		}
 		#endregion
@@ -144,7 +144,7 @@ namespace TelraNo.Trip.Obsaria.Comms {
 		#region Public property - NotificationSink
 		public netApiTrip.TdbNotificationSink NotificationSink {
 			get { return null; }
-			set { if (value != null) throw new TdbException (-10,
+			set { if (value != null) throw new TdbException (TdbError.UNSUPPORTED,
 				"The NotificationSink property cannot be used for grid sessions."); }
 		}
 		#endregion
