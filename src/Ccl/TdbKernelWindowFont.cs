@@ -20,7 +20,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 			this.m_name = "Lucida Console";
 			this.m_size = 10;
 			this.m_bold = this.m_prop = this.m_italic = this.m_under = false;
-			this.m_red = this.m_green = this.m_blue = (byte)0;
+			this.m_red = this.m_green = this.m_blue = 0;
 		}
 
 		public string Family {

@@ -77,7 +77,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
         // If xmlTransaction throws, lastAccess stays 0, so Valid is false from then on whenever a
         // timeout is set.
         lastAccess = 0;
-        xmlTransaction(request, expected, (TdbMessageProvider)this.Session, sink);
+        xmlTransaction(request, expected, this.Session, sink);
         if (timeout > 0) {
           lastAccess = (DateTime.Now.ToFileTime()/10000000);
         }
