@@ -143,10 +143,7 @@ namespace TelraNo.Trip.Obsaria.Facet
             // are mapped to ids by position.
             if (terms != statementIds.Count)
             {
-                string expected = terms.ToString();
-                string got = statementIds.Count.ToString();
-
-                throw new TdbException(-999, "Received " + expected + " facet values but expected " + got);
+                throw new TdbException(-999, "Received " + terms.ToString() + " facet values but expected " + statementIds.Count.ToString());
             }
 
             // Earlier values are dropped first so that repeated responses do not pile up.
