@@ -203,17 +203,17 @@ namespace TelraNo.Trip.Obsaria.Graph
         {
             // Uses the design found when the graph opened; it is null when that lookup failed in
             // TdbGraphDatabase.
-            TdbGraphRecord o = new TdbGraphRecord(Session, m_db.DatabaseDesign);
-            o.GraphRecordType = TdbGraphRecordType.Edge;
-            o.Name = name;
-            o.SourceRecord = source;
-            o.TargetRecord = target;
+            TdbGraphRecord edge = new TdbGraphRecord(Session, m_db.DatabaseDesign);
+            edge.GraphRecordType = TdbGraphRecordType.Edge;
+            edge.Name = name;
+            edge.SourceRecord = source;
+            edge.TargetRecord = target;
             if (commit)
             {
                 // When commit is false, the caller has to commit the returned record.
-                o.Commit();
+                edge.Commit();
             }
-            return o;
+            return edge;
         }
 
         /// <summary>
@@ -228,16 +228,16 @@ namespace TelraNo.Trip.Obsaria.Graph
         /// <returns>A graph edge as a <see cref="TdbGraphRecord"/></returns> 
         public TdbGraphRecord CreateEdge(String name, String sourceDatabase, int sourceRecordId, String targetDatabase, int targetRecordId, bool commit)
         {
-            TdbGraphRecord o = new TdbGraphRecord(Session, m_db.DatabaseDesign);
-            o.GraphRecordType = TdbGraphRecordType.Edge;
-            o.Name = name;
-            o.SetSourceRecord(sourceDatabase, sourceRecordId);
-            o.SetTargetRecord(targetDatabase, targetRecordId);
+            TdbGraphRecord edge = new TdbGraphRecord(Session, m_db.DatabaseDesign);
+            edge.GraphRecordType = TdbGraphRecordType.Edge;
+            edge.Name = name;
+            edge.SetSourceRecord(sourceDatabase, sourceRecordId);
+            edge.SetTargetRecord(targetDatabase, targetRecordId);
             if (commit)
             {
-                o.Commit();
+                edge.Commit();
             }
-            return o;
+            return edge;
         }
 
         /// <summary>
@@ -252,16 +252,16 @@ namespace TelraNo.Trip.Obsaria.Graph
         /// <returns>A graph edge as a <see cref="TdbGraphRecord"/></returns> 
         public TdbGraphRecord CreateEdge(String name, int sourceRecordId, int targetRecordId, bool commit)
         {
-            TdbGraphRecord o = new TdbGraphRecord(Session, m_db.DatabaseDesign);
-            o.GraphRecordType = TdbGraphRecordType.Edge;
-            o.Name = name;
-            o.SetSourceRecord(m_db.Name, sourceRecordId);
-            o.SetTargetRecord(m_db.Name, targetRecordId);
+            TdbGraphRecord edge = new TdbGraphRecord(Session, m_db.DatabaseDesign);
+            edge.GraphRecordType = TdbGraphRecordType.Edge;
+            edge.Name = name;
+            edge.SetSourceRecord(m_db.Name, sourceRecordId);
+            edge.SetTargetRecord(m_db.Name, targetRecordId);
             if (commit)
             {
-                o.Commit();
+                edge.Commit();
             }
-            return o;
+            return edge;
         }
 
         /// <summary>
@@ -273,19 +273,19 @@ namespace TelraNo.Trip.Obsaria.Graph
         /// <returns>A graph vertex as a <see cref="TdbGraphRecord"/></returns> 
         public TdbGraphRecord CreateVertex(String label, TdbRecord reference, bool commit)
         {
-            TdbGraphRecord o = new TdbGraphRecord(Session, m_db.DatabaseDesign);
-            o.GraphRecordType = TdbGraphRecordType.Vertex;
-            o.Name = label;
+            TdbGraphRecord vertex = new TdbGraphRecord(Session, m_db.DatabaseDesign);
+            vertex.GraphRecordType = TdbGraphRecordType.Vertex;
+            vertex.Name = label;
             // A null reference leaves the vertex with no reference record.
             if (reference != null)
             {
-                o.Reference = reference;
+                vertex.Reference = reference;
             }
             if (commit)
             {
-                o.Commit();
+                vertex.Commit();
             }
-            return o;
+            return vertex;
         }
         
         /// <summary>
@@ -299,20 +299,20 @@ namespace TelraNo.Trip.Obsaria.Graph
         /// <returns>A graph vertex as a <see cref="TdbGraphRecord"/></returns> 
         public TdbGraphRecord CreateVertex(String label, String databaseName, int recordId, String recordName, bool commit)
         {
-            TdbGraphRecord o = new TdbGraphRecord(Session, m_db.DatabaseDesign);
-            o.GraphRecordType = TdbGraphRecordType.Vertex;
-            o.Name = label;
+            TdbGraphRecord vertex = new TdbGraphRecord(Session, m_db.DatabaseDesign);
+            vertex.GraphRecordType = TdbGraphRecordType.Vertex;
+            vertex.Name = label;
             // The reference is set only for a non-null database and a record ID above 0; otherwise
             // the vertex has no reference.
             if (databaseName != null && recordId > 0)
             {
-                o.SetReference(databaseName, recordId, recordName);
+                vertex.SetReference(databaseName, recordId, recordName);
             }
             if (commit)
             {
-                o.Commit();
+                vertex.Commit();
             }
-            return o;
+            return vertex;
         }
     }
 }

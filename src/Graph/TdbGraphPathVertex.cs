@@ -46,25 +46,25 @@ namespace TelraNo.Trip.Obsaria.Graph
         /// <returns>The graph vertex as a <see cref="TdbRecord"/></returns>
         public TdbRecord GetRecord(bool createFields, bool retrieve)
         {
-            TdbRecord o = null;
+            TdbRecord record = null;
             if (Design.IsGraph)
             {
                 // Reads m_design directly, which is safe because the Design getter above has just
                 // filled it.
-                o = new TdbGraphRecord(Session, m_design);
+                record = new TdbGraphRecord(Session, m_design);
             }
             else
             {
                 // For a graph database, createFields is not used.
-                o = new TdbRecord(Session, m_design, createFields);
+                record = new TdbRecord(Session, m_design, createFields);
             }
             // Get is called only after the record ID has been set, so it fetches that record.
-            o.RecordId = m_rid;
+            record.RecordId = m_rid;
             if (retrieve)
             {
-                o.Get();
+                record.Get();
             } 
-            return o;
+            return record;
         }
 
         /// <summary>

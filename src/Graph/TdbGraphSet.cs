@@ -434,15 +434,15 @@ namespace TelraNo.Trip.Obsaria.Graph
 			TdbGraphPathSink result = new TdbGraphPathSink(m_graph.Session);
 			m_graph.Transact(doc, result, null);
 
-			TdbGraphPath[] t_graph = result.Paths;
+			TdbGraphPath[] paths = result.Paths;
 			// An empty reply gives null, not an exception.
-			if (t_graph.Length == 0)
+			if (paths.Length == 0)
 			{
 				return null;
 			}
 			else
 			{
-				return t_graph[0];
+				return paths[0];
 			}
 		}
 
@@ -456,8 +456,8 @@ namespace TelraNo.Trip.Obsaria.Graph
 		{
 			// Builds a query that unions the two set ids. Example: sets 4 and 9 give "{_FIN}
 			// {_SXX}=4 {_ORX} {_SXX}=9".
-			TdbSearchSet t_set = m_graph.Execute("{_FIN} {_SXX}=" + this.m_setNumber.ToString() + " {_ORX} {_SXX}=" + otherSet.m_setNumber.ToString());
-			return new TdbSubGraph(m_graph, t_set);
+			TdbSearchSet mergedSet = m_graph.Execute("{_FIN} {_SXX}=" + this.m_setNumber.ToString() + " {_ORX} {_SXX}=" + otherSet.m_setNumber.ToString());
+			return new TdbSubGraph(m_graph, mergedSet);
 		}
 
 
