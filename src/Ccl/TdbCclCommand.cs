@@ -357,7 +357,7 @@ namespace TelraNo.Trip.Obsaria.Ccl
 				m_type = TdbCclCommandType.Output;
 				// Int32.Parse throws when the reply carries no ID or a non-numeric one, since
 				// GetAttribute yields an empty string.
-				int window = Int32.Parse(((XmlElement)node).GetAttribute("ID"));
+				int windowId = Int32.Parse(((XmlElement)node).GetAttribute("ID"));
 				TdbKernelWindowType type = TdbKernelWindow.mapWindowNameToType(((XmlElement)node).GetAttribute("TYPE"));
 
 				// A window type that was neither created in the constructor nor mapped gives null,
@@ -366,7 +366,7 @@ namespace TelraNo.Trip.Obsaria.Ccl
 				m_windows.TryGetValue(type, out affected);
 				// Throwing here aborts the reply mid-parse; windows of type Undefined skip the ID
 				// match, mapped windows must carry the ID they were mapped with.
-				if (affected == null || (affected.Type != TdbKernelWindowType.Undefined && affected.Id != window)) {
+				if (affected == null || (affected.Type != TdbKernelWindowType.Undefined && affected.Id != windowId)) {
 					// ID checks only performed when kernel window type is MAPPED!
 					throw new TdbException(-6);
 				}

@@ -105,9 +105,9 @@ namespace TelraNo.Trip.Obsaria.Facet
 		/// </summary>
 		public void RemoveBaselines()
 		{
-			XmlDocument res = DOMUtils.createRequest(this.Session, "FACET_REQ");
-			res.DocumentElement.SetAttribute("OP", "CLEAR_BASELINE");
-			xmlTransaction(res, "FACET_RES", this, this);
+			XmlDocument req = DOMUtils.createRequest(this.Session, "FACET_REQ");
+			req.DocumentElement.SetAttribute("OP", "CLEAR_BASELINE");
+			xmlTransaction(req, "FACET_RES", this, this);
 		}
 
 		/// <summary>

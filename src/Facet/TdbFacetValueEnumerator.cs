@@ -18,9 +18,9 @@ namespace TelraNo.Trip.Obsaria.Facet {
         private TdbFacet facet;
         private int currentIndex;
 
-        internal TdbFacetValueEnumerator(TdbFacet tlist)
+        internal TdbFacetValueEnumerator(TdbFacet facet)
         {
-            facet = tlist;
+            this.facet = facet;
             // Starts before the first value, so the first MoveNext lands on index 0.
             currentIndex = -1;
         }

@@ -217,7 +217,7 @@ namespace TelraNo.Trip.Obsaria.Facet {
             this.inlineTermSet = DOMUtils.getBooleanAttr(node, "INLINE", true);
             // number of distinct facet values for this server request
             int termCount = DOMUtils.getIntegerAttr(node, "COUNT", 0);
-            int UPDATE_COUNT = DOMUtils.getIntegerAttr(node, "UPDATE_COUNT", -1);
+            int updateCount = DOMUtils.getIntegerAttr(node, "UPDATE_COUNT", -1);
 
             this.displayOrderId = DOMUtils.getIntegerAttr(node, "TERMSET_ID", -1);
             // The TERMSET_ID attribute becomes the display order ID and the server termset ID; it
@@ -227,7 +227,7 @@ namespace TelraNo.Trip.Obsaria.Facet {
             DOMUtils.sinkChildren(node, termlist, null);
             // ValueCount follows the terms actually parsed, not the COUNT attribute.
             SetValueCount(termlist.Count);
-            SetUpdateValueCount(UPDATE_COUNT);
+            SetUpdateValueCount(updateCount);
         }
         internal override void OnDefinitionChanged(TdbSession session) {
             base.OnDefinitionChanged(session);
