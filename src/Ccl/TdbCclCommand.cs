@@ -108,7 +108,7 @@ namespace TelraNo.Trip.Obsaria.Ccl
 			set {
 				// Only turning the feature on is checked; turning it off always succeeds.
 				if (value && !this.Session.SupportsFeature(TdbTripFeature.OnDemandTermLists)) {
-					throw new TdbException(-999, "On-demand term lists require TRIPsystem 7.0 or later - you are using TRIPsystem " + Session.Version);
+					throw new TdbException(TdbError.GENERAL_ERROR, "On-demand term lists require TRIPsystem 7.0 or later - you are using TRIPsystem " + Session.Version);
 				}
 				m_useOnDemandTermLists = value;
 			}

@@ -108,7 +108,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 			if (name.Equals("PRLOC"))	 	return TdbKernelWindowType.PrintLocal;
 			// Error -6 is thrown for any name outside the six known windows, including a lowercase
 			// one.
-			throw new TdbException(-6);
+			throw new TdbException(TdbError.INVALID_ARGUMENT);
 		}
 
 		internal static string mapWindowTypeToName(TdbKernelWindowType id) {
@@ -118,7 +118,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 			if (id == TdbKernelWindowType.History)	 	return "HISTORY";
 			if (id == TdbKernelWindowType.SysInfo)	 	return "SYSINFO";
 			if (id == TdbKernelWindowType.PrintLocal)	return "PRLOC";
-			throw new TdbException(-6);
+			throw new TdbException(TdbError.INVALID_ARGUMENT);
 		}
 
 		public void Clear() {
@@ -349,7 +349,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 		/// <param name="after">A String containing only the format string for after the hit. In most cases this will contain the reset format</param>
 		/// <param name="linebreak">The text put between lines, or null to use CR LF unless the lines run on.</param>
 		public string ToFormattedString(string before,string after,string linebreak) {
-			if (before == null || after == null) throw new TdbException(-6);
+			if (before == null || after == null) throw new TdbException(TdbError.INVALID_ARGUMENT);
 
 			StringBuilder sb = new StringBuilder();
 			

@@ -58,20 +58,20 @@ namespace TelraNo.Trip.Obsaria.Ccl {
 
       internal TdbTermCommandDispatcher(TdbSession ses, int timeoutSeconds) : base(ses, ses.SessionType) {
         // ToFileTime counts 100-nanosecond ticks, so dividing by 10,000,000 gives whole seconds.
-        lastAccess = (DateTime.Now.ToFileTime()/10000000);
+        lastAccess = (DateTime.Now.ToFileTime()/TimeSpan.TicksPerSecond);
         timeout = timeoutSeconds;
       }
 
       internal bool Valid {
         get {
           // A timeout of 0 means the dispatcher never expires.
-          return (timeout == 0) || ((DateTime.Now.ToFileTime()/10000000) - lastAccess < timeout);
+          return (timeout == 0) || ((DateTime.Now.ToFileTime()/TimeSpan.TicksPerSecond) - lastAccess < timeout);
         }
       }
 
       internal void Route(XmlDocument request, string expected, DOMSink sink) {
         if (timeout > 0 && !Valid) {
-          throw new TdbException(-11, "An on-demand term list has timed out.");
+          throw new TdbException(TdbError.TIMEOUT, "An on-demand term list has timed out.");
         }
 
         // If xmlTransaction throws, lastAccess stays 0, so Valid is false from then on whenever a
@@ -79,7 +79,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
         lastAccess = 0;
         xmlTransaction(request, expected, this.Session, sink);
         if (timeout > 0) {
-          lastAccess = (DateTime.Now.ToFileTime()/10000000);
+          lastAccess = (DateTime.Now.ToFileTime()/TimeSpan.TicksPerSecond);
         }
       }
     }
@@ -237,7 +237,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
         
         
         if (index >= termCount) {
-          throw new TdbException(-6, "No term at index " + index + " (out of bounds)");
+          throw new TdbException(TdbError.INVALID_ARGUMENT, "No term at index " + index + " (out of bounds)");
         }
 
         // Init cache
@@ -295,7 +295,7 @@ namespace TelraNo.Trip.Obsaria.Ccl {
             // terms out of range, server should not return this. We have to exit
             // general index range error
             isvalid = false;
-            throw new TdbException(-999, "Term index " + index + " is valid, but no such term has been retrieved from the server.");
+            throw new TdbException(TdbError.GENERAL_ERROR, "Term index " + index + " is valid, but no such term has been retrieved from the server.");
           }
         } else {
           // Ensure LRU invariance
@@ -319,13 +319,13 @@ namespace TelraNo.Trip.Obsaria.Ccl {
           term = block[blockIndex];
         } else if (block == null) {
           isvalid = false;
-          throw new TdbException(-999, "Term index " + index + " is valid, but term cache contains no corresponding term.");
+          throw new TdbException(TdbError.GENERAL_ERROR, "Term index " + index + " is valid, but term cache contains no corresponding term.");
         }
 
         // Double sanity check: null-term shouldn't happen			
         if (term == null) {
           isvalid = false;
-          throw new TdbException(-999, "Term could not be retrieved (null term at specified index)");
+          throw new TdbException(TdbError.GENERAL_ERROR, "Term could not be retrieved (null term at specified index)");
         }
 
         // all ok

@@ -118,7 +118,7 @@ namespace TelraNo.Trip.Obsaria.Facet
 		{
 			// An empty set throws before any request is built, so nothing is sent to the server.
 			if(this.facets.Count == 0)
-				throw new TdbException(-999, "Nothing to do - no facets added to the facet set.");
+				throw new TdbException(TdbError.GENERAL_ERROR, "Nothing to do - no facets added to the facet set.");
 
 			XmlDocument req = DOMUtils.createRequest(this.Session, "FACET_REQ");
 			XmlElement root =  req.DocumentElement;

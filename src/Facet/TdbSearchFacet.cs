@@ -47,7 +47,7 @@ namespace TelraNo.Trip.Obsaria.Facet
                 {
                     // Any order other than Default is rejected, because values have to stay in the
                     // order the statements were added.
-                    throw new TdbException(-10, "Cannot assign a sort order to an instance of the TdbSearchFacet class.");
+                    throw new TdbException(TdbError.UNSUPPORTED, "Cannot assign a sort order to an instance of the TdbSearchFacet class.");
                 }
                 else
                 {
@@ -143,7 +143,7 @@ namespace TelraNo.Trip.Obsaria.Facet
             // are mapped to ids by position.
             if (terms != statementIds.Count)
             {
-                throw new TdbException(-999, "Received " + terms.ToString() + " facet values but expected " + statementIds.Count.ToString());
+                throw new TdbException(TdbError.GENERAL_ERROR, "Received " + terms.ToString() + " facet values but expected " + statementIds.Count.ToString());
             }
 
             // Earlier values are dropped first so that repeated responses do not pile up.

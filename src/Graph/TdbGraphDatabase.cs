@@ -30,7 +30,7 @@ namespace TelraNo.Trip.Obsaria.Graph
             // Only a design that was found and is not a graph is refused.
             if (m_design != null && !m_design.IsGraph)
             {
-                throw new TdbException(-6, name + " is not a graph database");
+                throw new TdbException(TdbError.INVALID_ARGUMENT, name + " is not a graph database");
             }
             Initialize(name);
         }
@@ -40,11 +40,11 @@ namespace TelraNo.Trip.Obsaria.Graph
         {
             if (graphdb == null)
             {
-                throw new TdbException(-6, "Null graph database design object");
+                throw new TdbException(TdbError.INVALID_ARGUMENT, "Null graph database design object");
             }
             else if (!graphdb.IsGraph)
             {
-                throw new TdbException(-6, graphdb.Name + " is not a graph database");
+                throw new TdbException(TdbError.INVALID_ARGUMENT, graphdb.Name + " is not a graph database");
             }
             m_design = graphdb;
             Initialize(graphdb.Name);
