@@ -3,7 +3,7 @@ using System;
 namespace TelraNo.Trip.Obsaria.Ccl
 {
   /// <remarks>
-  /// <seealso cref='TdbCclCommand.Type'/>
+  /// <seealso cref='TdbCclCommand.CommandType'/>
   /// <seealso cref='TdbCclCommand'/>
   /// </remarks>
   [CLSCompliant(true)]
