@@ -105,9 +105,9 @@ namespace TelraNo.Trip.Obsaria.Facet
 		/// </summary>
 		public void RemoveBaselines()
 		{
-			XmlDocument res = DOMUtils.createRequest(this.Session, "FACET_REQ");
-			res.DocumentElement.SetAttribute("OP", "CLEAR_BASELINE");
-			xmlTransaction(res, "FACET_RES", this, this);
+			XmlDocument req = DOMUtils.createRequest(this.Session, "FACET_REQ");
+			req.DocumentElement.SetAttribute("OP", "CLEAR_BASELINE");
+			xmlTransaction(req, "FACET_RES", this, this);
 		}
 
 		/// <summary>
@@ -118,7 +118,7 @@ namespace TelraNo.Trip.Obsaria.Facet
 		{
 			// An empty set throws before any request is built, so nothing is sent to the server.
 			if(this.facets.Count == 0)
-				throw new TdbException(-999, "Nothing to do - no facets added to the facet set.");
+				throw new TdbException(TdbError.GENERAL_ERROR, "Nothing to do - no facets added to the facet set.");
 
 			XmlDocument req = DOMUtils.createRequest(this.Session, "FACET_REQ");
 			XmlElement root =  req.DocumentElement;
