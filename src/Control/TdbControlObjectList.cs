@@ -71,7 +71,7 @@ namespace TelraNo.Trip.Obsaria.Control
 			if (m_last == null) {
 				// Only reached before any request was set, as on a list built by the copy
 				// constructor.
-				throw new TdbException(-6);
+				throw new TdbException(TdbError.INVALID_ARGUMENT);
 			} else {
 				m_data.Clear();
 				xmlTransaction(m_last, m_type, this, this);

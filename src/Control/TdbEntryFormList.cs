@@ -28,7 +28,7 @@ namespace TelraNo.Trip.Obsaria.Control
 			TdbControlObject ob = prv.ControlObject;
 			if (!ob.IsDatabase && !ob.IsThesaurus) {
 				// Thrown for any control object that is neither a database nor a thesaurus.
-				throw new TdbException(-6, null, ob.Name);
+				throw new TdbException(TdbError.INVALID_ARGUMENT, null, ob.Name);
 			}
 		}
 		

@@ -26,7 +26,7 @@ namespace TelraNo.Trip.Obsaria.Control {
 				} else if (filter == TdbUserList.AllManagers) {
 					messageElem.SetAttribute("TYPE", "ANY");
 				} else {
-					throw new TdbException(-6);
+					throw new TdbException(TdbError.INVALID_ARGUMENT);
 				}
 			}
 

@@ -94,7 +94,7 @@ namespace TelraNo.Trip.Obsaria.Grid
             // Null or empty names are rejected before any request is built.
             if (name == null || name.Length == 0)
             {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             var doc = DOMUtils.createRequest(Session, "PROXY_REPSET_REQ");
@@ -128,7 +128,7 @@ namespace TelraNo.Trip.Obsaria.Grid
         {
             if (name == null || name.Length == 0)
             {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             XmlDocument doc = DOMUtils.createRequest(Session, "PROXY_REPSET_REQ");
@@ -158,7 +158,7 @@ namespace TelraNo.Trip.Obsaria.Grid
             // replacement.
             if (newname == null || newname.Length == 0 || m_ob.Name.Length == 0)
             {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             XmlDocument doc = DOMUtils.createRequest(Session, "PROXY_REPSET_REQ");
@@ -178,7 +178,7 @@ namespace TelraNo.Trip.Obsaria.Grid
         {
             if (name == null || name.Length == 0)
             {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             XmlDocument doc = DOMUtils.createRequest(Session, "PROXY_REPSET_REQ");
@@ -211,7 +211,7 @@ namespace TelraNo.Trip.Obsaria.Grid
             // first.
             if (m_ob.Name.Length == 0)
             {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
 
             XmlDocument doc = DOMUtils.createRequest(Session, "PROXY_REPSET_REQ");

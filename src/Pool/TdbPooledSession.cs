@@ -51,7 +51,7 @@ namespace TelraNo.Trip.Obsaria.Pool
         //--------------------------------------------------------------------
         public override void Login(string username, string password)
         {
-            throw new TdbException(-5);
+            throw new TdbException(TdbError.NOT_ALLOWED);
         }
 
         //--------------------------------------------------------------------
@@ -73,7 +73,7 @@ namespace TelraNo.Trip.Obsaria.Pool
         public override void Login(string username, string password,
                                     TdbLanguage language, bool restart)
         {
-            throw new TdbException(-5);
+            throw new TdbException(TdbError.NOT_ALLOWED);
         }
 
         //--------------------------------------------------------------------

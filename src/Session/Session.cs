@@ -78,7 +78,7 @@ namespace TelraNo.Trip.Obsaria.Session
         public virtual void Cancel()
         {
             // Cancel transaction if cancelable is on and transaction is active
-            if (!m_cancelable) throw new TdbException(-1);
+            if (!m_cancelable) throw new TdbException(TdbError.INTERNAL_ERROR);
             // Cancel holds the instance monitor and then the session's shared lock, the same lock
             // xmlTransaction waits on. So a Cancel from another thread can wake a waiting caller
             // or flag a running one.
@@ -128,7 +128,7 @@ namespace TelraNo.Trip.Obsaria.Session
             }
             else
             {
-                throw new TdbException(-6);
+                throw new TdbException(TdbError.INVALID_ARGUMENT);
             }
         }
 
@@ -155,7 +155,7 @@ namespace TelraNo.Trip.Obsaria.Session
         internal void xmlTransaction(XmlDocument request, string expected,
             TdbMessageProvider msg, DOMSink sink, Object arg, bool wantroot)
         {
-            if (m_session == null) throw new TdbException(-6);
+            if (m_session == null) throw new TdbException(TdbError.INVALID_ARGUMENT);
             if (!m_cancelable)
                 m_session.xmlTransaction(request, expected, msg, sink, arg, wantroot);
             else
@@ -173,7 +173,7 @@ namespace TelraNo.Trip.Obsaria.Session
                         }
                         catch (ThreadInterruptedException)
                         {
-                            throw new TdbException(-13);
+                            throw new TdbException(TdbError.CANCELLED);
                         }
                     //reset notification callback.
                     m_sessionObjectNotificationSink.Reset();
@@ -183,7 +183,7 @@ namespace TelraNo.Trip.Obsaria.Session
                         // The flag is cleared so that a single Cancel aborts only one pending
                         // transaction.
                         m_cancel = false;
-                        throw new TdbException(-13);
+                        throw new TdbException(TdbError.CANCELLED);
                     }
                     // The running flag is set under the lock and then the lock is released. The
                     // server call itself runs unlocked, so Cancel can reach the sink while the

@@ -379,7 +379,7 @@ namespace TelraNo.Trip.Obsaria.Session
             if (tco != null)
             {
                 if (!tco.IsDatabase && !tco.IsThesaurus)
-                    throw new TdbException(-6, (dbucname + " is neither a database nor a thesaurus"));
+                    throw new TdbException(TdbError.INVALID_ARGUMENT, (dbucname + " is neither a database nor a thesaurus"));
 
                 tdbDesign = new TdbDatabaseDesign(this.Session, tco);
                 tdbDesign.Get();
@@ -415,7 +415,7 @@ namespace TelraNo.Trip.Obsaria.Session
             if (tco != null)
             {
                 if (!tco.IsCluster)
-                    throw new TdbException(-6, (dbucname + " is not a cluster"));
+                    throw new TdbException(TdbError.INVALID_ARGUMENT, (dbucname + " is not a cluster"));
 
                 tdcd = new TdbDatabaseClusterDesign(this.Session, tco);
                 tdcd.Get(m_resolveClusters);

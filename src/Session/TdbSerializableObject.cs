@@ -29,7 +29,7 @@ namespace TelraNo.Trip.Obsaria.Session
 			// Null or empty filename or name fails with TdbException(-6) before any request is
 			// built.
 			if (filename == null || filename.Length == 0 || name == null || name.Length == 0)
-				throw new TdbException (-6);
+				throw new TdbException (TdbError.INVALID_ARGUMENT);
 
 			XmlDocument ReqDoc = DOMUtils.createRequest (Session, type);
 
