@@ -19,7 +19,7 @@ namespace TelraNo.Trip.Obsaria.Pool
         /// Isolation is on by default, so a session returned before Initialize still gets rolled
         /// back.
         /// </summary>
-        private Boolean n_sessionIsolation = true;
+        private Boolean m_sessionIsolation = true;
 
         //--------------------------------------------------------------------
         // Constructor
@@ -122,10 +122,10 @@ namespace TelraNo.Trip.Obsaria.Pool
                 m_auth = true;
                 m_pool.InitializeSession(this);
             }
-            n_sessionIsolation = isolate;
+            m_sessionIsolation = isolate;
             // With isolation on, a checkpoint marks the state that retread's ROLLBACK returns to
             // when the session goes back to the pool.
-            if (n_sessionIsolation)
+            if (m_sessionIsolation)
             {
                 XmlDocument request = DOMUtils.createRequest(this.Session, "QUERY_REQ");
                 request.DocumentElement.SetAttribute("OP", "CHECKPOINT");
@@ -143,7 +143,7 @@ namespace TelraNo.Trip.Obsaria.Pool
             {
                 // The rollback runs before ReturnToPool so the next borrower never sees
                 // uncommitted work.
-                if (n_sessionIsolation)
+                if (m_sessionIsolation)
                 {
                     XmlDocument request = DOMUtils.createRequest(this.Session, "QUERY_REQ");
                     request.DocumentElement.SetAttribute("OP", "ROLLBACK");
