@@ -61,7 +61,7 @@ namespace TelraNo.Trip.Obsaria.Pool
         private int m_retries = 10;
         private int m_retryDelay = 500;
 
-        private TdbPoolInitializer m_ctor = null;
+        private TdbPoolInitializer m_initializer = null;
 
         private TdbActivityLogger m_log;
 
@@ -89,8 +89,8 @@ namespace TelraNo.Trip.Obsaria.Pool
 
         public TdbPoolInitializer PoolInitializer
         {
-            get { return m_ctor; }
-            set { m_ctor = value; }
+            get { return m_initializer; }
+            set { m_initializer = value; }
         }
 
         /// <summary>
@@ -417,8 +417,8 @@ namespace TelraNo.Trip.Obsaria.Pool
 
         protected internal void InitializeSession(TdbPooledSession session)
         {
-            if (m_ctor != null)
-                m_ctor.Invoke(session);
+            if (m_initializer != null)
+                m_initializer.Invoke(session);
         }
 
         protected internal TdbPooledSession ReplaceSession(TdbPooledSession sess)
