@@ -136,10 +136,10 @@ namespace TelraNo.Trip.Obsaria.Grid
 		//--------------------------------------------------------------------
 		public override bool Equals(Object obj)
 		{
-			TdbGridClusterMember obr = obj as TdbGridClusterMember;
+			TdbGridClusterMember other = obj as TdbGridClusterMember;
 			// Equality compares type, name and host. A null name or host on this instance throws
 			// NullReferenceException.
-			return (obr != null && m_type == obr.m_type && m_name.Equals(obr.m_name) && m_host.Equals(obr.m_host));
+			return (other != null && m_type == other.m_type && m_name.Equals(other.m_name) && m_host.Equals(other.m_host));
 		}
 
 		public override int GetHashCode()

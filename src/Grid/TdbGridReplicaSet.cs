@@ -239,9 +239,9 @@ namespace TelraNo.Trip.Obsaria.Grid
         /// </summary>
         public void sinkNode(XmlNode node, object arg)
         {
-            string str = node.Name;
+            string nodeName = node.Name;
 
-            if (str.Equals("MEMBER"))
+            if (nodeName.Equals("MEMBER"))
             {
                 XmlElement n = (XmlElement)node;
                 string host = n.GetAttribute("HOST");
@@ -254,7 +254,7 @@ namespace TelraNo.Trip.Obsaria.Grid
                     m_members.Add(new TdbGridReplicaSetMember(host, name));
                 }
             }
-            else if (str.Equals("OBJECT"))
+            else if (nodeName.Equals("OBJECT"))
             {
                 m_ob.sinkNode(node, arg);
             }
