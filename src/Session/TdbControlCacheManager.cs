@@ -505,8 +505,7 @@ namespace TelraNo.Trip.Obsaria.Session
                     dbdes.sinkNode(node, 99);
                 }
 
-                string doubt = dbname.ToUpper();
-                m_cachedDatabaseDesigns.Add(doubt, dbdes);
+                m_cachedDatabaseDesigns.Add(dbname.ToUpper(), dbdes);
             }
         }
         #endregion DOMSink members
