@@ -15,7 +15,7 @@ namespace TelraNo.Trip.Obsaria.Control {
 		/// </summary>
 		public TdbUserList(TdbSession session, int filter, bool self, bool all)
 			: base(session, TdbInterfaceType.PHYSICAL) {
-			XmlDocument messageDoc = DOMUtils.createRequest(session, ("USER_LIST_REQ"));
+			XmlDocument messageDoc = DOMUtils.createRequest(session, "USER_LIST_REQ");
 			XmlElement messageElem = messageDoc.DocumentElement;
 
 			if (filter > 0) {
