@@ -7,13 +7,13 @@ namespace TelraNo.Trip.Obsaria
   /// </summary>
   /// <remarks>
   /// If a client requests a features that the host interface doesn't implement,
-  /// a <c>TdbSystemException</c> is raised. To avoid this, use
-  /// <c>TdbFramework.CheckFeature()</c> to see if the host interface
+  /// a <c>TdbException</c> is raised. To avoid this, use
+  /// <c>TdbSession.SupportsFeature()</c> to see if the host interface
   /// in question supports a feature, and stop new sessions from being
   /// created on it if not.
   /// </remarks>
-  /// <seealso cref='TdbFramework.CheckFeature'/>
-  /// <seealso cref='TdbSystemException'/>
+  /// <seealso cref='Session.TdbSession.SupportsFeature'/>
+  /// <seealso cref='TdbException'/>
   [CLSCompliant(true)]
   public enum TdbTripFeature
   {

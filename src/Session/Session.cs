@@ -45,7 +45,7 @@ namespace TelraNo.Trip.Obsaria.Session
         // Is cancelable
         //--------------------------------------------------------------------
         //
-        //	PARAMS:		bCancel -
+        //	PARAMS:		value -
         //						Is cancelable?
         //  RETURNS:  Returns cancel mode of the session
         //

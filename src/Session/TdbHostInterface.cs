@@ -15,7 +15,7 @@ namespace TelraNo.Trip.Obsaria.Session
     /// </summary>
     /// <remarks>
     /// Raw I/O with the host - no preconditions or post processing. No need to
-    /// be connected (using <see cref="Reconnect" />) when ili.Dispatch() is called.
+    /// be connected (using <see cref="Reconnect" />) when XmlApi is called.
     /// (Might as well be called non-virtual, but building a thin veneer of exceptions without
     /// a delicate stranding patch in between the single points of Send() and Receive() in the
     /// plumbing would bloat this into a monster wrap method, I think.)
