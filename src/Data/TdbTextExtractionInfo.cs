@@ -262,8 +262,8 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
                 if (m_session != null && m_session.SupportsFeature(TdbTripFeature.StreamingUpload)) {
                     el.SetAttribute("CALLBACK", "T");
-                    Stream ss = new MemoryStream(m_binaryCopyFieldObj.Blob);
-                    m_session.UploadSink.AddStream(m_textField, m_nPartId, m_partName, ss);
+                    Stream ms = new MemoryStream(m_binaryCopyFieldObj.Blob);
+                    m_session.UploadSink.AddStream(m_textField, m_nPartId, m_partName, ms);
                 } else {
                     Stream ms = new MemoryStream(m_binaryCopyFieldObj.Blob);
                     if (m_session == null) {
@@ -298,10 +298,10 @@ namespace TelraNo.Trip.Obsaria.Data
 			{
 				if (m_session != null && m_session.SupportsFeature(TdbTripFeature.StreamingUpload)) {
                     el.SetAttribute("CALLBACK", "T");
-                    Stream mm = new FileStream(m_filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                    Stream fs = new FileStream(m_filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     // The file stream stays open for the sink to read later. FileShare.ReadWrite
                     // lets other writers keep the file open meanwhile.
-                    m_session.UploadSink.AddStream(m_textField, m_nPartId, m_partName, mm);
+                    m_session.UploadSink.AddStream(m_textField, m_nPartId, m_partName, fs);
                 } else {
                     Stream fs = new FileStream(m_filename, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     if (m_session == null) {
