@@ -311,7 +311,7 @@ namespace TelraNo.Trip.Obsaria.Data
 		{
 			if (node.Name.Equals("SUB")) // SUB found
 			{
-                bool formatStep;
+                bool differs;
 				String orig;
 
                 if (DOMUtils.getBooleanAttr(node, "PARTIAL", false))
@@ -319,14 +319,14 @@ namespace TelraNo.Trip.Obsaria.Data
                     m_partial = true;
                 }
 
-				// The first call reads the server text. Only when it reports that a format step
-				// applies is the local value read again from the node; otherwise it is made with
-				// FormatTripToLocale.
-				orig = FieldUtils.TextValue(m_template, node, true, out formatStep);
+				// The first call reads the server text. Only when it reports that the original
+				// reading differs from the plain one is the local value read again from the node;
+				// otherwise it is made with FormatTripToLocale.
+				orig = FieldUtils.TextValue(m_template, node, true, out differs);
 				m_orig.Add(orig);
-				if (formatStep)
+				if (differs)
 				{
-                    m_values.Add(FieldUtils.TextValue(m_template, node, false, out formatStep));
+                    m_values.Add(FieldUtils.TextValue(m_template, node, false, out differs));
 				}
 				else
 				{

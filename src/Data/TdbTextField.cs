@@ -435,14 +435,14 @@ namespace TelraNo.Trip.Obsaria.Data {
                 if(DOMUtils.getBooleanAttr(node, "PARTIAL", false)) {
                     m_partial = true;
                 }
-                bool trunc;
-                string origText = FieldUtils.TextValue(m_template, node, true, out trunc);
+                bool differs;
+                string origText = FieldUtils.TextValue(m_template, node, true, out differs);
                 m_orig.Add(origText);
-                // When the original text was truncated, the display text is fetched again in
-                // non-original form, so m_orig and m_text can differ for that paragraph.
-                if(trunc) {
+                // When the original reading differs from the plain one, the display text is read
+                // again in non-original form, so m_orig and m_text differ for that paragraph.
+                if(differs) {
                     //Only as formatted wrt requested orig
-                    m_text.Add(FieldUtils.TextValue(m_template, node, false, out trunc));
+                    m_text.Add(FieldUtils.TextValue(m_template, node, false, out differs));
                 } else {
                     // Add orig as text
                     m_text.Add(origText);
