@@ -145,7 +145,7 @@ namespace TelraNo.Trip.Obsaria.Data
 
             // Each byte is masked to 0..255 before shifting. A top byte of 0x80 or more gives a
             // negative result, which callers must handle.
-            return ((int)b[offset++] & 0x0FF) +
+            return (b[offset++] & 0x0FF) +
                 ((b[offset++] & 0x0FF) << 8) +
                 ((b[offset++] & 0x0FF) << 16) +
                 ((b[offset++] & 0x0FF) << 24);
