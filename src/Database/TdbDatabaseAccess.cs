@@ -306,8 +306,8 @@ namespace TelraNo.Trip.Obsaria.Database
             // Read and write elements are always both sent, each with its full current state,
             // whichever one was changed. The transaction passes no sink, so the response does not
             // update this object.
-            r_el.AppendChild(__write_acc(req, req.CreateElement(XpiNames.DatabaseAccessReadLevel), this.m_rac, this.m_rflds, this.m_rscope));
-            r_el.AppendChild(__write_acc(req, req.CreateElement(XpiNames.DatabaseAccessWriteLevel), this.m_wac, this.m_wflds, this.m_wscope));
+            r_el.AppendChild(writeAccessLevel(req, req.CreateElement(XpiNames.DatabaseAccessReadLevel), this.m_rac, this.m_rflds, this.m_rscope));
+            r_el.AppendChild(writeAccessLevel(req, req.CreateElement(XpiNames.DatabaseAccessWriteLevel), this.m_wac, this.m_wflds, this.m_wscope));
             /* execute the transaction */
             xmlTransaction(req, XpiNames.DatabaseAccessResponse, this);
         }
@@ -421,7 +421,7 @@ namespace TelraNo.Trip.Obsaria.Database
             }
         }
 
-        private XmlElement __write_acc(XmlDocument req, XmlElement elem, TdbAccessRights acc, ICollection<int> flds, string scope)
+        private XmlElement writeAccessLevel(XmlDocument req, XmlElement elem, TdbAccessRights acc, ICollection<int> flds, string scope)
         {
             // Any value other than All or None is written as a selection. An empty field
             // collection gives an empty selection element, which the property docs equate with
